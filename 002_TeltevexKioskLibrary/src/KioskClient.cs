@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Threading;
 using Teltevex.Client;
 using Teltevex.Client.GUI;
-using Teltevex.Client.GUI.Design;
 using Teltevex.Client.GUI.ThreadSafe;
 using Teltevex.Client.User;
 

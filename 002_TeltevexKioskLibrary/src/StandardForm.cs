@@ -8,7 +8,6 @@ using System.Threading;
 using Teltevex.Client;
 using Teltevex.Client.GUI;
 using Teltevex.Client.TouchGUI;
-using Teltevex.Client.Xml;
 using Teltevex.Client.User;
 using Teltevex.KioskLibrary;
 using Teltevex.KioskLibrary.TouchControls;

@@ -7,13 +7,7 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using System.Xml;
 using System.Security.Policy;
-using BufferedSerialPort = Teltevex.KioskLibrary.Ports.BufferedSerialPort;
-using AppLib = Teltevex.Client;
 using GUI = Teltevex.Client.GUI;
-using PresentationServer = Teltevex.Client.PresentationServer;
-using Xml = Teltevex.Client.Xml;
-using Contract = Teltevex.Client.Contract;
-using Ic = Teltevex.Common;
 using Teltevex.KioskLibrary.TouchControls;
 using Teltevex.Client;
 

@@ -7,8 +7,6 @@ using Teltevex.Client.GUI;
 
 namespace Teltevex.KioskLibrary.TouchControls
 {
-    public delegate void FilterSelectHandler(Filter CurFilter, FilterItem[] NewValue);
-    public delegate void FilterShowHandler(Filter NewFilter);
 
     /// <summary>
     /// Filter panel. Collapsed, it shows the filter name with a plus button, and a tap raises

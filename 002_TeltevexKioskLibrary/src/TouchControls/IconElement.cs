@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Xml;
 using Teltevex.Client;
-using Teltevex.Client.TouchControls;
 using Teltevex.Client.TouchGUI;
 
 namespace Teltevex.KioskLibrary.TouchControls

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Drawing.Drawing2D;
 using Teltevex.Client;
 using Teltevex.Client.GUI;
-using Teltevex.Client.Imaging;
 using Teltevex.Client.TouchGUI;
 
 namespace Teltevex.KioskLibrary.TouchControls

@@ -5,7 +5,6 @@ using System.Xml;
 using Teltevex.Client;
 using Teltevex.Client.GUI;
 using Teltevex.Client.GUI.ThreadSafe;
-using Teltevex.Client.GUI.Table;
 using Teltevex.Client.TouchGUI;
 using System.Windows.Forms;
 using Teltevex.KioskLibrary.Data;

@@ -5,8 +5,6 @@ using System.Xml;
 using System.Drawing;
 
 using Teltevex.Client;
-using Teltevex.Client.Crypt;
-using Teltevex.Client.LinkStuff;
 using Teltevex.Client.User;
 using Teltevex.Client.GUI;
 using Teltevex.Client.TouchGUI;

@@ -4,10 +4,7 @@ using System.Xml;
 using System.Drawing;
 
 using Teltevex.Client;
-using Teltevex.Client.Documents;
-using Teltevex.Client.LinkStuff;
 using Teltevex.Client.User;
-using Teltevex.Client.Crypt;
 using Teltevex.Client.GUI;
 using Teltevex.Client.TouchGUI;
 

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using Teltevex.Client;
 using Teltevex.Client.GUI;
-using Teltevex.Client.Util;
 using Teltevex.Client.TouchGUI;
 
 namespace Teltevex.KioskLibrary.TouchControls

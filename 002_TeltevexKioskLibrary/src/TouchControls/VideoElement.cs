@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Printing;
 using System.Xml;
-using Common = Teltevex.Common;
 using GUI = Teltevex.Client.GUI;
 using GUIStyle = Teltevex.Client.TouchGUI.Style;
 using Tools = Teltevex.Client.Tools;

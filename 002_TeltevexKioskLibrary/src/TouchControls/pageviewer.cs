@@ -327,9 +327,7 @@ namespace Teltevex.KioskLibrary.TouchControls {
 		}
 
 		#region Events and method for Custom Navigation
-		public delegate string CustomErrorEventHandler(string NewTitle, string NewMessage);
 		public event CustomErrorEventHandler OnCustomError;
-		public delegate void CustomMessageEventHandler(string NewMessage);
 		public event CustomMessageEventHandler OnCustomMessage;
 		public event VString OnNavigationComplete;
 		public event VString OnXMLNavigateRequest;
