@@ -89,6 +89,25 @@ namespace Teltevex.KioskLibrary
             Teltevex.Client.Language.AddWord("ShutdownCheck", "Are you sure you want to shutdown?");
             Teltevex.Client.Language.AddWord("Yes", "Yes");
             Teltevex.Client.Language.AddWord("No", "No");
+
+            Teltevex.Client.Language.AddWord("Menu", "Menu");
+            Teltevex.Client.Language.AddWord("View", "View");
+            Teltevex.Client.Language.AddWord("Clear", "Clear");
+            Teltevex.Client.Language.AddWord("Compare", "Compare");
+            Teltevex.Client.Language.AddWord("Reset", "Reset");
+            Teltevex.Client.Language.AddWord("NormalPrice", "Normal Price");
+            Teltevex.Client.Language.AddWord("OurPrice", "Our Price");
+            Teltevex.Client.Language.AddWord("Reduction", "Save £{1}");
+            Teltevex.Client.Language.AddWord("ProductWant", "Want this?");
+            Teltevex.Client.Language.AddWord("ProductSpecifications", "Specifications");
+            Teltevex.Client.Language.AddWord("AdditionalInformation", "Additional Information");
+            Teltevex.Client.Language.AddWord("ProductsInvalid", "The products could not be displayed.");
+            Teltevex.Client.Language.AddWord("CategoriesHelp", "Touch a category to see what is in it.");
+            Teltevex.Client.Language.AddWord("SubCategoriesHelp", "Touch a group to see its products.");
+            Teltevex.Client.Language.AddWord("ProductListHelp", "Touch a product to see more about it.");
+            Teltevex.Client.Language.AddWord("ProductHelp", "Touch Compare to set this product beside others.");
+            Teltevex.Client.Language.AddWord("ProductPrintHelp", "Touch Print to take these details with you.");
+            Teltevex.Client.Language.AddWord("CompareHelp", "Choose products to compare them here.");
         }
     }
 }

@@ -372,6 +372,7 @@ namespace Teltevex.KioskLibrary.TouchControls
             {
                 int PosY = Style.DefaultMargin * 5;
                 int MaxWide = 0;
+                Rows.Clear();
 
                 IElement Element;
                 if (MyTitleElement != null)

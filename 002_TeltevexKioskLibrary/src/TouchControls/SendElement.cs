@@ -6,6 +6,7 @@ using System.Text;
 using System.Windows.Forms;
 using System.Xml;
 using Teltevex.Client;
+using User = Teltevex.Client.User;
 
 namespace Teltevex.KioskLibrary.TouchControls
 {
@@ -132,6 +133,7 @@ namespace Teltevex.KioskLibrary.TouchControls
                             email.From =  new MailAddress(MyEMailFrom);
                             email.To.Add(MyEMailTo);
                             email.Subject = "Teltevex Kiosk Message from " + AppSettings.Name + " at " + AppSettings.Location + ".";
+                            email.Body = "";
 
                             // The XML goes out as an attachment named Values.xml, not in the
                             // message body.

@@ -455,6 +455,7 @@ namespace Teltevex.KioskLibrary.TouchControls {
 			MyVideoBar.Visible = true;
 			MediaPlayer.Visible = true;
 			string Text = null;
+			MyHistory.AddPage(NewUrl, Text);
 			try {
 				if (NewUrl.IsFile) {
 					MediaPlayer.Play(NewUrl.LocalPath, false);
@@ -465,7 +466,6 @@ namespace Teltevex.KioskLibrary.TouchControls {
 			} catch (Exception ex) {
 				Errors.AddError("Video", "Unable to show '" + NewUrl + "'. " + ex.ToString(), false);
 			}
-			MyHistory.AddPage(NewUrl, Text);
 			OnResize(null);
 			if (OnNavigationComplete != null) {
 				OnNavigationComplete.Invoke(Url.ToString());

@@ -1,0 +1,90 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using Teltevex.Client.User;
+
+namespace Teltevex.Client.GUI
+{
+	/// <summary>
+	/// A small message window that closes on its OK button, on a touch of its text, or by itself after
+	/// some seconds, so that no message can stop an unattended kiosk.
+	/// </summary>
+	public class ErrorForm : Form
+	{
+		private Timer MyClose;
+
+		internal ErrorForm(String NewTitle, String NewText, Int32 NewSeconds)
+		{
+			Text = NewTitle;
+			TopMost = true;
+			ShowInTaskbar = false;
+			StartPosition = FormStartPosition.CenterScreen;
+			FormBorderStyle = FormBorderStyle.FixedDialog;
+			MinimizeBox = false;
+			MaximizeBox = false;
+			ClientSize = new Size(460, 200);
+			Button OK = new Button();
+			OK.Name = "OK";
+			OK.Text = "OK";
+			OK.DialogResult = DialogResult.OK;
+			OK.SetBounds(360, 160, 90, 30);
+			Label Message = new Label();
+			Message.Name = "Message";
+			Message.Text = NewText;
+			Message.SetBounds(10, 10, 440, 140);
+			Message.Click += delegate { Close(); };
+			Controls.Add(Message);
+			Controls.Add(OK);
+			AcceptButton = OK;
+			MyClose = new Timer();
+			MyClose.Interval = NewSeconds * 1000;
+			MyClose.Tick += delegate { MyClose.Stop(); Close(); };
+			MyClose.Start();
+		}
+
+		/// <summary>
+		/// Shows a message and waits until it closes.
+		/// </summary>
+		internal static void Tell(IWin32Window Owner, String Title, String Text, Int32 Seconds)
+		{
+			using (ErrorForm Message = new ErrorForm(Title, Text, Seconds))
+			{
+				Message.ShowDialog(Owner);
+			}
+		}
+
+		/// <summary>
+		/// Logs an error that nothing caught and tells the user of it.
+		/// </summary>
+		public static void ShowError(Exception NewError)
+		{
+			ShowError((Object)NewError);
+		}
+
+		/// <summary>
+		/// Logs an error that nothing caught (an exception or any other object thrown) and tells the user of it.
+		/// </summary>
+		public static void ShowError(Object NewError)
+		{
+			Errors.AddError("Unhandled Error", Convert.ToString(NewError), true);
+			Exception Error = NewError as Exception;
+			try
+			{
+				Tell(null, AppSettings.AppName + " Error", "Sorry, something went wrong:\r\n" + (Error != null ? Error.Message : Convert.ToString(NewError)), 30);
+			}
+			catch (Exception E)
+			{
+				Console.WriteLine("Error window: " + E.Message);
+			}
+		}
+
+		protected override void Dispose(Boolean disposing)
+		{
+			if (disposing)
+			{
+				MyClose.Dispose();
+			}
+			base.Dispose(disposing);
+		}
+	}
+}

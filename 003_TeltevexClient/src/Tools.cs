@@ -1,0 +1,146 @@
+using System;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Net;
+using System.Net.Cache;
+using System.Text;
+
+namespace Teltevex.Client
+{
+	/// <summary>
+	/// Shared helpers: downloads, text files, encoders and culture-free conversions.
+	/// </summary>
+	public static class Tools
+	{
+		/// <summary>Milliseconds a download may take.</summary>
+		public static int Timeout = 100000;
+
+		/// <summary>The framework's version.</summary>
+		public static string Version
+		{
+			get { return typeof(Tools).Assembly.GetName().Version.ToString(); }
+		}
+
+		/// <summary>
+		/// The text at an http(s) or file address, or a local path.
+		/// </summary>
+		public static string DownloadText(string Url, bool NoCache)
+		{
+			return DownloadText(Url, "GET", null, NoCache);
+		}
+
+		/// <summary>
+		/// The text at an address, asked for with the method and, when there is some, the form data.
+		/// </summary>
+		public static string DownloadText(string Url, string Method, string PostData, bool NoCache)
+		{
+			if (File.Exists(Url)) { return Load(Url); }
+			Uri Address = new Uri(Url);
+			if (Address.IsFile) { return Load(Address.LocalPath); }
+			WebRequest Request = WebRequest.Create(Address);
+			Request.Timeout = Timeout;
+			if (NoCache) { Request.CachePolicy = new RequestCachePolicy(RequestCacheLevel.NoCacheNoStore); }
+			if (Request is HttpWebRequest)
+			{
+				((HttpWebRequest)Request).UserAgent = "Teltevex/" + Version;
+			}
+			if (!string.IsNullOrEmpty(Method)) { Request.Method = Method; }
+			if (!string.IsNullOrEmpty(PostData) && Request.Method != "GET")
+			{
+				byte[] Data = Encoding.UTF8.GetBytes(PostData);
+				Request.ContentType = "application/x-www-form-urlencoded";
+				Request.ContentLength = Data.Length;
+				using (Stream Out = Request.GetRequestStream()) { Out.Write(Data, 0, Data.Length); }
+			}
+			using (WebResponse Response = Request.GetResponse())
+			using (StreamReader Reader = new StreamReader(Response.GetResponseStream(), Encoding.UTF8, true))
+			{
+				return Reader.ReadToEnd();
+			}
+		}
+
+		/// <summary>The text of a file.</summary>
+		public static string Load(string FileName)
+		{
+			return File.ReadAllText(FileName, Encoding.UTF8);
+		}
+
+		/// <summary>Writes the text to a file.</summary>
+		public static void Save(string FileName, string Text)
+		{
+			File.WriteAllText(FileName, Text, Encoding.UTF8);
+		}
+
+		/// <summary>The text with XML's special characters escaped.</summary>
+		public static string XmlEncode(string Text)
+		{
+			if (Text == null) { return ""; }
+			return Text.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("\"", "&quot;").Replace("'", "&apos;");
+		}
+
+		/// <summary>The text escaped for an address or form data (UTF-8, %XX).</summary>
+		public static string UrlEncode(string Text)
+		{
+			StringBuilder Result = new StringBuilder();
+			foreach (byte B in Encoding.UTF8.GetBytes(Text ?? ""))
+			{
+				char C = (char)B;
+				if ((C >= 'a' && C <= 'z') || (C >= 'A' && C <= 'Z') || (C >= '0' && C <= '9') || C == '-' || C == '_' || C == '.' || C == '~') { Result.Append(C); }
+				else { Result.Append('%').Append(B.ToString("X2")); }
+			}
+			return Result.ToString();
+		}
+
+		/// <summary>A date and time as yyyy-MM-dd HH:mm:ss.</summary>
+		public static string DateTimeToString(DateTime Value)
+		{
+			return Value.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>A time as HH:mm:ss.</summary>
+		public static string TimeToString(TimeSpan Value)
+		{
+			return Value.ToString(@"hh\:mm\:ss", CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>A number written with a dot for decimals, whatever the culture; 0 when it is no number.</summary>
+		public static double ToDouble(string Value)
+		{
+			double Result;
+			return double.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out Result) ? Result : 0;
+		}
+
+		/// <summary>A whole number, whatever the culture; 0 when it is no number.</summary>
+		public static int ToInt(string Value)
+		{
+			int Result;
+			return int.TryParse(Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out Result) ? Result : (int)Math.Round(ToDouble(Value));
+		}
+
+		/// <summary>An amount with two decimals, e.g. 12.50.</summary>
+		public static string ToMoney(double Value)
+		{
+			return Value.ToString("0.00", CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>
+		/// Closes the other running instances of this program (same process name) or windows with the title.
+		/// </summary>
+		public static void CloseOld(string Title)
+		{
+			Process Me = Process.GetCurrentProcess();
+			foreach (Process Old in Process.GetProcesses())
+			{
+				try
+				{
+					if (Old.Id != Me.Id && (Old.ProcessName == Me.ProcessName || Old.MainWindowTitle == Title))
+					{
+						if (!Old.CloseMainWindow() || !Old.WaitForExit(5000)) { Old.Kill(); }
+					}
+				}
+				catch { }
+			}
+		}
+	}
+}

@@ -1,0 +1,221 @@
+// Stands in for Windows Media Player's ActiveX control (AxWindowsMediaPlayer and its event classes),
+// compiled into the kiosk library beside the control's event handlers (Players/wmpocx.cs),
+// which Mono can't host. It decodes nothing: setting URL moves it through the player's play states
+// (3 playing, 2 paused, 1 stopped), the position runs in real time while playing,
+// and a medium that can't be opened is reported through MediaError and ErrorEvent.
+using System;
+using System.Net;
+using System.Windows.Forms;
+using Teltevex.KioskLibrary.Players;
+
+namespace WMPLib
+{
+	/// <summary>
+	/// The player control (a stand-in): only the members its host calls.
+	/// </summary>
+	public class AxWindowsMediaPlayer : Control
+	{
+		public bool enableContextMenu = true;
+		public bool stretchToFit = false;
+		public string uiMode = "full";
+		/// <summary>Play state changes.</summary>
+		public event _WMPOCXEvents_PlayStateChangeEventHandler PlayStateChange;
+		/// <summary>A medium that can't be opened.</summary>
+		public event _WMPOCXEvents_MediaErrorEventHandler MediaError;
+		/// <summary>Network buffering (never raised: nothing is streamed).</summary>
+		public event _WMPOCXEvents_BufferingEventHandler Buffering;
+		/// <summary>The player failed.</summary>
+		public event EventHandler ErrorEvent;
+		/// <summary>Play, pause, stop and the position.</summary>
+		public readonly WMPControls Ctlcontrols;
+		private string MyURL = null;
+
+		public AxWindowsMediaPlayer()
+		{
+			Ctlcontrols = new WMPControls(this);
+		}
+
+		/// <summary>
+		/// Creates the control.
+		/// </summary>
+		public void Create()
+		{
+			CreateControl();
+		}
+
+		/// <summary>
+		/// The medium; setting it opens it and starts playing from the start.
+		/// </summary>
+		public string URL
+		{
+			get { return MyURL; }
+			set
+			{
+				MyURL = value;
+				Ctlcontrols.currentPosition = 0;
+				try
+				{
+					WebRequest.Create(value).GetResponse().Close();
+				}
+				catch
+				{
+					MyURL = null;
+					if (MediaError != null) MediaError(this, new _WMPOCXEvents_MediaErrorEvent(value));
+					if (ErrorEvent != null) ErrorEvent(this, EventArgs.Empty);
+					return;
+				}
+				Ctlcontrols.play();
+			}
+		}
+
+		internal void RaisePlayStateChange(int NewState)
+		{
+			if (PlayStateChange != null) PlayStateChange(this, new _WMPOCXEvents_PlayStateChangeEvent(NewState));
+		}
+	}
+
+	/// <summary>
+	/// The player's controls; the position advances in real time while playing.
+	/// </summary>
+	public class WMPControls
+	{
+		private AxWindowsMediaPlayer MyPlayer;
+		private int MyState = 0;
+		private double MyPosition = 0;
+		private DateTime MyStart = DateTime.Now;
+		/// <summary>The medium playing; its duration stays 0 (unknown), nothing is decoded.</summary>
+		public readonly WMPMedia currentItem = new WMPMedia();
+
+		internal WMPControls(AxWindowsMediaPlayer NewPlayer)
+		{
+			MyPlayer = NewPlayer;
+		}
+
+		/// <summary>
+		/// Seconds from the start of the medium.
+		/// </summary>
+		public double currentPosition
+		{
+			get { return MyPosition + (MyState == 3 ? (DateTime.Now - MyStart).TotalSeconds : 0); }
+			set { MyPosition = value; MyStart = DateTime.Now; }
+		}
+
+		internal void SetState(int NewState)
+		{
+			MyState = NewState;
+			MyPlayer.RaisePlayStateChange(NewState);
+		}
+
+		public void play()
+		{
+			if (MyPlayer.URL != null && MyState != 3)
+			{
+				MyStart = DateTime.Now;
+				SetState(3);
+			}
+		}
+
+		public void pause()
+		{
+			if (MyState == 3)
+			{
+				MyPosition = currentPosition;
+				SetState(2);
+			}
+		}
+
+		public void stop()
+		{
+			if (MyState == 3 || MyState == 2)
+			{
+				MyPosition = 0;
+				SetState(1);
+			}
+		}
+	}
+
+	/// <summary>
+	/// A medium of the player.
+	/// </summary>
+	public class WMPMedia
+	{
+		/// <summary>Length in seconds, 0 when unknown.</summary>
+		public double duration = 0;
+	}
+}
+
+namespace Teltevex.KioskLibrary.Players
+{
+	/// <summary>
+	/// The player's new play state (1 stopped, 2 paused, 3 playing).
+	/// </summary>
+	public class _WMPOCXEvents_PlayStateChangeEvent
+	{
+		public int newState;
+		public _WMPOCXEvents_PlayStateChangeEvent(int NewState) { newState = NewState; }
+	}
+
+	/// <summary>
+	/// The medium that could not be played.
+	/// </summary>
+	public class _WMPOCXEvents_MediaErrorEvent
+	{
+		public object pMediaObject;
+		public _WMPOCXEvents_MediaErrorEvent(object NewMediaObject) { pMediaObject = NewMediaObject; }
+	}
+
+	// The control's other events carry nothing here.
+	public class _WMPOCXEvents_CdromBurnMediaErrorEvent { }
+	public class _WMPOCXEvents_CdromRipMediaErrorEvent { }
+	public class _WMPOCXEvents_AudioLanguageChangeEvent { }
+	public class _WMPOCXEvents_BufferingEvent { }
+	public class _WMPOCXEvents_CdromBurnErrorEvent { }
+	public class _WMPOCXEvents_CdromBurnStateChangeEvent { }
+	public class _WMPOCXEvents_CdromMediaChangeEvent { }
+	public class _WMPOCXEvents_CdromRipStateChangeEvent { }
+	public class _WMPOCXEvents_ClickEvent { }
+	public class _WMPOCXEvents_CreatePartnershipCompleteEvent { }
+	public class _WMPOCXEvents_CurrentItemChangeEvent { }
+	public class _WMPOCXEvents_CurrentMediaItemAvailableEvent { }
+	public class _WMPOCXEvents_CurrentPlaylistChangeEvent { }
+	public class _WMPOCXEvents_CurrentPlaylistItemAvailableEvent { }
+	public class _WMPOCXEvents_DeviceConnectEvent { }
+	public class _WMPOCXEvents_DeviceDisconnectEvent { }
+	public class _WMPOCXEvents_DeviceStatusChangeEvent { }
+	public class _WMPOCXEvents_DeviceSyncErrorEvent { }
+	public class _WMPOCXEvents_DeviceSyncStateChangeEvent { }
+	public class _WMPOCXEvents_DisconnectEvent { }
+	public class _WMPOCXEvents_DomainChangeEvent { }
+	public class _WMPOCXEvents_DoubleClickEvent { }
+	public class _WMPOCXEvents_DurationUnitChangeEvent { }
+	public class _WMPOCXEvents_EndOfStreamEvent { }
+	public class _WMPOCXEvents_ErrorEvent { }
+	public class _WMPOCXEvents_FolderScanStateChangeEvent { }
+	public class _WMPOCXEvents_KeyDownEvent { }
+	public class _WMPOCXEvents_KeyPressEvent { }
+	public class _WMPOCXEvents_KeyUpEvent { }
+	public class _WMPOCXEvents_LibraryConnectEvent { }
+	public class _WMPOCXEvents_LibraryDisconnectEvent { }
+	public class _WMPOCXEvents_MarkerHitEvent { }
+	public class _WMPOCXEvents_MediaChangeEvent { }
+	public class _WMPOCXEvents_MediaCollectionAttributeStringAddedEvent { }
+	public class _WMPOCXEvents_MediaCollectionAttributeStringChangedEvent { }
+	public class _WMPOCXEvents_MediaCollectionAttributeStringRemovedEvent { }
+	public class _WMPOCXEvents_MediaCollectionMediaAddedEvent { }
+	public class _WMPOCXEvents_MediaCollectionMediaRemovedEvent { }
+	public class _WMPOCXEvents_ModeChangeEvent { }
+	public class _WMPOCXEvents_MouseDownEvent { }
+	public class _WMPOCXEvents_MouseMoveEvent { }
+	public class _WMPOCXEvents_MouseUpEvent { }
+	public class _WMPOCXEvents_NewStreamEvent { }
+	public class _WMPOCXEvents_OpenPlaylistSwitchEvent { }
+	public class _WMPOCXEvents_OpenStateChangeEvent { }
+	public class _WMPOCXEvents_PlaylistChangeEvent { }
+	public class _WMPOCXEvents_PlaylistCollectionPlaylistAddedEvent { }
+	public class _WMPOCXEvents_PlaylistCollectionPlaylistRemovedEvent { }
+	public class _WMPOCXEvents_PlaylistCollectionPlaylistSetAsDeletedEvent { }
+	public class _WMPOCXEvents_PositionChangeEvent { }
+	public class _WMPOCXEvents_ScriptCommandEvent { }
+	public class _WMPOCXEvents_StringCollectionChangeEvent { }
+	public class _WMPOCXEvents_WarningEvent { }
+}

@@ -1,0 +1,396 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using System.Xml;
+using Teltevex.Client;
+using Teltevex.Kiosk;
+using Teltevex.KioskLibrary;
+using Teltevex.KioskLibrary.Data;
+using Teltevex.KioskLibrary.TouchControls;
+using Style = Teltevex.Client.TouchGUI.Style;
+using Xunit;
+
+namespace Teltevex.Tests
+{
+	/// <summary>
+	/// The content jobs of the kiosk library: product catalogue, news feed, send element, date/time and logo.
+	/// </summary>
+	[Collection("Kiosk")]
+	public class ContentTests
+	{
+		/// <summary>A page viewer that paints off screen and takes a tap.</summary>
+		class Page : PageViewer
+		{
+			public void Paint()
+			{
+				using (Bitmap B = new Bitmap(Width, Height))
+				using (Graphics G = Graphics.FromImage(B))
+				{
+					OnPaint(new PaintEventArgs(G, new Rectangle(0, 0, Width, Height)));
+				}
+			}
+
+			public void Tap(Point At)
+			{
+				MouseEventArgs Args = new MouseEventArgs(MouseButtons.Left, 1, At.X, At.Y, 0);
+				OnMouseDown(Args);
+				OnMouseUp(Args);
+				Paint();
+			}
+
+			public void Go(string Url)
+			{
+				Navigate(new Uri(Url).AbsoluteUri);
+				Paint();
+			}
+
+			public object Element(string TypeName)
+			{
+				return ((ArrayList)Get(this, "Elements")).ToArray().FirstOrDefault(E => E.GetType().Name == TypeName);
+			}
+		}
+
+		/// <summary>A kiosk window that offers the Refresh Products menu item.</summary>
+		class ShopForm : KioskForm
+		{
+			public override bool ShowRefreshProducts { get { return true; } }
+		}
+
+		/// <summary>A one-message SMTP server on 127.0.0.1 that keeps what it was sent.</summary>
+		class Smtp : IDisposable
+		{
+			public readonly int Port;
+			public string Data;
+			private TcpListener MyListener = new TcpListener(IPAddress.Loopback, 0);
+
+			public Smtp()
+			{
+				MyListener.Start();
+				Port = ((IPEndPoint)MyListener.LocalEndpoint).Port;
+				new Thread(Serve) { IsBackground = true }.Start();
+			}
+
+			private void Serve()
+			{
+				try
+				{
+					using (TcpClient Client = MyListener.AcceptTcpClient())
+					{
+						StreamReader In = new StreamReader(Client.GetStream());
+						StreamWriter Out = new StreamWriter(Client.GetStream()) { AutoFlush = true, NewLine = "\r\n" };
+						Out.WriteLine("220 test");
+						StringBuilder Body = null;
+						string Line;
+						while ((Line = In.ReadLine()) != null)
+						{
+							if (Body != null && Line != ".") { Body.Append(Line).Append('\n'); }
+							else if (Body != null) { Data = Body.ToString(); Body = null; Out.WriteLine("250 queued"); }
+							else if (Line.StartsWith("DATA", true, null)) { Body = new StringBuilder(); Out.WriteLine("354 go on"); }
+							else if (Line.StartsWith("QUIT", true, null)) { Out.WriteLine("221 bye"); break; }
+							else { Out.WriteLine("250 ok"); }
+						}
+					}
+				}
+				catch { }
+			}
+
+			public void Dispose() { MyListener.Stop(); }
+		}
+
+		public ContentTests()
+		{
+			Info.AddKioskLanguage();
+			AppSettings.Printer = false;
+			ProductDatabases.Clear();
+			foreach (string Cache in new[] { "ProductCache", "FeedCache" })
+			{
+				if (Directory.Exists(AppSettings.ContentFolder + Cache)) { Directory.Delete(AppSettings.ContentFolder + Cache, true); }
+			}
+		}
+
+		/// <summary>A field or property of an object, public or not.</summary>
+		static object Get(object Target, string Name)
+		{
+			FieldInfo F = Target.GetType().GetField(Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+			if (F == null && Target is PageViewer) { F = typeof(PageViewer).GetField(Name, BindingFlags.NonPublic | BindingFlags.Instance); }
+			return F != null ? F.GetValue(Target) : Target.GetType().GetProperty(Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Target);
+		}
+
+		static Rectangle Bounds(object Element)
+		{
+			return (Rectangle)Get(Element, "Bounds");
+		}
+
+		static Point Middle(object Element)
+		{
+			Rectangle R = Bounds(Element);
+			return new Point(R.X + R.Width / 2, R.Y + R.Height / 2);
+		}
+
+		/// <summary>The middle of the first tile of a grid of square tiles, four rows under a title bar.</summary>
+		static Point FirstTile(object Element)
+		{
+			Rectangle R = Bounds(Element);
+			int Side = (R.Height - Style.DefaultBarHeight) / 4;
+			return new Point(R.X + Side / 2, R.Y + Style.DefaultBarHeight + Style.DefaultMargin / 2 + Side / 2);
+		}
+
+		static string Log()
+		{
+			string File = AppSettings.ContentFolder + "Errors.log";
+			return System.IO.File.Exists(File) ? System.IO.File.ReadAllText(File) : "";
+		}
+
+		/// <summary>A new folder holding a copy of the test pages and product file.</summary>
+		static string Copy()
+		{
+			string Folder = TestKit.NewFolder();
+			foreach (string File in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "content")))
+			{
+				System.IO.File.Copy(File, Folder + Path.GetFileName(File));
+			}
+			return Folder;
+		}
+
+		static Page Open(string Url, int Width = 420)
+		{
+			Page P = new Page();
+			P.Size = new Size(Width, 820);
+			P.Go(Url);
+			return P;
+		}
+
+		/// <summary>Lays a print page out on a sheet the way the printer gets it.</summary>
+		static ArrayList Print(PageViewer P, string File, Bitmap Sheet)
+		{
+			XmlDocument Doc = new XmlDocument();
+			Doc.Load(File);
+			ArrayList List = new ArrayList();
+			PageViewer.LoadPrintElements(Doc.DocumentElement, List, P, true);
+			Type Element = typeof(PageViewer).Assembly.GetType("Teltevex.KioskLibrary.TouchControls.IElement");
+			using (Graphics G = Graphics.FromImage(Sheet))
+			{
+				G.Clear(Color.White);
+				int Y = 0;
+				foreach (object E in List)
+				{
+					Size S = (Size)Element.GetMethod("Measure").Invoke(E, new object[] { G, Sheet.Width, Sheet.Height, true });
+					Element.GetMethod("Render").Invoke(E, new object[] { G, new Rectangle(0, 0, Sheet.Width, Sheet.Height), Sheet.Width / 2, Y, Sheet.Width, true });
+					Y += S.Height;
+				}
+			}
+			return List;
+		}
+
+		static bool Dark(Bitmap Sheet, int X, int Y)
+		{
+			return Sheet.GetPixel(X, Y).GetBrightness() < 0.2f;
+		}
+
+		[Fact]
+		public void CatalogueGoesFromCategoriesThroughFiltersAndPagesToAProduct()
+		{
+			string F = Copy();
+			using (Page P = Open(F + "categories.xml"))
+			{
+				P.Tap(FirstTile(P.Element("CategoriesElement")));
+				Assert.Equal("sub.xml?Category=Kitchen", Path.GetFileName(P.Url.LocalPath) + P.Url.Query);
+				P.Tap(FirstTile(P.Element("SubCategoriesElement")));
+				Assert.Equal("?Category=Kitchen&SubCategory=Fridges", P.Url.Query);
+
+				object List = P.Element("ProductListElement");
+				Assert.Equal(6, ((IList)Get(List, "Items")).Count);
+				P.Tap(Middle(Get(List, "MyNext")));
+				Assert.Equal(1, Get(List, "MyPage"));
+
+				// The first filter is Price; its first row holds the two fridges at 299.99.
+				Rectangle Price = Bounds(((Array)Get(List, "MyFilterMenus")).GetValue(0));
+				P.Tap(new Point(Price.X + Price.Width / 2, Price.Y + Style.DefaultMargin * 2 + 6 + (int)(Style.DefaultBarHeight * 0.8) / 2));
+				Assert.Equal(new[] { "FR_100", "FR_200" }, ((IList)Get(List, "Items")).Cast<Product>().Select(X => X.Model));
+				P.Tap(Middle(Get(List, "MyReset")));
+				Assert.Equal(6, ((IList)Get(List, "Items")).Count);
+
+				P.Tap(FirstTile(List));
+				Assert.Equal("product.xml?Id=1", Path.GetFileName(P.Url.LocalPath) + P.Url.Query);
+			}
+		}
+
+		[Fact]
+		public void ProductShowsItsBarcodeAndIsComparedWithAnother()
+		{
+			string F = Copy();
+			File.WriteAllText(F + "compare3.xml", File.ReadAllText(F + "compare.xml").Replace("id=\"1\"", "id=\"3\""));
+			using (Page P = Open(F + "product.xml", 800))
+			{
+				object Barcode = Get(P.Element("ProductElement"), "MyBarcode");
+				Assert.Equal("5012345678900", Get(Barcode, "Code"));
+				Assert.Equal(new Size(200, 100), Get(Barcode, "Size"));
+
+				P.Tap(Middle(Get(P.Element("ProductElement"), "MyCompare")));
+				Assert.Equal("compare.xml?Id=1", Path.GetFileName(P.Url.LocalPath) + P.Url.Query);
+				P.Go(F + "compare3.xml");
+				object Compare = P.Element("CompareElement");
+				ProductDatabase Products = (ProductDatabase)Get(Compare, "MyProducts");
+				Assert.Equal(new long[] { 3, 1 }, Products.Compare.Select(X => X.Id));
+
+				P.Tap(Middle(((Array)Get(Compare, "MyView")).GetValue(1)));
+				Assert.Equal("product.xml?Id=1", Path.GetFileName(P.Url.LocalPath) + P.Url.Query);
+				P.Go(F + "compare3.xml");
+				P.Tap(Middle(((Array)Get(P.Element("CompareElement"), "MyButtons")).GetValue(0)));
+				Assert.Equal(new long[] { 1 }, Products.Compare.Select(X => X.Id));
+
+				// A product the catalogue lacks leaves the page up without its product part.
+				File.WriteAllText(F + "missing.xml", File.ReadAllText(F + "product.xml").Replace("id=\"1\"", "id=\"99\""));
+				P.Go(F + "missing.xml");
+				Assert.Null(Get(P.Element("ProductElement"), "Product"));
+			}
+		}
+
+		[Fact]
+		public void PrintPageLaysOutLogoDateTimeAndProductWithItsBarcode()
+		{
+			string F = Copy();
+			AppSettings.LogoBlack = new Bitmap(60, 30);
+			using (Graphics G = Graphics.FromImage(AppSettings.LogoBlack)) { G.Clear(Color.Black); }
+			using (Page P = Open(F + "product.xml"))
+			using (Bitmap Sheet = new Bitmap(600, 1200))
+			{
+				ArrayList List = Print(P, F + "print.xml", Sheet);
+
+				// The unknown <barcode> element is left out; the rest are laid out in order.
+				Assert.Equal(new[] { "LogoElement", "DateTimeElement", "ProductElement" }, List.ToArray().Select(E => E.GetType().Name));
+				Size Logo = (Size)Get(List[0], "Size");
+				Assert.True(Dark(Sheet, (600 - Logo.Width) / 2 + 30, 15));
+				Assert.StartsWith(DateTime.Now.ToLongDateString(), (string)Get(List[1], "MyText"));
+
+				// Product 2 has an 8-digit code, drawn as EAN-8 under the 240 x 180 picture: its first guard bar is dark.
+				object Barcode = Get(List[2], "MyBarcode");
+				Assert.Equal("ean-8", Get(Barcode, "Type"));
+				int Top = Logo.Height + ((Size)Get(List[1], "Size")).Height + 180 + Style.DefaultMargin / 2;
+				Assert.True(Dark(Sheet, 300 - 100 + 6, Top + 50));
+			}
+		}
+
+		[Fact]
+		public void CatalogueOverHttpIsCachedUntilRefreshProducts()
+		{
+			using (LocalServer Server = new LocalServer())
+			{
+				string F = Copy();
+				Server.Pages["categories.xml"] = File.ReadAllText(F + "categories.xml");
+				Server.Pages["products.txt"] = File.ReadAllText(F + "products.txt");
+				using (Page P = Open(Server.Root + "categories.xml"))
+				{
+					ProductDatabase Products = (ProductDatabase)Get(P.Element("CategoriesElement"), "MyProducts");
+					Assert.True(TestKit.WaitFor(() => Products.Count == 9));
+					Assert.True(File.Exists(AppSettings.ContentFolder + "ProductCache/Products__products.txt"));
+
+					// A catalogue loaded again (the next day, or after a restart) comes from the cache, not the server.
+					Server.Pages["products.txt"] += "G100^Greenthumb^GT_1^Mower^Garden^Mowers^199.99^199.99^^^Colour^Green\n";
+					ProductDatabases.Clear();
+					P.Go(Server.Root + "categories.xml");
+					Assert.Equal(2, ((IList)Get(P.Element("CategoriesElement"), "Categories")).Count);
+
+					AppSettings.MenuLock = false;
+					AppSettings.Timeout = 0;
+					using (ShopForm Form = new ShopForm())
+					{
+						Form.ContextMenu.MenuItems.Cast<MenuItem>().First(M => M.Text == "Refresh Products").PerformClick();
+					}
+					Assert.False(Directory.Exists(AppSettings.ContentFolder + "ProductCache"));
+					P.Go(Server.Root + "categories.xml");
+					Products = (ProductDatabase)Get(P.Element("CategoriesElement"), "MyProducts");
+					Assert.True(TestKit.WaitFor(() => Products.Count == 10));
+					P.Go(Server.Root + "categories.xml");
+					Assert.Equal(new[] { "Garden", "Kitchen", "Laundry" }, ((IList)Get(P.Element("CategoriesElement"), "Categories")).Cast<Category>().Select(C => C.Name));
+				}
+			}
+		}
+
+		[Fact]
+		public void FeedShowsNewestStoryFirstWithItsAgeAndABadFeedShowsAWarning()
+		{
+			using (LocalServer Server = new LocalServer())
+			{
+				string F = Copy();
+				Func<double, string> Ago = Minutes => DateTime.UtcNow.AddMinutes(-Minutes).ToString("ddd, dd MMM yyyy HH:mm:ss +0000", CultureInfo.InvariantCulture);
+				Server.Pages["news.xml"] = File.ReadAllText(F + "news.xml").Replace("OLDER", Ago(125)).Replace("FRESH", Ago(5.1));
+				Server.Pages["rss.xml"] = File.ReadAllText(F + "rss.xml");
+				Server.Pages["bad.xml"] = Server.Pages["rss.xml"].Replace("news.xml", "gone.xml");
+				using (Page P = Open(Server.Root + "rss.xml"))
+				{
+					ArrayList Stories = (ArrayList)Get(P.Element("RSSElement"), "Elements");
+					Assert.Equal(new[] { "Fresh story", "5 minutes ago", "Older story", "2 hours ago" },
+						new[] { 0, 1, 4, 5 }.Select(I => (string)Get(Stories[I], "MyText")));
+
+					// A narrower page wraps the stories again, and each is placed by its new height.
+					P.Size = new Size(300, 820);
+					P.Paint();
+					ArrayList Rows = (ArrayList)Get(P.Element("RSSElement"), "Rows");
+					Assert.Equal(Stories.ToArray().Select(E => ((Size)Get(E, "Size")).Height), Rows.Cast<int>());
+
+					P.Go(Server.Root + "bad.xml");
+					Assert.Equal(Language.Get("RSSInvalid"), Get(Get(P.Element("RSSElement"), "Error"), "MyText"));
+					Assert.Contains("Download RSS Feed", Log());
+				}
+			}
+		}
+
+		[Fact]
+		public void SendMailsPostsAndSavesTheEnteredValues()
+		{
+			string F = Copy();
+			object Mail = Type.GetType("System.Configuration.ConfigurationManager, System.Configuration, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a")
+				.GetMethod("GetSection", new[] { typeof(string) }).Invoke(null, new object[] { "system.net/mailSettings/smtp" });
+			PropertyInfo Port = Get(Mail, "Network").GetType().GetProperty("Port");
+			using (LocalServer Server = new LocalServer())
+			using (Smtp Mailer = new Smtp())
+			using (Page P = new Page())
+			{
+				string Template = File.ReadAllText(F + "send.xml").Replace("POSTURL", Server.Root + "thanks").Replace("FOLDER", F + "Sent/");
+				foreach (string Kind in new[] { "email", "post", "save" }) { Server.Pages[Kind + ".xml"] = Template.Replace("TYPE", Kind); }
+				Server.Pages["nomail.xml"] = Template.Replace("TYPE", "email").Replace("emailto=\"desk@shop.test\"", "");
+				Server.Pages["thanks"] = "OK";
+				P.Size = new Size(420, 820);
+				Port.SetValue(Get(Mail, "Network"), Mailer.Port);
+				try
+				{
+					P.NavigateInput(Server.Root + "email.xml", "Name", "Ann Smith", InputMethods.Save);
+				}
+				finally
+				{
+					Port.SetValue(Get(Mail, "Network"), 25);
+				}
+				Assert.True(TestKit.WaitFor(() => Mailer.Data != null));
+				Assert.True((bool)Get(P.Element("SendElement"), "MyIsSuccess"));
+				int At = Mailer.Data.IndexOf("\n\n", Mailer.Data.IndexOf("Values.xml"));
+				string Attached = Encoding.ASCII.GetString(Convert.FromBase64String(Mailer.Data.Substring(At + 2, Mailer.Data.IndexOf("\n--", At) - At - 2).Replace("\n", "")));
+				Assert.Contains("<value name=\"Name\" type=\"String\" >Ann Smith</value>", Attached);
+				Assert.Contains("To: desk@shop.test", Mailer.Data);
+
+				P.Navigate(Server.Root + "post.xml");
+				Assert.StartsWith("Values=", Server.Posted.Single());
+				Assert.Contains("type=\"String\" >Ann Smith</value>", Uri.UnescapeDataString(Server.Posted[0]));
+
+				P.Navigate(Server.Root + "save.xml");
+				P.Navigate(Server.Root + "save.xml");
+				Assert.Contains("Ann Smith", File.ReadAllText(F + "Sent/Values 1.xml"));
+				Assert.True(File.Exists(F + "Sent/Values 2.xml"));
+
+				// Without an address the send fails at once and the fail part is shown.
+				P.Navigate(Server.Root + "nomail.xml");
+				Assert.False((bool)Get(P.Element("SendElement"), "MyIsSuccess"));
+				Assert.Contains("The value 'emailto' is required.", Log());
+			}
+		}
+	}
+}

@@ -1,0 +1,199 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Teltevex.Client;
+using Teltevex.Client.GUI;
+using Teltevex.Kiosk;
+using Teltevex.KioskLibrary;
+using Teltevex.KioskLibrary.TouchControls;
+using Xunit;
+
+namespace Teltevex.Tests
+{
+	/// <summary>
+	/// The kiosk window's PIN pad, control panel, menu and management menu, made as Main makes it after
+	/// the licence check; and the start of the built program, which the licence check ends.
+	/// </summary>
+	[Collection("Kiosk")]
+	public class FormTests
+	{
+		/// <summary>A kiosk with a management menu.</summary>
+		private class ManagedKiosk : StandardForm
+		{
+			public ManagedKiosk() : base("Managed", null, null) { }
+			public override bool ManagementMenu { get { return true; } }
+		}
+
+		private static T Show<T>(T Window) where T : Form
+		{
+			Window.Show();
+			TestKit.WaitFor(() => false, 200);
+			return Window;
+		}
+
+		private static KioskForm NewKiosk()
+		{
+			AppSettings.HasPin = true;
+			AppSettings.PinpadPosition = PinpadPositions.BelowTaskBar;
+			AppSettings.HasHomePage = AppSettings.HasPageAlignment = AppSettings.HasTimeout = true;
+			AppSettings.Timeout = 0;
+			Info.AddKioskLanguage();
+			Language.Start();
+			return Show(new KioskForm());
+		}
+
+		/// <summary>A touch on a control.</summary>
+		private static void Touch(Control Target)
+		{
+			typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Target, new object[] { EventArgs.Empty });
+			Application.DoEvents();
+		}
+
+		private static Control Find(Control Parent, string Name)
+		{
+			return Parent.Controls.Find(Name, true).FirstOrDefault();
+		}
+
+		private static void EnterPin(Form Kiosk, string Pin)
+		{
+			Touch(Find(Kiosk, "PinCorner"));
+			foreach (char Digit in Pin + "K")
+			{
+				Touch(Find(Kiosk, Digit == 'K' ? "PinOK" : "Pin" + Digit));
+			}
+		}
+
+		/// <summary>
+		/// When a window with the title shows (a dialog waits for its answer), keeps its texts and answers it.
+		/// </summary>
+		private static string[] Answer(string Title, Action<Form> Act = null)
+		{
+			string[] Seen = new string[1];
+			Timer Hook = new Timer { Interval = 50 };
+			Hook.Tick += delegate
+			{
+				Form Found = Application.OpenForms.Cast<Form>().FirstOrDefault(F => F.Text == Title && F.Visible);
+				if (Found == null) { return; }
+				Hook.Dispose();
+				Seen[0] = string.Join("\n", Found.Controls.Cast<Control>().Select(C => C.Text));
+				if (Act != null) { Act(Found); }
+				if (Found.Visible) { Found.Close(); }
+			};
+			Hook.Start();
+			return Seen;
+		}
+
+		[Fact]
+		public void RightPinOpensControlPanelWhoseButtonsCarryOutTheMenuWrongPinDoesNothing()
+		{
+			AppSettings.Pin = "2468";
+			using (KioskForm Kiosk = NewKiosk())
+			{
+				string[] Panel = Answer("Control Panel", P => Touch(P.Controls.OfType<Button>().Single(B => B.Text == "About")));
+				string[] About = Answer("About");
+				EnterPin(Kiosk, "1111");
+				TestKit.WaitFor(() => false, 300);
+				Assert.Null(Panel[0]);
+				EnterPin(Kiosk, "2468");
+				Assert.True(TestKit.WaitFor(() => About[0] != null));
+				Assert.Contains("Preferences", Panel[0]);
+				Assert.Contains("Version", About[0]);
+			}
+		}
+
+		[Fact]
+		public void EachMenuItemDoesItsJob()
+		{
+			using (KioskForm Kiosk = NewKiosk())
+			{
+				Func<string, MenuItem> Item = Text => Kiosk.ContextMenu.MenuItems.Cast<MenuItem>().SelectMany(M => new[] { M }.Concat(M.MenuItems.Cast<MenuItem>())).Single(M => M.Text == Text);
+				Answer("Preferences", P => { Find(P, "Name").Text = "Kiosk 7"; Find(P, "Timeout").Text = "45"; Assert.NotNull(Find(P, "HomePage")); Touch(Find(P, "OK")); });
+				Item("Preferences").PerformClick();
+				Assert.Equal("Kiosk 7", AppSettings.Name);
+				Assert.Equal(45, AppSettings.Timeout);
+				AppSettings.Timeout = 0;
+
+				Answer("Styles", S => { Assert.NotNull(Find(S, "HorizontalPageAlignment")); Find(S, "BackgroundColor").Text = "#102030"; Touch(Find(S, "OK")); });
+				Answer("Styles Saved");
+				Item("Styles").PerformClick();
+				Assert.Contains("BackgroundColor=#102030", File.ReadAllText(AppSettings.ContentFolder + "Style.txt"));
+
+				foreach (string[] Told in new[] { new[] { "License", "License", "not licensed" }, new[] { "About", "About", "Version" }, new[] { "Check For Updates", "Updates", "update service" }, new[] { "Help", "Help", "PIN" } })
+				{
+					string[] Seen = Answer(Told[1]);
+					Item(Told[0]).PerformClick();
+					Assert.Contains(Told[2], Seen[0]);
+				}
+
+				// With nothing on the path to open a web address, the failure is logged.
+				string Path = Environment.GetEnvironmentVariable("PATH"), Log = AppSettings.ContentFolder + "Errors.log";
+				long Before = File.Exists(Log) ? new FileInfo(Log).Length : 0;
+				Environment.SetEnvironmentVariable("PATH", TestKit.NewFolder());
+				try { Item("TELTEVEX.com").PerformClick(); }
+				finally { Environment.SetEnvironmentVariable("PATH", Path); }
+				Assert.Contains("TELTEVEX.com", File.ReadAllText(Log).Substring((int)Before));
+
+				Item("Quit").PerformClick();
+				Assert.True(Kiosk.IsDisposed || !Kiosk.Visible);
+			}
+		}
+
+		[Fact]
+		public void MenuLockTakesTheContextMenuAway()
+		{
+			AppSettings.MenuLock = true;
+			try
+			{
+				using (KioskForm Kiosk = NewKiosk())
+				{
+					Assert.Null(Kiosk.ContextMenu);
+					AppSettings.MenuLock = false;
+					Assert.NotNull(Kiosk.ContextMenu);
+				}
+			}
+			finally { AppSettings.MenuLock = false; }
+		}
+
+		[Fact]
+		public void ManagementRowOpensItsEditPageAndSubmittingReturnsWithTheNewValue()
+		{
+			AppSettings.HasPin = false;
+			using (ManagedKiosk Kiosk = Show(new ManagedKiosk()))
+			{
+				Kiosk.Management.SetValue("Greeting", "Hello");
+				Kiosk.ShowManagementMenu();
+				Touch(Find(Kiosk.Management, "Greeting"));
+				PageViewer Page = Kiosk.Controls.OfType<PageViewer>().Single();
+				Assert.True(Page.Visible && !Kiosk.Management.Visible);
+				MethodInfo Press = typeof(Control).GetMethod("OnKeyPress", BindingFlags.Instance | BindingFlags.NonPublic);
+				foreach (char Key in "!\r")
+				{
+					Press.Invoke(Page, new object[] { new KeyPressEventArgs(Key) });
+				}
+				Assert.True(Kiosk.Management.Visible);
+				Assert.Equal("Hello!", Find(Kiosk.Management, "Greeting").Text);
+			}
+		}
+
+		[Fact]
+		public void StartEndsAtTheLicenceCheck()
+		{
+			string Exe = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../001_TeltevexKiosk/bin/Debug/net48/TeltevexKiosk.exe"));
+			if (!File.Exists(Exe)) { return; }
+			ProcessStartInfo Start = new ProcessStartInfo("mono", "\"" + Exe + "\"") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+			Start.EnvironmentVariables["MONO_IOMAP"] = "all";
+			using (Process Kiosk = Process.Start(Start))
+			{
+				var Error = Kiosk.StandardError.ReadToEndAsync();
+				Kiosk.StandardOutput.ReadToEndAsync();
+				bool Ended = Kiosk.WaitForExit(60000);
+				if (!Ended) { Kiosk.Kill(); }
+				Assert.True(Ended);
+				Assert.Contains("not licensed", Error.Result);
+			}
+		}
+	}
+}

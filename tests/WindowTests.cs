@@ -1,0 +1,164 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using Teltevex.Client;
+using Teltevex.Client.GUI;
+using Teltevex.Kiosk;
+using Teltevex.KioskLibrary;
+using Teltevex.KioskLibrary.TouchControls;
+using Xunit;
+
+namespace Teltevex.Tests
+{
+	/// <summary>
+	/// The kiosk window as Main makes it after the licence check: attract screen, nav bar,
+	/// touch keyboard and timeout.
+	/// </summary>
+	[Collection("Kiosk")]
+	public class WindowTests : IDisposable
+	{
+		private static readonly string Pages = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "nav") + Path.DirectorySeparatorChar;
+		private KioskForm MyForm;
+		private PageViewer MyPage;
+
+		public WindowTests()
+		{
+			AppSettings.HasPin = true;
+			AppSettings.HasLanguageFile = true;
+			AppSettings.HasSearchPage = true;
+			AppSettings.HasKeyboard = true;
+			AppSettings.HasTimeout = true;
+			Info.AddKioskLanguage();
+			Language.Start();
+			AppSettings.HomePage = Pages + "home.xml";
+			AppSettings.SearchPage = Pages + "search.xml";
+			AppSettings.TouchKeyboard = true;
+			AppSettings.Printer = false;
+			AppSettings.Timeout = 0;
+			MyForm = new KioskForm();
+			MyForm.Show();
+			MyPage = MyForm.Controls.OfType<PageViewer>().Single();
+			TestKit.WaitFor(() => false, 200);
+		}
+
+		public void Dispose()
+		{
+			AppSettings.Timeout = 0;
+			MyForm.Dispose();
+		}
+
+		[DllImport("libX11")] private static extern IntPtr XOpenDisplay(IntPtr Name);
+		[DllImport("libX11")] private static extern IntPtr XDefaultRootWindow(IntPtr Display);
+		[DllImport("libX11")] private static extern IntPtr XInternAtom(IntPtr Display, string Name, bool OnlyIfExists);
+		[DllImport("libX11")] private static extern int XChangeProperty(IntPtr Display, IntPtr Window, IntPtr Property, IntPtr Type, int Format, int Mode, ref IntPtr Data, int Count);
+		[DllImport("libX11")] private static extern int XCloseDisplay(IntPtr Display);
+
+		/// <summary>
+		/// Xvfb runs no window manager, so nothing marks the kiosk window active and SendKeys finds no
+		/// target: this says what a window manager would (_NET_ACTIVE_WINDOW on the root window).
+		/// </summary>
+		private static void MarkActive(Form Window)
+		{
+			IntPtr Display = XOpenDisplay(IntPtr.Zero);
+			IntPtr Handle = Window.Handle;
+			XChangeProperty(Display, XDefaultRootWindow(Display), XInternAtom(Display, "_NET_ACTIVE_WINDOW", false), (IntPtr)33, 32, 0, ref Handle, 1);
+			XCloseDisplay(Display);
+			TestKit.WaitFor(() => Form.ActiveForm == Window, 1000);
+		}
+
+		/// <summary>A touch on a control, as the touch screen gives it.</summary>
+		private static void Touch(Control Target, int X, int Y)
+		{
+			MouseEventArgs E = new MouseEventArgs(MouseButtons.Left, 1, X, Y, 0);
+			foreach (string Name in new[] { "OnMouseDown", "OnMouseUp", "OnClick" })
+			{
+				typeof(Control).GetMethod(Name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Target, new object[] { E });
+			}
+			Application.DoEvents();
+		}
+
+		private void Press(Control Parent, string Caption)
+		{
+			Key Found = Parent.Controls.OfType<Key>().First(K => K.Text == Caption);
+			Assert.True(Found.Visible, Caption + " is hidden");
+			Touch(Found, 1, 1);
+		}
+
+		private void PressNav(string Word)
+		{
+			Press(MyForm.Controls.OfType<NavBar>().Single(), Language.Get(Word));
+		}
+
+		private void Begin()
+		{
+			IAttract Screen = MyForm.Controls.OfType<IAttract>().Single();
+			Touch(Screen, Screen.Width / 2, Screen.Height / 2);
+		}
+
+		private bool Shows(string File)
+		{
+			return !MyForm.IsAttractVisible && MyPage.Visible && MyPage.Url != null && MyPage.Url.AbsolutePath.EndsWith(File);
+		}
+
+		[Fact]
+		public void TouchStartsHomePageAndExitReturnsToAttractClearingInputs()
+		{
+			Assert.True(MyForm.IsAttractVisible);
+			Begin();
+			Assert.True(Shows("home.xml"));
+			Assert.Equal("visitor", MyPage.GetInputValue("who"));
+			PressNav("Exit");
+			Assert.True(MyForm.IsAttractVisible);
+			Assert.False(MyPage.Visible);
+			Assert.Null(MyPage.GetInputValue("who"));
+		}
+
+		[Fact]
+		public void NavBarWalksHistoryGoesHomeSearchesAndOpensCustomTool()
+		{
+			MyForm.AddCustomToolButton("More", Teltevex.Client.GUI.Symbols.None, Pages + "second.xml", false);
+			Begin();
+			NavBar Bar = MyForm.Controls.OfType<NavBar>().Single();
+			Assert.False(Bar.Controls.OfType<Key>().First(K => K.Text == Language.Get("Previous")).Visible);
+			Press(Bar, "More");
+			Assert.True(Shows("second.xml"));
+			PressNav("Search");
+			Assert.True(Shows("search.xml"));
+			Assert.Equal(2, MyPage.HistoryPosition);
+			PressNav("Previous");
+			Assert.True(Shows("second.xml"));
+			PressNav("Home");
+			Assert.True(Shows("home.xml"));
+			Assert.Equal(0, MyPage.HistoryPosition);
+		}
+
+		[Fact]
+		public void KeyboardShowsOnInputPageAndTypesIntoTheField()
+		{
+			MyForm.ShowPage(Pages + "input.xml", true);
+			MarkActive(MyForm);
+			Keyboard Board = MyForm.Controls.OfType<Keyboard>().Single();
+			Assert.True(Board.Visible);
+			Press(Board, "h");
+			Press(Board, "i");
+			Press(Board, Language.Get("KeyboardOK"));
+			Assert.True(TestKit.WaitFor(() => Shows("second.xml")));
+			Assert.StartsWith("h", (string)MyPage.GetInputValue("q"));
+			Assert.EndsWith("i", (string)MyPage.GetInputValue("q"));
+			Assert.False(Board.Visible);
+		}
+
+		[Fact]
+		public void NoActivityReturnsToAttractAfterTimeout()
+		{
+			AppSettings.Timeout = 1;
+			Begin();
+			MyForm.StartTimeout();
+			Assert.False(MyForm.IsAttractVisible);
+			Assert.True(TestKit.WaitFor(() => MyForm.IsAttractVisible, 4000));
+		}
+	}
+}
