@@ -79,8 +79,7 @@ namespace Teltevex.Tests
 				if (Found == null) { return; }
 				Hook.Dispose();
 				Seen[0] = string.Join("\n", Found.Controls.Cast<Control>().Select(C => C.Text));
-				if (Act != null) { Act(Found); }
-				if (Found.Visible) { Found.Close(); }
+				if (Act != null) { Act(Found); } else { Found.Close(); }
 			};
 			Hook.Start();
 			return Seen;
@@ -89,6 +88,7 @@ namespace Teltevex.Tests
 		[Fact]
 		public void RightPinOpensControlPanelWhoseButtonsCarryOutTheMenuWrongPinDoesNothing()
 		{
+			string Pin = AppSettings.Pin;
 			AppSettings.Pin = "2468";
 			using (KioskForm Kiosk = NewKiosk())
 			{
@@ -101,6 +101,7 @@ namespace Teltevex.Tests
 				Assert.True(TestKit.WaitFor(() => About[0] != null));
 				Assert.Contains("Preferences", Panel[0]);
 				Assert.Contains("Version", About[0]);
+				AppSettings.Pin = Pin;
 			}
 		}
 
@@ -110,16 +111,19 @@ namespace Teltevex.Tests
 			using (KioskForm Kiosk = NewKiosk())
 			{
 				Func<string, MenuItem> Item = Text => Kiosk.ContextMenu.MenuItems.Cast<MenuItem>().SelectMany(M => new[] { M }.Concat(M.MenuItems.Cast<MenuItem>())).Single(M => M.Text == Text);
+				string Name = AppSettings.Name, StyleFile = AppSettings.ContentFolder + "Style.txt", Styles = File.ReadAllText(StyleFile);
 				Answer("Preferences", P => { Find(P, "Name").Text = "Kiosk 7"; Find(P, "Timeout").Text = "45"; Assert.NotNull(Find(P, "HomePage")); Touch(Find(P, "OK")); });
 				Item("Preferences").PerformClick();
 				Assert.Equal("Kiosk 7", AppSettings.Name);
 				Assert.Equal(45, AppSettings.Timeout);
 				AppSettings.Timeout = 0;
+				AppSettings.Name = Name;
 
 				Answer("Styles", S => { Assert.NotNull(Find(S, "HorizontalPageAlignment")); Find(S, "BackgroundColor").Text = "#102030"; Touch(Find(S, "OK")); });
 				Answer("Styles Saved");
 				Item("Styles").PerformClick();
-				Assert.Contains("BackgroundColor=#102030", File.ReadAllText(AppSettings.ContentFolder + "Style.txt"));
+				Assert.Contains("BackgroundColor=#102030", File.ReadAllText(StyleFile));
+				File.WriteAllText(StyleFile, Styles);
 
 				foreach (string[] Told in new[] { new[] { "License", "License", "not licensed" }, new[] { "About", "About", "Version" }, new[] { "Check For Updates", "Updates", "update service" }, new[] { "Help", "Help", "PIN" } })
 				{

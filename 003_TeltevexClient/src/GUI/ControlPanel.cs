@@ -42,16 +42,21 @@ namespace Teltevex.Client.GUI
 
 		protected override void OnVisibleChanged(EventArgs e)
 		{
-			base.OnVisibleChanged(e); Console.WriteLine("DBG visible " + Visible + " chosen " + MyChosen);
+			base.OnVisibleChanged(e);
 			if (Visible)
 			{
 				MyChosen = null;
 				Build();
 			}
-			else if (MyChosen != null)
+		}
+
+		protected override void OnFormClosed(FormClosedEventArgs e)
+		{
+			base.OnFormClosed(e);
+			MenuItem Chosen = MyChosen;
+			MyChosen = null;
+			if (Chosen != null)
 			{
-				MenuItem Chosen = MyChosen;
-				MyChosen = null;
 				Chosen.PerformClick();
 			}
 		}

@@ -34,11 +34,11 @@ namespace Teltevex.Client.GUI
 			MyHideCursor = NewHideCursor;
 			StartPosition = FormStartPosition.Manual;
 			TopMost = true;
-			KeyPreview = true;
 			if (AppSettings.HasPin)
 			{
-				MyCorner = new Control();
+				MyCorner = new Label();
 				MyCorner.Name = "PinCorner";
+				MyCorner.BackColor = Color.Transparent;
 				MyCorner.Click += delegate { ShowPad(); };
 				MyPad = new Panel();
 				MyPad.Name = "Pinpad";
@@ -131,8 +131,9 @@ namespace Teltevex.Client.GUI
 			if (MyCorner != null)
 			{
 				Int32 Side = Math.Max(24, Math.Min(ClientSize.Width, ClientSize.Height) / 25);
-				Int32 Wide = Math.Max(150, Math.Min(ClientSize.Width, ClientSize.Height) * 2 / 5);
-				Int32 High = Wide * 4 / 3;
+				Int32 Cell = Math.Max(50, Math.Min(ClientSize.Width, ClientSize.Height) * 2 / 15);
+				Int32 Wide = Cell * 3;
+				Int32 High = Cell * 14 / 3;
 				Boolean Bottom = AppSettings.PinpadPosition == PinpadPositions.BelowTaskBar;
 				MyCorner.SetBounds(0, Bottom ? ClientSize.Height - Side : 0, Side, Side);
 				if (Bottom)
@@ -143,7 +144,6 @@ namespace Teltevex.Client.GUI
 				{
 					MyPad.SetBounds((ClientSize.Width - Wide) / 2, (ClientSize.Height - High) / 2, Wide, High);
 				}
-				Int32 Cell = Wide / 3;
 				MyEntry.SetBounds(0, 0, Wide, High - Cell * 4);
 				MyEntry.Font = new Font(FontFamily.GenericSansSerif, Math.Max(8, MyEntry.Height / 3), GraphicsUnit.Pixel);
 				for (Int32 i = 1; i < MyPad.Controls.Count; i++)
@@ -345,7 +345,7 @@ namespace Teltevex.Client.GUI
 				{
 					Lines.Append(Pair.Key + "=" + Pair.Value.Replace("\r", "").Replace("\n", "") + "\n");
 				}
-				File.WriteAllText(FileName, Lines.ToString(), Encoding.UTF8);
+				File.WriteAllText(FileName, Lines.ToString());
 				ErrorForm.Tell(this, "Styles Saved", "The new styles show when the kiosk starts again.", 10);
 			}
 			Settings.Dispose();

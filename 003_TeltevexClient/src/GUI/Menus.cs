@@ -20,6 +20,7 @@ namespace Teltevex.Client.GUI.Menus
 			MyIcon = NewIcon;
 			MyShortcutText = NewShortcutText;
 			OwnerDraw = true;
+			MeasureItem += Measure;
 		}
 
 		/// <summary>
@@ -34,11 +35,11 @@ namespace Teltevex.Client.GUI.Menus
 			get { return MyIcon; }
 		}
 
-		protected override void OnMeasureItem(MeasureItemEventArgs e)
+		private void Measure(Object Sender, MeasureItemEventArgs e)
 		{
-			Size Text = TextRenderer.MeasureText(this.Text + "    " + MyShortcutText, SystemFonts.MenuFont);
+			Size Text = TextRenderer.MeasureText(this.Text, SystemFonts.MenuFont);
 			e.ItemHeight = Math.Max(22, Text.Height + 6);
-			e.ItemWidth = Text.Width + e.ItemHeight + 24;
+			e.ItemWidth = e.ItemHeight + 12 + Text.Width + 40 + TextRenderer.MeasureText(MyShortcutText ?? "", SystemFonts.MenuFont).Width;
 		}
 
 		protected override void OnDrawItem(DrawItemEventArgs e)
@@ -54,6 +55,10 @@ namespace Teltevex.Client.GUI.Menus
 			Color Fore = !Enabled ? SystemColors.GrayText : Selected ? SystemColors.HighlightText : SystemColors.MenuText;
 			Rectangle TextBox = new Rectangle(e.Bounds.Left + Side + 12, e.Bounds.Top, e.Bounds.Width - Side - 18, e.Bounds.Height);
 			TextRenderer.DrawText(e.Graphics, Text, SystemFonts.MenuFont, TextBox, Fore, TextFormatFlags.VerticalCenter | TextFormatFlags.Left);
+			if (MenuItems.Count > 0)
+			{
+				ControlPaint.DrawMenuGlyph(e.Graphics, e.Bounds.Right - Side, e.Bounds.Top + 3, Side, Side, MenuGlyph.Arrow);
+			}
 			if (!String.IsNullOrEmpty(MyShortcutText))
 			{
 				TextRenderer.DrawText(e.Graphics, MyShortcutText, SystemFonts.MenuFont, TextBox, Fore, TextFormatFlags.VerticalCenter | TextFormatFlags.Right);
