@@ -1,7 +1,6 @@
 // Stand-in for the client of the maker's kiosk sign-in and management server, which can't be had
 // here: it signs in and out locally, keeps the reports handed to it instead of sending them, and
 // raises OnCustomCommand only when a test calls Command. No network.
-using System;
 using System.Collections.Generic;
 using System.Xml;
 
@@ -17,20 +16,12 @@ namespace Teltevex.Client.User
 	/// </summary>
 	public class UserClient
 	{
-		/// <summary>The client made last.</summary>
-		public static UserClient Last;
 		/// <summary>The reports taken, oldest first.</summary>
 		public readonly List<string> Reports = new List<string>();
 		private bool MyIsLoggedIn;
 
 		/// <summary>Raised when the server sends a command.</summary>
 		public event CustomCommandEventHandler OnCustomCommand;
-
-		/// <summary>Makes a client that is signed out.</summary>
-		public UserClient()
-		{
-			Last = this;
-		}
 
 		/// <summary>Whether the kiosk is signed in.</summary>
 		public bool IsLoggedIn
@@ -51,18 +42,18 @@ namespace Teltevex.Client.User
 		}
 
 		/// <summary>Takes a report (XML) for the server; false when signed out.</summary>
-		public bool SendReport(string Report)
+		public bool SendReport(string NewReport)
 		{
 			if (!MyIsLoggedIn) { return false; }
-			lock (Reports) { Reports.Add(Report); }
+			lock (Reports) { Reports.Add(NewReport); }
 			return true;
 		}
 
 		/// <summary>Passes a command to the handlers, as the server would; true when one handled it.</summary>
-		public bool Command(string Title, XmlNode Details)
+		public bool Command(string NewTitle, XmlNode NewDetails)
 		{
 			CustomCommandEventHandler Handler = OnCustomCommand;
-			return Handler != null && Handler(Title, Details);
+			return Handler != null && Handler(NewTitle, NewDetails);
 		}
 	}
 }

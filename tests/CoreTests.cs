@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Threading;
 using Teltevex.Client;
 using Teltevex.Client.User;
@@ -23,7 +24,7 @@ namespace Teltevex.Tests
 		{
 			KioskClient.Stop();
 			KioskClient.Start();
-			UserClient User = UserClient.Last;
+			UserClient User = (UserClient)typeof(KioskClient).GetField("User", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 			Assert.True(User.IsLoggedIn);
 			KioskClient.Count("Page", "Home");
 			KioskClient.Count("Page", "Home");

@@ -186,7 +186,7 @@ namespace Teltevex.Tests
 		public void StartEndsAtTheLicenceCheck()
 		{
 			string Exe = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../001_TeltevexKiosk/bin/Debug/net48/TeltevexKiosk.exe"));
-			if (!File.Exists(Exe)) { return; }
+			Assert.True(File.Exists(Exe), Exe);
 			ProcessStartInfo Start = new ProcessStartInfo("mono", "\"" + Exe + "\"") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
 			Start.EnvironmentVariables["MONO_IOMAP"] = "all";
 			using (Process Kiosk = Process.Start(Start))

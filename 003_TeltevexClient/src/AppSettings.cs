@@ -175,7 +175,14 @@ namespace Teltevex.Client
 			set { Set("Pin", value); }
 		}
 
-		private static string Get(string Key, string Default)
+		/// <summary>The PIN that reaches the control panel where the plain PIN opens a management menu; none until one is set.</summary>
+		public static string SecurityPin
+		{
+			get { return Get("SecurityPin", ""); }
+			set { Set("SecurityPin", value); }
+		}
+
+		private static string Get(string NewKey, string NewDefault)
 		{
 			lock (MyFile)
 			{
@@ -192,20 +199,20 @@ namespace Teltevex.Client
 					}
 				}
 				string Value;
-				return MyValues.TryGetValue(Key, out Value) ? Value : Default;
+				return MyValues.TryGetValue(NewKey, out Value) ? Value : NewDefault;
 			}
 		}
 
 		/// <summary>
 		/// Keeps a value and saves the file; true when the value changed.
 		/// </summary>
-		private static bool Set(string Key, string Value)
+		private static bool Set(string NewKey, string NewValue)
 		{
 			lock (MyFile)
 			{
-				Value = (Value ?? "").Replace("\r", "").Replace("\n", " ");
-				if (Get(Key, null) == Value) { return false; }
-				MyValues[Key] = Value;
+				string Value = (NewValue ?? "").Replace("\r", "").Replace("\n", " ");
+				if (Get(NewKey, null) == Value) { return false; }
+				MyValues[NewKey] = Value;
 				StringBuilder Text = new StringBuilder();
 				foreach (KeyValuePair<string, string> Pair in MyValues) { Text.Append(Pair.Key + "=" + Pair.Value + "\n"); }
 				Directory.CreateDirectory(MyFolder);

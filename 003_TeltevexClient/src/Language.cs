@@ -11,7 +11,7 @@ namespace Teltevex.Client
 	/// </summary>
 	public static class Language
 	{
-		private static Dictionary<string, string> MyWords = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+		private static readonly Dictionary<string, string> MyWords = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
 		/// <summary>
 		/// Adds a word, or replaces the word kept under the key.
@@ -24,37 +24,37 @@ namespace Teltevex.Client
 		/// <summary>
 		/// Whether a word is kept under the key.
 		/// </summary>
-		public static bool HasWord(string Key)
+		public static bool HasWord(string NewKey)
 		{
-			lock (MyWords) { return MyWords.ContainsKey(Key); }
+			lock (MyWords) { return MyWords.ContainsKey(NewKey); }
 		}
 
 		/// <summary>
 		/// The word kept under the key, or the key itself when there is none.
 		/// </summary>
-		public static string Get(string Key)
+		public static string Get(string NewKey)
 		{
 			string Text;
-			lock (MyWords) { return MyWords.TryGetValue(Key, out Text) ? Text : Key; }
+			lock (MyWords) { return MyWords.TryGetValue(NewKey, out Text) ? Text : NewKey; }
 		}
 
 		/// <summary>
 		/// The word kept under the key with {1}, {2} ... filled by the values.
 		/// </summary>
-		public static string Get(string Key, params object[] Values)
+		public static string Get(string NewKey, params object[] NewValues)
 		{
-			string Text = Get(Key);
-			for (int i = 0; i < Values.Length; i++) { Text = Text.Replace("{" + (i + 1) + "}", Convert.ToString(Values[i], System.Globalization.CultureInfo.InvariantCulture)); }
+			string Text = Get(NewKey);
+			for (int i = 0; i < NewValues.Length; i++) { Text = Text.Replace("{" + (i + 1) + "}", Convert.ToString(NewValues[i], System.Globalization.CultureInfo.InvariantCulture)); }
 			return Text;
 		}
 
 		/// <summary>
 		/// The word named by a text that starts with "~"; any other text is returned as it is.
 		/// </summary>
-		public static string Parse(string Text)
+		public static string Parse(string NewText)
 		{
-			if (Text != null && Text.StartsWith("~")) { return Get(Text.Substring(1)); }
-			return Text;
+			if (NewText != null && NewText.StartsWith("~")) { return Get(NewText.Substring(1)); }
+			return NewText;
 		}
 
 		/// <summary>

@@ -15,14 +15,14 @@ namespace Teltevex.Client
 	/// </summary>
 	public static class Sounds
 	{
-		private static Dictionary<SoundEvents, byte[]> MyWaves = new Dictionary<SoundEvents, byte[]>();
+		private static readonly Dictionary<SoundEvents, byte[]> MyWaves = new Dictionary<SoundEvents, byte[]>();
 		// Mono's player spins for ever on a machine without a playback device, so none is started there.
 		private static readonly bool MyHasDevice = Environment.OSVersion.Platform != PlatformID.Unix || (Directory.Exists("/dev/snd") && Directory.GetFiles("/dev/snd", "pcm*p").Length > 0);
 
 		/// <summary>
 		/// Plays the tone of the event without waiting for it.
 		/// </summary>
-		public static void Play(SoundEvents Event)
+		public static void Play(SoundEvents NewEvent)
 		{
 			if (!MyHasDevice) { return; }
 			try
@@ -30,9 +30,9 @@ namespace Teltevex.Client
 				byte[] Wave;
 				lock (MyWaves)
 				{
-					if (!MyWaves.TryGetValue(Event, out Wave))
+					if (!MyWaves.TryGetValue(NewEvent, out Wave))
 					{
-						switch (Event)
+						switch (NewEvent)
 						{
 							case SoundEvents.Alert: Wave = Tone(880, 250); break;
 							case SoundEvents.DragLevel1: Wave = Tone(600, 8); break;
@@ -43,7 +43,7 @@ namespace Teltevex.Client
 							case SoundEvents.TouchUp: Wave = Tone(1500, 15); break;
 							default: Wave = Tone(2000, 15); break;
 						}
-						MyWaves[Event] = Wave;
+						MyWaves[NewEvent] = Wave;
 					}
 				}
 				new SoundPlayer(new MemoryStream(Wave)).Play();
@@ -54,15 +54,15 @@ namespace Teltevex.Client
 		/// <summary>
 		/// A WAV file (8 bit, mono, 22050 Hz) of a fading sine tone.
 		/// </summary>
-		private static byte[] Tone(int Frequency, int Milliseconds)
+		private static byte[] Tone(int NewFrequency, int NewMilliseconds)
 		{
-			int Rate = 22050, Count = Rate * Milliseconds / 1000;
+			int Rate = 22050, Count = Rate * NewMilliseconds / 1000;
 			MemoryStream Stream = new MemoryStream();
 			BinaryWriter W = new BinaryWriter(Stream);
 			W.Write(0x46464952); W.Write(36 + Count); W.Write(0x45564157);
 			W.Write(0x20746D66); W.Write(16); W.Write((short)1); W.Write((short)1); W.Write(Rate); W.Write(Rate); W.Write((short)1); W.Write((short)8);
 			W.Write(0x61746164); W.Write(Count);
-			for (int i = 0; i < Count; i++) { W.Write((byte)(128 + 60 * (1 - (double)i / Count) * Math.Sin(2 * Math.PI * Frequency * i / Rate))); }
+			for (int i = 0; i < Count; i++) { W.Write((byte)(128 + 60 * (1 - (double)i / Count) * Math.Sin(2 * Math.PI * NewFrequency * i / Rate))); }
 			W.Flush();
 			return Stream.ToArray();
 		}

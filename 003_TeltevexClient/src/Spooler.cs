@@ -10,7 +10,9 @@ namespace Teltevex.Client
 	/// </summary>
 	public class SpooleInfo
 	{
+		/// <summary>Whether the printer can't print.</summary>
 		public readonly bool IsError;
+		/// <summary>The "~Printer…" word of the state, or null.</summary>
 		public readonly string StatusText;
 
 		internal SpooleInfo(bool NewIsError, string NewStatusText)
@@ -26,9 +28,6 @@ namespace Teltevex.Client
 	/// </summary>
 	public static class Spooler
 	{
-		// Minutes a job may wait before ClearOld cancels it.
-		private const int OldMinutes = 5;
-
 		// Printer state reasons (CUPS keywords, any "-error" / "-report" suffix) and their words.
 		private static readonly string[] MyReasons = {
 			"media-jam", "PaperJam", "media-empty", "OutOfPaper", "media-needed", "OutOfPaper",
@@ -71,7 +70,7 @@ namespace Teltevex.Client
 		}
 
 		/// <summary>
-		/// Cancels the jobs queued on the default printer: all of them, or only those waiting longer than OldMinutes.
+		/// Cancels the jobs queued on the default printer: all of them, or only those waiting over 5 minutes.
 		/// </summary>
 		public static void Clear(bool NewAll)
 		{
@@ -91,7 +90,7 @@ namespace Teltevex.Client
 					// "PDF-3  root  1024  Mon Dec  4 19:29:08 2026"
 					string[] Parts = Line.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
 					DateTime Queued;
-					if (Parts.Length >= 8 && DateTime.TryParseExact(string.Join(" ", Parts, 3, 5), "ddd MMM d HH:mm:ss yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out Queued) && Queued.AddMinutes(OldMinutes) < DateTime.Now)
+					if (Parts.Length >= 8 && DateTime.TryParseExact(string.Join(" ", Parts, 3, 5), "ddd MMM d HH:mm:ss yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out Queued) && Queued.AddMinutes(5) < DateTime.Now)
 					{
 						Run("cancel", Parts[0]);
 					}
@@ -101,7 +100,7 @@ namespace Teltevex.Client
 		}
 
 		/// <summary>
-		/// Cancels the jobs left waiting on the default printer for longer than OldMinutes.
+		/// Cancels the jobs left waiting on the default printer for over 5 minutes.
 		/// </summary>
 		public static void ClearOld()
 		{

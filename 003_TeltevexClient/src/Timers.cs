@@ -16,7 +16,7 @@ namespace Teltevex.Client
 		/// <summary>Raised every second.</summary>
 		public static event SimpleEventHandler OnSecond;
 
-		private static void OnTick(object State)
+		private static void OnTick(object NewState)
 		{
 			if (!Monitor.TryEnter(MyTimer)) { return; }
 			try

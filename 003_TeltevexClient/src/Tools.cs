@@ -25,30 +25,30 @@ namespace Teltevex.Client
 		/// <summary>
 		/// The text at an http(s) or file address, or a local path.
 		/// </summary>
-		public static string DownloadText(string Url, bool NoCache)
+		public static string DownloadText(string NewUrl, bool NewNoCache)
 		{
-			return DownloadText(Url, "GET", null, NoCache);
+			return DownloadText(NewUrl, "GET", null, NewNoCache);
 		}
 
 		/// <summary>
 		/// The text at an address, asked for with the method and, when there is some, the form data.
 		/// </summary>
-		public static string DownloadText(string Url, string Method, string PostData, bool NoCache)
+		public static string DownloadText(string NewUrl, string NewMethod, string NewPostData, bool NewNoCache)
 		{
-			if (File.Exists(Url)) { return Load(Url); }
-			Uri Address = new Uri(Url);
+			if (File.Exists(NewUrl)) { return Load(NewUrl); }
+			Uri Address = new Uri(NewUrl);
 			if (Address.IsFile) { return Load(Address.LocalPath); }
 			WebRequest Request = WebRequest.Create(Address);
 			Request.Timeout = Timeout;
-			if (NoCache) { Request.CachePolicy = new RequestCachePolicy(RequestCacheLevel.NoCacheNoStore); }
+			if (NewNoCache) { Request.CachePolicy = new RequestCachePolicy(RequestCacheLevel.NoCacheNoStore); }
 			if (Request is HttpWebRequest)
 			{
 				((HttpWebRequest)Request).UserAgent = "Teltevex/" + Version;
 			}
-			if (!string.IsNullOrEmpty(Method)) { Request.Method = Method; }
-			if (!string.IsNullOrEmpty(PostData) && Request.Method != "GET")
+			if (!string.IsNullOrEmpty(NewMethod)) { Request.Method = NewMethod; }
+			if (!string.IsNullOrEmpty(NewPostData) && Request.Method != "GET")
 			{
-				byte[] Data = Encoding.UTF8.GetBytes(PostData);
+				byte[] Data = Encoding.UTF8.GetBytes(NewPostData);
 				Request.ContentType = "application/x-www-form-urlencoded";
 				Request.ContentLength = Data.Length;
 				using (Stream Out = Request.GetRequestStream()) { Out.Write(Data, 0, Data.Length); }
@@ -61,29 +61,29 @@ namespace Teltevex.Client
 		}
 
 		/// <summary>The text of a file.</summary>
-		public static string Load(string FileName)
+		public static string Load(string NewFileName)
 		{
-			return File.ReadAllText(FileName, Encoding.UTF8);
+			return File.ReadAllText(NewFileName, Encoding.UTF8);
 		}
 
 		/// <summary>Writes the text to a file.</summary>
-		public static void Save(string FileName, string Text)
+		public static void Save(string NewFileName, string NewText)
 		{
-			File.WriteAllText(FileName, Text, Encoding.UTF8);
+			File.WriteAllText(NewFileName, NewText, Encoding.UTF8);
 		}
 
 		/// <summary>The text with XML's special characters escaped.</summary>
-		public static string XmlEncode(string Text)
+		public static string XmlEncode(string NewText)
 		{
-			if (Text == null) { return ""; }
-			return Text.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("\"", "&quot;").Replace("'", "&apos;");
+			if (NewText == null) { return ""; }
+			return NewText.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("\"", "&quot;").Replace("'", "&apos;");
 		}
 
 		/// <summary>The text escaped for an address or form data (UTF-8, %XX).</summary>
-		public static string UrlEncode(string Text)
+		public static string UrlEncode(string NewText)
 		{
 			StringBuilder Result = new StringBuilder();
-			foreach (byte B in Encoding.UTF8.GetBytes(Text ?? ""))
+			foreach (byte B in Encoding.UTF8.GetBytes(NewText ?? ""))
 			{
 				char C = (char)B;
 				if ((C >= 'a' && C <= 'z') || (C >= 'A' && C <= 'Z') || (C >= '0' && C <= '9') || C == '-' || C == '_' || C == '.' || C == '~') { Result.Append(C); }
@@ -93,48 +93,48 @@ namespace Teltevex.Client
 		}
 
 		/// <summary>A date and time as yyyy-MM-dd HH:mm:ss.</summary>
-		public static string DateTimeToString(DateTime Value)
+		public static string DateTimeToString(DateTime NewValue)
 		{
-			return Value.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+			return NewValue.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
 		}
 
 		/// <summary>A time as HH:mm:ss.</summary>
-		public static string TimeToString(TimeSpan Value)
+		public static string TimeToString(TimeSpan NewValue)
 		{
-			return Value.ToString(@"hh\:mm\:ss", CultureInfo.InvariantCulture);
+			return NewValue.ToString(@"hh\:mm\:ss", CultureInfo.InvariantCulture);
 		}
 
 		/// <summary>A number written with a dot for decimals, whatever the culture; 0 when it is no number.</summary>
-		public static double ToDouble(string Value)
+		public static double ToDouble(string NewValue)
 		{
 			double Result;
-			return double.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out Result) ? Result : 0;
+			return double.TryParse(NewValue, NumberStyles.Float, CultureInfo.InvariantCulture, out Result) ? Result : 0;
 		}
 
 		/// <summary>A whole number, whatever the culture; 0 when it is no number.</summary>
-		public static int ToInt(string Value)
+		public static int ToInt(string NewValue)
 		{
 			int Result;
-			return int.TryParse(Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out Result) ? Result : (int)Math.Round(ToDouble(Value));
+			return int.TryParse(NewValue, NumberStyles.Integer, CultureInfo.InvariantCulture, out Result) ? Result : (int)Math.Round(ToDouble(NewValue));
 		}
 
 		/// <summary>An amount with two decimals, e.g. 12.50.</summary>
-		public static string ToMoney(double Value)
+		public static string ToMoney(double NewValue)
 		{
-			return Value.ToString("0.00", CultureInfo.InvariantCulture);
+			return NewValue.ToString("0.00", CultureInfo.InvariantCulture);
 		}
 
 		/// <summary>
 		/// Closes the other running instances of this program (same process name) or windows with the title.
 		/// </summary>
-		public static void CloseOld(string Title)
+		public static void CloseOld(string NewTitle)
 		{
 			Process Me = Process.GetCurrentProcess();
 			foreach (Process Old in Process.GetProcesses())
 			{
 				try
 				{
-					if (Old.Id != Me.Id && (Old.ProcessName == Me.ProcessName || Old.MainWindowTitle == Title))
+					if (Old.Id != Me.Id && (Old.ProcessName == Me.ProcessName || Old.MainWindowTitle == NewTitle))
 					{
 						if (!Old.CloseMainWindow() || !Old.WaitForExit(5000)) { Old.Kill(); }
 					}

@@ -155,15 +155,6 @@ namespace Teltevex.Client.GUI
 			base.OnResize(e);
 		}
 
-		/// <summary>
-		/// The PIN that reaches the control panel where the plain PIN opens a management menu; none until one is set.
-		/// </summary>
-		private static String SecurityPin
-		{
-			get { return File.Exists(AppSettings.ContentFolder + "SecurityPin.txt") ? File.ReadAllText(AppSettings.ContentFolder + "SecurityPin.txt").Trim() : ""; }
-			set { File.WriteAllText(AppSettings.ContentFolder + "SecurityPin.txt", value ?? ""); }
-		}
-
 		private void ShowPad()
 		{
 			MyDigits = "";
@@ -198,7 +189,7 @@ namespace Teltevex.Client.GUI
 				{
 					OnCorrectPin();
 				}
-				else if (Digits != "" && Digits == SecurityPin)
+				else if (Digits != "" && Digits == AppSettings.SecurityPin)
 				{
 					OnCorrectSecurityPin();
 				}
@@ -279,7 +270,7 @@ namespace Teltevex.Client.GUI
 			if (AppSettings.HasPin)
 			{
 				Settings.AddText("Pin", "PIN", AppSettings.Pin, null, delegate(String Value) { AppSettings.Pin = Value; });
-				Settings.AddText("SecurityPin", "Security PIN", SecurityPin, null, delegate(String Value) { SecurityPin = Value; });
+				Settings.AddText("SecurityPin", "Security PIN", AppSettings.SecurityPin, null, delegate(String Value) { AppSettings.SecurityPin = Value; });
 			}
 			if (AppSettings.HasLanguageFile)
 			{

@@ -11,7 +11,7 @@ namespace Teltevex.Client.User
 	public static class Reports
 	{
 		private static UserClient MyUser;
-		private static Dictionary<KeyValuePair<string, string>, int> MyCounts = new Dictionary<KeyValuePair<string, string>, int>();
+		private static readonly Dictionary<KeyValuePair<string, string>, int> MyCounts = new Dictionary<KeyValuePair<string, string>, int>();
 
 		/// <summary>
 		/// Sends later reports through the user client.
@@ -24,9 +24,9 @@ namespace Teltevex.Client.User
 		/// <summary>
 		/// Counts one more of the value in the group.
 		/// </summary>
-		public static void Count(string Group, string Value)
+		public static void Count(string NewGroup, string NewValue)
 		{
-			KeyValuePair<string, string> Key = new KeyValuePair<string, string>(Group ?? "", Value ?? "");
+			KeyValuePair<string, string> Key = new KeyValuePair<string, string>(NewGroup ?? "", NewValue ?? "");
 			lock (MyCounts)
 			{
 				int Times;
@@ -38,9 +38,9 @@ namespace Teltevex.Client.User
 		/// <summary>
 		/// Counts one more of the value, in no group.
 		/// </summary>
-		public static void Count(string Value)
+		public static void Count(string NewValue)
 		{
-			Count("", Value);
+			Count("", NewValue);
 		}
 
 		/// <summary>
