@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -111,7 +112,8 @@ namespace Teltevex.Tests
 			using (KioskForm Kiosk = NewKiosk())
 			{
 				Func<string, MenuItem> Item = Text => Kiosk.ContextMenu.MenuItems.Cast<MenuItem>().SelectMany(M => new[] { M }.Concat(M.MenuItems.Cast<MenuItem>())).Single(M => M.Text == Text);
-				string Name = AppSettings.Name, StyleFile = AppSettings.ContentFolder + "Style.txt", Styles = File.ReadAllText(StyleFile);
+				string Name = AppSettings.Name;
+				var Styles = Teltevex.Client.TouchGUI.Style.Values;
 				Answer("Preferences", P => { Find(P, "Name").Text = "Kiosk 7"; Find(P, "Timeout").Text = "45"; Assert.NotNull(Find(P, "HomePage")); Touch(Find(P, "OK")); });
 				Item("Preferences").PerformClick();
 				Assert.Equal("Kiosk 7", AppSettings.Name);
@@ -120,10 +122,9 @@ namespace Teltevex.Tests
 				AppSettings.Name = Name;
 
 				Answer("Styles", S => { Assert.NotNull(Find(S, "HorizontalPageAlignment")); Find(S, "BackgroundColor").Text = "#102030"; Touch(Find(S, "OK")); });
-				Answer("Styles Saved");
 				Item("Styles").PerformClick();
-				Assert.Contains("BackgroundColor=#102030", File.ReadAllText(StyleFile));
-				File.WriteAllText(StyleFile, Styles);
+				Assert.Equal(Color.FromArgb(0x10, 0x20, 0x30), Teltevex.Client.TouchGUI.Style.BackgroundColor);
+				Teltevex.Client.TouchGUI.Style.Save(Styles);
 
 				foreach (string[] Told in new[] { new[] { "License", "License", "not licensed" }, new[] { "About", "About", "Version" }, new[] { "Check For Updates", "Updates", "update service" }, new[] { "Help", "Help", "PIN" } })
 				{

@@ -192,7 +192,6 @@ namespace Teltevex.Client.GUI
 					if (Symbol == Symbols.PLAY_BACKWARD) { Turn = new Matrix(-1, 0, 0, 1, 1, 0); }
 					break;
 				case Symbols.Forward:
-				case Symbols.Next:
 				case Symbols.Back:
 				case Symbols.Rise:
 				case Symbols.Drop:

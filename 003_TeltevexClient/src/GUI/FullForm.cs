@@ -292,19 +292,7 @@ namespace Teltevex.Client.GUI
 
 		private void ShowStyles()
 		{
-			String FileName = AppSettings.ContentFolder + "Style.txt";
-			Dictionary<String, String> Values = new Dictionary<String, String>();
-			if (File.Exists(FileName))
-			{
-				foreach (String Line in File.ReadAllLines(FileName, Encoding.UTF8))
-				{
-					Int32 Index = Line.IndexOf('=');
-					if (Index > 0)
-					{
-						Values[Line.Substring(0, Index).Trim()] = Line.Substring(Index + 1).Trim();
-					}
-				}
-			}
+			Dictionary<String, String> Values = TouchGUI.Style.Values;
 			SettingsForm Settings = new SettingsForm("Styles");
 			Action<String, String> Text = delegate(String Name, String Label) { Settings.AddText(Name, Label, Get(Values, Name), null, delegate(String Value) { Values[Name] = Value; }); };
 			Action<String, String, Type> Choice = delegate(String Name, String Label, Type Kind) { Settings.AddChoice(Name, Label, Get(Values, Name), Kind == null ? new String[] { "True", "False" } : Enum.GetNames(Kind), delegate(String Value) { Values[Name] = Value; }); };
@@ -331,13 +319,7 @@ namespace Teltevex.Client.GUI
 			Settings.AddText("Logo", "Logo", Get(Values, "Logo"), "Images (*.png;*.jpg;*.gif;*.bmp)|*.png;*.jpg;*.gif;*.bmp|All files (*.*)|*.*", delegate(String Value) { Values["Logo"] = Value; });
 			if (Settings.ShowDialog(this) == DialogResult.OK)
 			{
-				StringBuilder Lines = new StringBuilder();
-				foreach (KeyValuePair<String, String> Pair in Values)
-				{
-					Lines.Append(Pair.Key + "=" + Pair.Value.Replace("\r", "").Replace("\n", "") + "\n");
-				}
-				File.WriteAllText(FileName, Lines.ToString());
-				ErrorForm.Tell(this, "Styles Saved", "The new styles show when the kiosk starts again.", 10);
+				TouchGUI.Style.Save(Values);
 			}
 			Settings.Dispose();
 		}

@@ -75,9 +75,10 @@ namespace Teltevex.Client.GUI
 			Rectangle TextBox = Box;
 			if (MySymbol != Symbols.None)
 			{
-				Int32 Side = Math.Min(Box.Height, Box.Width);
+				Boolean Alone = String.IsNullOrEmpty(Text);
+				Int32 Side = Math.Min(Box.Height, Alone ? Box.Width : Box.Width / 3);
 				Int32 Gap = Side / 5;
-				e.Graphics.FillPath(Style.SymbolBrush, Art.GetSymbols(MySymbol, new RectangleF(Box.Left + Gap, Box.Top + (Box.Height - Side) / 2 + Gap, Side - Gap - Gap, Side - Gap - Gap)));
+				e.Graphics.FillPath(Style.SymbolBrush, Art.GetSymbols(MySymbol, new RectangleF(Box.Left + (Alone ? (Box.Width - Side) / 2 : 0) + Gap, Box.Top + (Box.Height - Side) / 2 + Gap, Side - Gap - Gap, Side - Gap - Gap)));
 				TextBox = new Rectangle(Box.Left + Side, Box.Top, Box.Width - Side, Box.Height);
 			}
 			if (!String.IsNullOrEmpty(Text) && TextBox.Width > 0)

@@ -5,7 +5,7 @@ namespace Teltevex.Client.GUI
 	/// </summary>
 	public enum Symbols
 	{
-		None, ArrowDown, ArrowRight, Back, Clock, Compare, Discount, Drop, Forward, Left, Loading, Menu, Next,
+		None, ArrowDown, ArrowRight, Back, Clock, Compare, Discount, Drop, Forward, Left, Loading, Menu,
 		Pause, Play, PLAY_BACKWARD, PLAY_FORWARD, PlayMedia, Plus, Print, Restart, Right, Rise, Trash, View
 	}
 }

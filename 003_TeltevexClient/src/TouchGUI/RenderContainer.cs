@@ -20,6 +20,13 @@ namespace Teltevex.Client.TouchGUI
 			BackColor = Color.Transparent;
 		}
 
+		/// <summary>Makes the parent's window first, as Windows does (Mono would keep this window outside an unmade parent).</summary>
+		protected override void CreateHandle()
+		{
+			if (Parent != null && !Parent.IsHandleCreated) { Parent.Handle.ToString(); }
+			if (!IsHandleCreated) { base.CreateHandle(); }
+		}
+
 		/// <summary>The area of the content inside the control.</summary>
 		public Rectangle InnerBounds
 		{

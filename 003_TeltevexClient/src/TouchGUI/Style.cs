@@ -35,17 +35,37 @@ namespace Teltevex.Client.TouchGUI
 		private static Brush MyTextBrush, MyTitleBrush, MySymbolBrush, MyMenuBrush, MyLabelTextBrush, MyAlertBrush, MyAlertTextBrush, MyHighlightBrush, MyBorderBrush;
 		private static Pen MyForePen, MyHighForePen, MyLowForePen;
 
-		/// <summary>Raised when the style changes (the screen's size changed).</summary>
+		/// <summary>Raised when the style changes (new values, or the screen's size changed).</summary>
 		public static event SimpleEventHandler OnStyleChanged;
 
 		static Style()
 		{
 			Load();
-			SystemEvents.DisplaySettingsChanged += delegate
+			SystemEvents.DisplaySettingsChanged += delegate { Changed(); };
+		}
+
+		/// <summary>The values kept in Style.txt, for the Styles dialog.</summary>
+		internal static Dictionary<string, string> Values
+		{
+			get { lock (MyValues) { return new Dictionary<string, string>(MyValues); } }
+		}
+
+		/// <summary>Keeps new values in Style.txt and shows them at once.</summary>
+		internal static void Save(Dictionary<string, string> NewValues)
+		{
+			StringBuilder Lines = new StringBuilder();
+			foreach (KeyValuePair<string, string> Pair in NewValues)
 			{
-				Load();
-				if (OnStyleChanged != null) { OnStyleChanged(null); }
-			};
+				Lines.Append(Pair.Key + "=" + Pair.Value.Replace("\r", "").Replace("\n", "") + "\n");
+			}
+			File.WriteAllText(MyFile, Lines.ToString(), Encoding.UTF8);
+			Changed();
+		}
+
+		private static void Changed()
+		{
+			Load();
+			if (OnStyleChanged != null) { OnStyleChanged(null); }
 		}
 
 		private static void Load()
