@@ -8,8 +8,8 @@ export MONO_IOMAP=all XDG_CONFIG_HOME="$(mktemp -d)"
 log=$(mktemp)
 rc=0
 for run in "-noclass Teltevex.Tests.PrintTests" "-class Teltevex.Tests.PrintTests"; do
-	xvfb-run -a mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe \
-		tests/bin/Debug/net48/Teltevex.Tests.dll -noshadow $run "$@" | tee -a "$log"
+	timeout 1200 xvfb-run -a mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe \
+		tests/bin/Debug/net48/Teltevex.Tests.dll -noshadow -noappdomain $run "$@" | tee -a "$log"
 	[ "${PIPESTATUS[0]}" = 0 ] || rc=1
 done
 grep -o "Total: [0-9]*, Errors: [0-9]*, Failed: [0-9]*, Skipped: [0-9]*" "$log" |

@@ -15,8 +15,11 @@ namespace WMPLib
 	/// </summary>
 	public class AxWindowsMediaPlayer : Control
 	{
+		/// <summary>Whether a right click shows the player's menu (kept, nothing shows).</summary>
 		public bool enableContextMenu = true;
+		/// <summary>Whether the picture fills the control (kept, nothing is drawn).</summary>
 		public bool stretchToFit = false;
+		/// <summary>Which controls the player shows (kept, none are shown).</summary>
 		public string uiMode = "full";
 		/// <summary>Play state changes.</summary>
 		public event _WMPOCXEvents_PlayStateChangeEventHandler PlayStateChange;
@@ -30,6 +33,7 @@ namespace WMPLib
 		public readonly WMPControls Ctlcontrols;
 		private string MyURL = null;
 
+		/// <summary>A player with no medium.</summary>
 		public AxWindowsMediaPlayer()
 		{
 			Ctlcontrols = new WMPControls(this);
@@ -100,12 +104,13 @@ namespace WMPLib
 			set { MyPosition = value; MyStart = DateTime.Now; }
 		}
 
-		internal void SetState(int NewState)
+		private void SetState(int NewState)
 		{
 			MyState = NewState;
 			MyPlayer.RaisePlayStateChange(NewState);
 		}
 
+		/// <summary>Plays from the position (state 3).</summary>
 		public void play()
 		{
 			if (MyPlayer.URL != null && MyState != 3)
@@ -115,6 +120,7 @@ namespace WMPLib
 			}
 		}
 
+		/// <summary>Holds the position (state 2).</summary>
 		public void pause()
 		{
 			if (MyState == 3)
@@ -124,6 +130,7 @@ namespace WMPLib
 			}
 		}
 
+		/// <summary>Stops and goes back to the start (state 1).</summary>
 		public void stop()
 		{
 			if (MyState == 3 || MyState == 2)
@@ -151,7 +158,9 @@ namespace Teltevex.KioskLibrary.Players
 	/// </summary>
 	public class _WMPOCXEvents_PlayStateChangeEvent
 	{
+		/// <summary>The new state.</summary>
 		public int newState;
+		/// <summary>The event of the new state.</summary>
 		public _WMPOCXEvents_PlayStateChangeEvent(int NewState) { newState = NewState; }
 	}
 
@@ -160,7 +169,9 @@ namespace Teltevex.KioskLibrary.Players
 	/// </summary>
 	public class _WMPOCXEvents_MediaErrorEvent
 	{
+		/// <summary>The medium (its address).</summary>
 		public object pMediaObject;
+		/// <summary>The event of the medium.</summary>
 		public _WMPOCXEvents_MediaErrorEvent(object NewMediaObject) { pMediaObject = NewMediaObject; }
 	}
 

@@ -33,7 +33,8 @@ namespace Teltevex.Client.GUI.Zip
 					Note.Icon = NewIcon;
 					Note.TopMost = true;
 					Note.StartPosition = FormStartPosition.CenterScreen;
-					Note.ClientSize = new Size(420, 120);
+					Note.Font = new Font(FontFamily.GenericSansSerif, 12);
+					Note.ClientSize = new Size(600, 160);
 					Note.Controls.Add(Text);
 					Close.Interval = 5000;
 					Close.Tick += delegate { Note.Close(); };

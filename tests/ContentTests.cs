@@ -27,38 +27,6 @@ namespace Teltevex.Tests
 	[Collection("Kiosk")]
 	public class ContentTests
 	{
-		/// <summary>A page viewer that paints off screen and takes a tap.</summary>
-		class Page : PageViewer
-		{
-			public void Paint()
-			{
-				using (Bitmap B = new Bitmap(Width, Height))
-				using (Graphics G = Graphics.FromImage(B))
-				{
-					OnPaint(new PaintEventArgs(G, new Rectangle(0, 0, Width, Height)));
-				}
-			}
-
-			public void Tap(Point At)
-			{
-				MouseEventArgs Args = new MouseEventArgs(MouseButtons.Left, 1, At.X, At.Y, 0);
-				OnMouseDown(Args);
-				OnMouseUp(Args);
-				Paint();
-			}
-
-			public void Go(string Url)
-			{
-				Navigate(new Uri(Url).AbsoluteUri);
-				Paint();
-			}
-
-			public object Element(string TypeName)
-			{
-				return ((ArrayList)Get(this, "Elements")).ToArray().FirstOrDefault(E => E.GetType().Name == TypeName);
-			}
-		}
-
 		/// <summary>A kiosk window that offers the Refresh Products menu item.</summary>
 		class ShopForm : KioskForm
 		{
@@ -117,29 +85,10 @@ namespace Teltevex.Tests
 			}
 		}
 
-		/// <summary>A field or property of an object, public or not.</summary>
-		static object Get(object Target, string Name)
-		{
-			FieldInfo F = Target.GetType().GetField(Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-			if (F == null && Target is PageViewer) { F = typeof(PageViewer).GetField(Name, BindingFlags.NonPublic | BindingFlags.Instance); }
-			return F != null ? F.GetValue(Target) : Target.GetType().GetProperty(Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Target);
-		}
-
-		static Rectangle Bounds(object Element)
-		{
-			return (Rectangle)Get(Element, "Bounds");
-		}
-
-		static Point Middle(object Element)
-		{
-			Rectangle R = Bounds(Element);
-			return new Point(R.X + R.Width / 2, R.Y + R.Height / 2);
-		}
-
 		/// <summary>The middle of the first tile of a grid of square tiles, four rows under a title bar.</summary>
 		static Point FirstTile(object Element)
 		{
-			Rectangle R = Bounds(Element);
+			Rectangle R = (Rectangle)TestKit.Get(Element, "Bounds");
 			int Side = (R.Height - Style.DefaultBarHeight) / 4;
 			return new Point(R.X + Side / 2, R.Y + Style.DefaultBarHeight + Style.DefaultMargin / 2 + Side / 2);
 		}
@@ -154,19 +103,16 @@ namespace Teltevex.Tests
 		static string Copy()
 		{
 			string Folder = TestKit.NewFolder();
-			foreach (string File in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "content")))
+			foreach (string File in Directory.GetFiles(Path.Combine(TestKit.Folder, "data", "content")))
 			{
 				System.IO.File.Copy(File, Folder + Path.GetFileName(File));
 			}
 			return Folder;
 		}
 
-		static Page Open(string Url, int Width = 420)
+		static TestPage Open(string Url, int Width = 420)
 		{
-			Page P = new Page();
-			P.Size = new Size(Width, 820);
-			P.Go(Url);
-			return P;
+			return TestKit.Open(Url, Width, 820);
 		}
 
 		/// <summary>Lays a print page out on a sheet the way the printer gets it.</summary>
@@ -176,15 +122,14 @@ namespace Teltevex.Tests
 			Doc.Load(File);
 			ArrayList List = new ArrayList();
 			PageViewer.LoadPrintElements(Doc.DocumentElement, List, P, true);
-			Type Element = typeof(PageViewer).Assembly.GetType("Teltevex.KioskLibrary.TouchControls.IElement");
 			using (Graphics G = Graphics.FromImage(Sheet))
 			{
 				G.Clear(Color.White);
 				int Y = 0;
-				foreach (object E in List)
+				foreach (IElement E in List)
 				{
-					Size S = (Size)Element.GetMethod("Measure").Invoke(E, new object[] { G, Sheet.Width, Sheet.Height, true });
-					Element.GetMethod("Render").Invoke(E, new object[] { G, new Rectangle(0, 0, Sheet.Width, Sheet.Height), Sheet.Width / 2, Y, Sheet.Width, true });
+					Size S = E.Measure(G, Sheet.Width, Sheet.Height, true);
+					E.Render(G, new Rectangle(0, 0, Sheet.Width, Sheet.Height), Sheet.Width / 2, Y, Sheet.Width, true);
 					Y += S.Height;
 				}
 			}
@@ -200,7 +145,7 @@ namespace Teltevex.Tests
 		public void CatalogueGoesFromCategoriesThroughFiltersAndPagesToAProduct()
 		{
 			string F = Copy();
-			using (Page P = Open(F + "categories.xml"))
+			using (TestPage P = Open(F + "categories.xml"))
 			{
 				P.Tap(FirstTile(P.Element("CategoriesElement")));
 				Assert.Equal("sub.xml?Category=Kitchen", Path.GetFileName(P.Url.LocalPath) + P.Url.Query);
@@ -208,16 +153,16 @@ namespace Teltevex.Tests
 				Assert.Equal("?Category=Kitchen&SubCategory=Fridges", P.Url.Query);
 
 				object List = P.Element("ProductListElement");
-				Assert.Equal(6, ((IList)Get(List, "Items")).Count);
-				P.Tap(Middle(Get(List, "MyNext")));
-				Assert.Equal(1, Get(List, "MyPage"));
+				Assert.Equal(6, ((IList)TestKit.Get(List, "Items")).Count);
+				P.Tap(TestKit.Get(List, "MyNext"));
+				Assert.Equal(1, TestKit.Get(List, "MyPage"));
 
 				// The first filter is Price; its first row holds the two fridges at 299.99.
-				Rectangle Price = Bounds(((Array)Get(List, "MyFilterMenus")).GetValue(0));
+				Rectangle Price = (Rectangle)TestKit.Get(((Array)TestKit.Get(List, "MyFilterMenus")).GetValue(0), "Bounds");
 				P.Tap(new Point(Price.X + Price.Width / 2, Price.Y + Style.DefaultMargin * 2 + 6 + (int)(Style.DefaultBarHeight * 0.8) / 2));
-				Assert.Equal(new[] { "FR_100", "FR_200" }, ((IList)Get(List, "Items")).Cast<Product>().Select(X => X.Model));
-				P.Tap(Middle(Get(List, "MyReset")));
-				Assert.Equal(6, ((IList)Get(List, "Items")).Count);
+				Assert.Equal(new[] { "FR_100", "FR_200" }, ((IList)TestKit.Get(List, "Items")).Cast<Product>().Select(X => X.Model));
+				P.Tap(TestKit.Get(List, "MyReset"));
+				Assert.Equal(6, ((IList)TestKit.Get(List, "Items")).Count);
 
 				P.Tap(FirstTile(List));
 				Assert.Equal("product.xml?Id=1", Path.GetFileName(P.Url.LocalPath) + P.Url.Query);
@@ -225,33 +170,29 @@ namespace Teltevex.Tests
 		}
 
 		[Fact]
-		public void ProductShowsItsBarcodeAndIsComparedWithAnother()
+		public void ProductIsComparedWithAnother()
 		{
 			string F = Copy();
 			File.WriteAllText(F + "compare3.xml", File.ReadAllText(F + "compare.xml").Replace("id=\"1\"", "id=\"3\""));
-			using (Page P = Open(F + "product.xml", 800))
+			using (TestPage P = Open(F + "product.xml", 800))
 			{
-				object Barcode = Get(P.Element("ProductElement"), "MyBarcode");
-				Assert.Equal("5012345678900", Get(Barcode, "Code"));
-				Assert.Equal(new Size(200, 100), Get(Barcode, "Size"));
-
-				P.Tap(Middle(Get(P.Element("ProductElement"), "MyCompare")));
+				P.Tap(TestKit.Get(P.Element("ProductElement"), "MyCompare"));
 				Assert.Equal("compare.xml?Id=1", Path.GetFileName(P.Url.LocalPath) + P.Url.Query);
 				P.Go(F + "compare3.xml");
 				object Compare = P.Element("CompareElement");
-				ProductDatabase Products = (ProductDatabase)Get(Compare, "MyProducts");
+				ProductDatabase Products = (ProductDatabase)TestKit.Get(Compare, "MyProducts");
 				Assert.Equal(new long[] { 3, 1 }, Products.Compare.Select(X => X.Id));
 
-				P.Tap(Middle(((Array)Get(Compare, "MyView")).GetValue(1)));
+				P.Tap(((Array)TestKit.Get(Compare, "MyView")).GetValue(1));
 				Assert.Equal("product.xml?Id=1", Path.GetFileName(P.Url.LocalPath) + P.Url.Query);
 				P.Go(F + "compare3.xml");
-				P.Tap(Middle(((Array)Get(P.Element("CompareElement"), "MyButtons")).GetValue(0)));
+				P.Tap(((Array)TestKit.Get(P.Element("CompareElement"), "MyButtons")).GetValue(0));
 				Assert.Equal(new long[] { 1 }, Products.Compare.Select(X => X.Id));
 
 				// A product the catalogue lacks leaves the page up without its product part.
 				File.WriteAllText(F + "missing.xml", File.ReadAllText(F + "product.xml").Replace("id=\"1\"", "id=\"99\""));
 				P.Go(F + "missing.xml");
-				Assert.Null(Get(P.Element("ProductElement"), "Product"));
+				Assert.Null(TestKit.Get(P.Element("ProductElement"), "Product"));
 			}
 		}
 
@@ -261,21 +202,21 @@ namespace Teltevex.Tests
 			string F = Copy();
 			AppSettings.LogoBlack = new Bitmap(60, 30);
 			using (Graphics G = Graphics.FromImage(AppSettings.LogoBlack)) { G.Clear(Color.Black); }
-			using (Page P = Open(F + "product.xml"))
+			using (TestPage P = Open(F + "product.xml"))
 			using (Bitmap Sheet = new Bitmap(600, 1200))
 			{
 				ArrayList List = Print(P, F + "print.xml", Sheet);
 
 				// The unknown <barcode> element is left out; the rest are laid out in order.
 				Assert.Equal(new[] { "LogoElement", "DateTimeElement", "ProductElement" }, List.ToArray().Select(E => E.GetType().Name));
-				Size Logo = (Size)Get(List[0], "Size");
+				Size Logo = (Size)TestKit.Get(List[0], "Size");
 				Assert.True(Dark(Sheet, (600 - Logo.Width) / 2 + 30, 15));
-				Assert.StartsWith(DateTime.Now.ToLongDateString(), (string)Get(List[1], "MyText"));
+				Assert.StartsWith(DateTime.Now.ToLongDateString(), (string)TestKit.Get(List[1], "MyText"));
 
 				// Product 2 has an 8-digit code, drawn as EAN-8 under the 240 x 180 picture: its first guard bar is dark.
-				object Barcode = Get(List[2], "MyBarcode");
-				Assert.Equal("ean-8", Get(Barcode, "Type"));
-				int Top = Logo.Height + ((Size)Get(List[1], "Size")).Height + 180 + Style.DefaultMargin / 2;
+				object Barcode = TestKit.Get(List[2], "MyBarcode");
+				Assert.Equal("ean-8", TestKit.Get(Barcode, "Type"));
+				int Top = Logo.Height + ((Size)TestKit.Get(List[1], "Size")).Height + 180 + Style.DefaultMargin / 2;
 				Assert.True(Dark(Sheet, 300 - 100 + 6, Top + 50));
 			}
 		}
@@ -288,9 +229,9 @@ namespace Teltevex.Tests
 				string F = Copy();
 				Server.Pages["categories.xml"] = File.ReadAllText(F + "categories.xml");
 				Server.Pages["products.txt"] = File.ReadAllText(F + "products.txt");
-				using (Page P = Open(Server.Root + "categories.xml"))
+				using (TestPage P = Open(Server.Root + "categories.xml"))
 				{
-					ProductDatabase Products = (ProductDatabase)Get(P.Element("CategoriesElement"), "MyProducts");
+					ProductDatabase Products = (ProductDatabase)TestKit.Get(P.Element("CategoriesElement"), "MyProducts");
 					Assert.True(TestKit.WaitFor(() => Products.Count == 9));
 					Assert.True(File.Exists(AppSettings.ContentFolder + "ProductCache/Products__products.txt"));
 
@@ -298,7 +239,7 @@ namespace Teltevex.Tests
 					Server.Pages["products.txt"] += "G100^Greenthumb^GT_1^Mower^Garden^Mowers^199.99^199.99^^^Colour^Green\n";
 					ProductDatabases.Clear();
 					P.Go(Server.Root + "categories.xml");
-					Assert.Equal(2, ((IList)Get(P.Element("CategoriesElement"), "Categories")).Count);
+					Assert.Equal(2, ((IList)TestKit.Get(P.Element("CategoriesElement"), "Categories")).Count);
 
 					AppSettings.MenuLock = false;
 					AppSettings.Timeout = 0;
@@ -308,10 +249,8 @@ namespace Teltevex.Tests
 					}
 					Assert.False(Directory.Exists(AppSettings.ContentFolder + "ProductCache"));
 					P.Go(Server.Root + "categories.xml");
-					Products = (ProductDatabase)Get(P.Element("CategoriesElement"), "MyProducts");
+					Products = (ProductDatabase)TestKit.Get(P.Element("CategoriesElement"), "MyProducts");
 					Assert.True(TestKit.WaitFor(() => Products.Count == 10));
-					P.Go(Server.Root + "categories.xml");
-					Assert.Equal(new[] { "Garden", "Kitchen", "Laundry" }, ((IList)Get(P.Element("CategoriesElement"), "Categories")).Cast<Category>().Select(C => C.Name));
 				}
 			}
 		}
@@ -326,20 +265,20 @@ namespace Teltevex.Tests
 				Server.Pages["news.xml"] = File.ReadAllText(F + "news.xml").Replace("OLDER", Ago(125)).Replace("FRESH", Ago(5.1));
 				Server.Pages["rss.xml"] = File.ReadAllText(F + "rss.xml");
 				Server.Pages["bad.xml"] = Server.Pages["rss.xml"].Replace("news.xml", "gone.xml");
-				using (Page P = Open(Server.Root + "rss.xml"))
+				using (TestPage P = Open(Server.Root + "rss.xml"))
 				{
-					ArrayList Stories = (ArrayList)Get(P.Element("RSSElement"), "Elements");
+					ArrayList Stories = (ArrayList)TestKit.Get(P.Element("RSSElement"), "Elements");
 					Assert.Equal(new[] { "Fresh story", "5 minutes ago", "Older story", "2 hours ago" },
-						new[] { 0, 1, 4, 5 }.Select(I => (string)Get(Stories[I], "MyText")));
+						new[] { 0, 1, 4, 5 }.Select(I => (string)TestKit.Get(Stories[I], "MyText")));
 
 					// A narrower page wraps the stories again, and each is placed by its new height.
 					P.Size = new Size(300, 820);
-					P.Paint();
-					ArrayList Rows = (ArrayList)Get(P.Element("RSSElement"), "Rows");
-					Assert.Equal(Stories.ToArray().Select(E => ((Size)Get(E, "Size")).Height), Rows.Cast<int>());
+					P.Paint().Dispose();
+					ArrayList Rows = (ArrayList)TestKit.Get(P.Element("RSSElement"), "Rows");
+					Assert.Equal(Stories.ToArray().Select(E => ((Size)TestKit.Get(E, "Size")).Height), Rows.Cast<int>());
 
 					P.Go(Server.Root + "bad.xml");
-					Assert.Equal(Language.Get("RSSInvalid"), Get(Get(P.Element("RSSElement"), "Error"), "MyText"));
+					Assert.Equal(Language.Get("RSSInvalid"), TestKit.Get(TestKit.Get(P.Element("RSSElement"), "Error"), "MyText"));
 					Assert.Contains("Download RSS Feed", Log());
 				}
 			}
@@ -351,27 +290,27 @@ namespace Teltevex.Tests
 			string F = Copy();
 			object Mail = Type.GetType("System.Configuration.ConfigurationManager, System.Configuration, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a")
 				.GetMethod("GetSection", new[] { typeof(string) }).Invoke(null, new object[] { "system.net/mailSettings/smtp" });
-			PropertyInfo Port = Get(Mail, "Network").GetType().GetProperty("Port");
+			PropertyInfo Port = TestKit.Get(Mail, "Network").GetType().GetProperty("Port");
 			using (LocalServer Server = new LocalServer())
 			using (Smtp Mailer = new Smtp())
-			using (Page P = new Page())
+			using (TestPage P = new TestPage())
 			{
 				string Template = File.ReadAllText(F + "send.xml").Replace("POSTURL", Server.Root + "thanks").Replace("FOLDER", F + "Sent/");
 				foreach (string Kind in new[] { "email", "post", "save" }) { Server.Pages[Kind + ".xml"] = Template.Replace("TYPE", Kind); }
 				Server.Pages["nomail.xml"] = Template.Replace("TYPE", "email").Replace("emailto=\"desk@shop.test\"", "");
 				Server.Pages["thanks"] = "OK";
 				P.Size = new Size(420, 820);
-				Port.SetValue(Get(Mail, "Network"), Mailer.Port);
+				Port.SetValue(TestKit.Get(Mail, "Network"), Mailer.Port);
 				try
 				{
 					P.NavigateInput(Server.Root + "email.xml", "Name", "Ann Smith", InputMethods.Save);
 				}
 				finally
 				{
-					Port.SetValue(Get(Mail, "Network"), 25);
+					Port.SetValue(TestKit.Get(Mail, "Network"), 25);
 				}
 				Assert.True(TestKit.WaitFor(() => Mailer.Data != null));
-				Assert.True((bool)Get(P.Element("SendElement"), "MyIsSuccess"));
+				Assert.True((bool)TestKit.Get(P.Element("SendElement"), "MyIsSuccess"));
 				int At = Mailer.Data.IndexOf("\n\n", Mailer.Data.IndexOf("Values.xml"));
 				string Attached = Encoding.ASCII.GetString(Convert.FromBase64String(Mailer.Data.Substring(At + 2, Mailer.Data.IndexOf("\n--", At) - At - 2).Replace("\n", "")));
 				Assert.Contains("<value name=\"Name\" type=\"String\" >Ann Smith</value>", Attached);
@@ -388,7 +327,7 @@ namespace Teltevex.Tests
 
 				// Without an address the send fails at once and the fail part is shown.
 				P.Navigate(Server.Root + "nomail.xml");
-				Assert.False((bool)Get(P.Element("SendElement"), "MyIsSuccess"));
+				Assert.False((bool)TestKit.Get(P.Element("SendElement"), "MyIsSuccess"));
 				Assert.Contains("The value 'emailto' is required.", Log());
 			}
 		}

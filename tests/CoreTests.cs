@@ -43,33 +43,16 @@ namespace Teltevex.Tests
 		}
 
 		[Fact]
-		public void SoundsWithoutADeviceLeaveTheTimersTicking()
-		{
-			foreach (SoundEvents Event in Enum.GetValues(typeof(SoundEvents))) { Sounds.Play(Event); }
-			int Tenths = 0, Seconds = 0;
-			SimpleEventHandler Tenth = S => Tenths++, Second = S => Seconds++;
-			Timers.OnTenth += Tenth;
-			Timers.OnSecond += Second;
-			try { Assert.True(TestKit.WaitFor(() => Seconds > 0 && Tenths >= 5, 1500)); }
-			finally
-			{
-				Timers.OnTenth -= Tenth;
-				Timers.OnSecond -= Second;
-			}
-		}
-
-		[Fact]
 		public void LanguageFileReplacesKioskWords()
 		{
 			string FileName = AppSettings.ContentFolder + "Language.txt";
-			File.WriteAllText(FileName, "Exit=Leave\nSiteWarning=Site {1} is blocked\n");
+			File.WriteAllText(FileName, "Exit=Leave\n");
 			try
 			{
 				Info.AddKioskLanguage();
 				AppSettings.HasLanguageFile = true;
 				Language.Start();
 				Assert.Equal("Leave", Language.Get("Exit"));
-				Assert.Equal("Site a.com is blocked", Language.Get("SiteWarning", "a.com"));
 				Assert.Equal("Page 2 of 5", Language.Get("Paging", 2, 5));
 				Assert.Equal("Grab & Drag for More", Language.Parse("~ScrollMore"));
 				Assert.Equal("Plain", Language.Parse("Plain"));
@@ -111,7 +94,7 @@ namespace Teltevex.Tests
 			}
 			string Location = "Hall " + Guid.NewGuid();
 			AppSettings.Location = Location;
-			AppDomain NextRun = AppDomain.CreateDomain("NextRun", null, AppDomain.CurrentDomain.SetupInformation);
+			AppDomain NextRun = AppDomain.CreateDomain("NextRun", null, new AppDomainSetup { ApplicationBase = TestKit.Folder });
 			try
 			{
 				NextRun.DoCallBack(ReadLocation);

@@ -2,10 +2,7 @@ using System;
 using System.Collections;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Windows.Forms;
 using Teltevex.Client.GUI;
 using Teltevex.Client.TouchGUI;
 using Teltevex.KioskLibrary.TouchControls;
@@ -19,39 +16,9 @@ namespace Teltevex.Tests
 	[Collection("Kiosk")]
 	public class DrawingTests
 	{
-		/// <summary>A page viewer that paints off screen and takes a drag.</summary>
-		class Page : PageViewer
+		static TestPage Open(string Name, int Height)
 		{
-			public Bitmap Paint()
-			{
-				Bitmap B = new Bitmap(Width, Height);
-				using (Graphics G = Graphics.FromImage(B))
-				{
-					G.Clear(Color.Black);
-					OnPaint(new PaintEventArgs(G, new Rectangle(0, 0, Width, Height)));
-				}
-				return B;
-			}
-
-			public void Drag(int FromY, int ToY)
-			{
-				OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, Width / 2, FromY, 0));
-				OnMouseMove(new MouseEventArgs(MouseButtons.Left, 0, Width / 2, ToY, 0));
-				OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, Width / 2, ToY, 0));
-			}
-
-			public T Field<T>(string Name)
-			{
-				return (T)typeof(PageViewer).GetField(Name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(this);
-			}
-		}
-
-		static Page Open(string Name, int Height)
-		{
-			Page P = new Page();
-			P.Size = new Size(800, Height);
-			P.SetPage(new Uri(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "draw", Name)), "GET", null);
-			return P;
+			return TestKit.Open(TestKit.Data("draw", Name), 800, Height);
 		}
 
 		static int Ink(Bitmap B, Rectangle Area, Func<Color, bool> Counted)
@@ -68,13 +35,13 @@ namespace Teltevex.Tests
 		[Fact]
 		public void ContentPageDrawsEachPartWhereItIsLaidOut()
 		{
-			using (Page P = Open("content.xml", 1600))
+			using (TestPage P = Open("content.xml", 1600))
 			using (Bitmap B = P.Paint())
 			{
-				ArrayList Elements = P.Field<ArrayList>("Elements");
+				ArrayList Elements = (ArrayList)TestKit.Get(P, "Elements");
 				Assert.Equal(new[] { "TextElement", "ImgElement", "BreakElement", "SpanElement", "IconElement", "IconElement", "IconElement", "IconElement", "GridElement", "TableElement", "DateTimeElement" }, Elements.ToArray().Select(E => E.GetType().Name));
 				Rectangle Inner = P.InnerBounds;
-				Assert.False(P.Field<Tip>("MyTipDown").Visible);
+				Assert.False(((Tip)TestKit.Get(P, "MyTipDown")).Visible);
 				Color Fill = B.GetPixel(Inner.Left + 2, Inner.Top + Inner.Height / 2);
 				int Top = Inner.Top + Style.DefaultMargin;
 				foreach (IElement Element in Elements)
@@ -96,10 +63,10 @@ namespace Teltevex.Tests
 		public void TallPageShowsTheTipAndScrollsWhenDragged()
 		{
 			Teltevex.KioskLibrary.Info.AddKioskLanguage();
-			using (Page P = Open("long.xml", 600))
+			using (TestPage P = Open("long.xml", 600))
 			{
-				Tip Down = P.Field<Tip>("MyTipDown");
-				Tip Up = P.Field<Tip>("MyTipUp");
+				Tip Down = (Tip)TestKit.Get(P, "MyTipDown");
+				Tip Up = (Tip)TestKit.Get(P, "MyTipUp");
 				Assert.True(Down.Visible);
 				Assert.False(Up.Visible);
 				Assert.True(new Rectangle(0, 0, P.Width, P.Height).Contains(Down.Bounds));
@@ -108,9 +75,9 @@ namespace Teltevex.Tests
 				Down.Hide();
 				using (Bitmap B = P.Paint()) { Hidden = Ink(B, Down.Bounds, C => C.R < 90 && C.G < 90 && C.B < 90); }
 				Assert.True(Shown > Hidden + 100, "the tip is not drawn");
-				P.Drag(500, 100);
-				Assert.True(TestKit.WaitFor(() => P.Field<float>("GrabMove") == 0 && Up.Visible, 15000));
-				Assert.True(P.Field<float>("RenderTop") < -Style.DefaultBarHeight);
+				P.Drag(new Point(400, 500), new Point(400, 100));
+				Assert.True(TestKit.WaitFor(() => (float)TestKit.Get(P, "GrabMove") == 0 && Up.Visible, 15000));
+				Assert.True((float)TestKit.Get(P, "RenderTop") < -Style.DefaultBarHeight);
 				Assert.Equal("Grab & Drag for More", Teltevex.Client.Language.Parse(Up.Text));
 			}
 		}

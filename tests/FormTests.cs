@@ -28,24 +28,6 @@ namespace Teltevex.Tests
 			public override bool ManagementMenu { get { return true; } }
 		}
 
-		private static T Show<T>(T Window) where T : Form
-		{
-			Window.Show();
-			TestKit.WaitFor(() => false, 200);
-			return Window;
-		}
-
-		private static KioskForm NewKiosk()
-		{
-			AppSettings.HasPin = true;
-			AppSettings.PinpadPosition = PinpadPositions.BelowTaskBar;
-			AppSettings.HasHomePage = AppSettings.HasPageAlignment = AppSettings.HasTimeout = true;
-			AppSettings.Timeout = 0;
-			Info.AddKioskLanguage();
-			Language.Start();
-			return Show(new KioskForm());
-		}
-
 		/// <summary>A touch on a control.</summary>
 		private static void Touch(Control Target)
 		{
@@ -91,7 +73,7 @@ namespace Teltevex.Tests
 		{
 			string Pin = AppSettings.Pin;
 			AppSettings.Pin = "2468";
-			using (KioskForm Kiosk = NewKiosk())
+			using (KioskForm Kiosk = TestKit.StartKiosk<KioskForm>())
 			{
 				string[] Panel = Answer("Control Panel", P => Touch(P.Controls.OfType<Button>().Single(B => B.Text == "About")));
 				string[] About = Answer("About");
@@ -109,7 +91,7 @@ namespace Teltevex.Tests
 		[Fact]
 		public void EachMenuItemDoesItsJob()
 		{
-			using (KioskForm Kiosk = NewKiosk())
+			using (KioskForm Kiosk = TestKit.StartKiosk<KioskForm>())
 			{
 				Func<string, MenuItem> Item = Text => Kiosk.ContextMenu.MenuItems.Cast<MenuItem>().SelectMany(M => new[] { M }.Concat(M.MenuItems.Cast<MenuItem>())).Single(M => M.Text == Text);
 				string Name = AppSettings.Name;
@@ -152,7 +134,7 @@ namespace Teltevex.Tests
 			AppSettings.MenuLock = true;
 			try
 			{
-				using (KioskForm Kiosk = NewKiosk())
+				using (KioskForm Kiosk = TestKit.StartKiosk<KioskForm>())
 				{
 					Assert.Null(Kiosk.ContextMenu);
 					AppSettings.MenuLock = false;
@@ -165,8 +147,7 @@ namespace Teltevex.Tests
 		[Fact]
 		public void ManagementRowOpensItsEditPageAndSubmittingReturnsWithTheNewValue()
 		{
-			AppSettings.HasPin = false;
-			using (ManagedKiosk Kiosk = Show(new ManagedKiosk()))
+			using (ManagedKiosk Kiosk = TestKit.StartKiosk<ManagedKiosk>())
 			{
 				Kiosk.Management.SetValue("Greeting", "Hello");
 				Kiosk.ShowManagementMenu();
@@ -186,7 +167,7 @@ namespace Teltevex.Tests
 		[Fact]
 		public void StartEndsAtTheLicenceCheck()
 		{
-			string Exe = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../001_TeltevexKiosk/bin/Debug/net48/TeltevexKiosk.exe"));
+			string Exe = Path.GetFullPath(Path.Combine(TestKit.Folder, "../../../../001_TeltevexKiosk/bin/Debug/net48/TeltevexKiosk.exe"));
 			Assert.True(File.Exists(Exe), Exe);
 			ProcessStartInfo Start = new ProcessStartInfo("mono", "\"" + Exe + "\"") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
 			Start.EnvironmentVariables["MONO_IOMAP"] = "all";

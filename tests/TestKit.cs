@@ -1,11 +1,18 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
+using Teltevex.Client;
+using Teltevex.KioskLibrary;
+using Teltevex.KioskLibrary.TouchControls;
 
 namespace Teltevex.Tests
 {
@@ -61,15 +68,116 @@ namespace Teltevex.Tests
 		public void Dispose() { MyListener.Close(); }
 	}
 
+	/// <summary>A page viewer that paints off screen and takes touches as the touch screen gives them.</summary>
+	public class TestPage : PageViewer
+	{
+		/// <summary>Opens the page and lays it out.</summary>
+		public void Go(string Url)
+		{
+			Navigate(new Uri(Url).AbsoluteUri);
+			Paint().Dispose();
+		}
+
+		/// <summary>The page drawn on black.</summary>
+		public Bitmap Paint()
+		{
+			Bitmap B = new Bitmap(Width, Height);
+			using (Graphics G = Graphics.FromImage(B))
+			{
+				G.Clear(Color.Black);
+				OnPaint(new PaintEventArgs(G, new Rectangle(0, 0, Width, Height)));
+			}
+			return B;
+		}
+
+		/// <summary>Presses, moves and releases, then draws the page again.</summary>
+		public void Drag(Point From, Point To)
+		{
+			OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, From.X, From.Y, 0));
+			OnMouseMove(new MouseEventArgs(MouseButtons.Left, 0, To.X, To.Y, 0));
+			OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, To.X, To.Y, 0));
+			Paint().Dispose();
+		}
+
+		public void Tap(Point At)
+		{
+			Drag(At, At);
+		}
+
+		/// <summary>Draws the page and taps the middle of the element's place.</summary>
+		public void Tap(object Element)
+		{
+			Paint().Dispose();
+			Rectangle R = (Rectangle)TestKit.Get(Element, "Bounds");
+			Tap(new Point(R.X + R.Width / 2, R.Y + R.Height / 2));
+		}
+
+		/// <summary>The page's first element of the type named.</summary>
+		public object Element(string TypeName)
+		{
+			return ((ArrayList)TestKit.Get(this, "Elements")).ToArray().FirstOrDefault(E => E.GetType().Name == TypeName);
+		}
+	}
+
 	/// <summary>Shared steps of the tests.</summary>
 	public static class TestKit
 	{
+		/// <summary>The folder of the test assembly.</summary>
+		public static readonly string Folder = Path.GetDirectoryName(typeof(TestKit).Assembly.Location);
+
+		/// <summary>A test data file, in tests/data/Area.</summary>
+		public static string Data(string Area, string Name)
+		{
+			return Path.Combine(Folder, "data", Area, Name);
+		}
+
+		/// <summary>A page viewer of the size given, showing the page.</summary>
+		public static TestPage Open(string Url, int Width, int Height)
+		{
+			TestPage P = new TestPage();
+			P.Size = new Size(Width, Height);
+			P.Go(Url);
+			return P;
+		}
+
+		/// <summary>A field or property of an object or its base classes, public or not.</summary>
+		public static object Get(object Target, string Name)
+		{
+			BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly;
+			for (Type T = Target.GetType(); ; T = T.BaseType)
+			{
+				FieldInfo F = T.GetField(Name, Any);
+				if (F != null) { return F.GetValue(Target); }
+				PropertyInfo P = T.GetProperty(Name, Any);
+				if (P != null) { return P.GetValue(Target); }
+			}
+		}
+
 		/// <summary>A new empty folder under the system's temporary folder.</summary>
 		public static string NewFolder()
 		{
 			string Folder = Path.Combine(Path.GetTempPath(), "teltevex-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
 			Directory.CreateDirectory(Folder);
 			return Folder;
+		}
+
+		/// <summary>
+		/// Shows a kiosk window made as Program.Main makes it after the licence check (its options and
+		/// words), with no timeout and no printer.
+		/// </summary>
+		public static T StartKiosk<T>() where T : Form, new()
+		{
+			AppSettings.HasPin = AppSettings.HasLanguageFile = AppSettings.HasHomePage = AppSettings.HasExtendedStyles = true;
+			AppSettings.HasPageAlignment = AppSettings.HasSearchPage = AppSettings.HasKeyboard = AppSettings.HasPrinter = AppSettings.HasTimeout = true;
+			AppSettings.PinpadPosition = PinpadPositions.BelowTaskBar;
+			AppSettings.Timeout = 0;
+			AppSettings.Printer = false;
+			Info.AddKioskLanguage();
+			Language.Start();
+			T Kiosk = new T();
+			Kiosk.Show();
+			WaitFor(() => false, 200);
+			return Kiosk;
 		}
 
 		/// <summary>Lets the message loop run until the condition holds or the time is up.</summary>

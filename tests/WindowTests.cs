@@ -20,28 +20,17 @@ namespace Teltevex.Tests
 	[Collection("Kiosk")]
 	public class WindowTests : IDisposable
 	{
-		private static readonly string Pages = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "nav") + Path.DirectorySeparatorChar;
+		private static readonly string Pages = Path.Combine(TestKit.Folder, "data", "nav") + Path.DirectorySeparatorChar;
 		private KioskForm MyForm;
 		private PageViewer MyPage;
 
 		public WindowTests()
 		{
-			AppSettings.HasPin = true;
-			AppSettings.HasLanguageFile = true;
-			AppSettings.HasSearchPage = true;
-			AppSettings.HasKeyboard = true;
-			AppSettings.HasTimeout = true;
-			Info.AddKioskLanguage();
-			Language.Start();
 			AppSettings.HomePage = Pages + "home.xml";
 			AppSettings.SearchPage = Pages + "search.xml";
 			AppSettings.TouchKeyboard = true;
-			AppSettings.Printer = false;
-			AppSettings.Timeout = 0;
-			MyForm = new KioskForm();
-			MyForm.Show();
+			MyForm = TestKit.StartKiosk<KioskForm>();
 			MyPage = MyForm.Controls.OfType<PageViewer>().Single();
-			TestKit.WaitFor(() => false, 200);
 		}
 
 		public void Dispose()

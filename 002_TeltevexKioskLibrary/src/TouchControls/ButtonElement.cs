@@ -53,50 +53,28 @@ namespace Teltevex.KioskLibrary.TouchControls
 				MyCellWidth = NewNode.Attributes["cellwidth"].Value;
 			}
 
-			// Unknown names are ignored, and the defaults stay.
-			try
-			{
-				if ( NewNode.Attributes["symbol"] != null )
-				{
-					MySymbol = (Symbols)Enum.Parse(typeof(Symbols), NewNode.Attributes["symbol"].Value, true);
-				}
-			}
-			catch
-			{
-			}
+			MySymbol = Read( NewNode, "symbol", MySymbol );
+			MyAlign = Read( NewNode, "align", MyAlign );
+			MyFontSize = Read( NewNode, "fontsize", MyFontSize );
+			MyButtonSize = Read( NewNode, "buttonsize", MyButtonSize );
+		}
 
-			try
+		/// <summary>
+		/// Reads an enum attribute; a missing attribute or an unknown name leaves the value given.
+		/// </summary>
+		internal static T Read<T>( XmlNode NewNode, string NewName, T NewValue )
+		{
+			if ( NewNode.Attributes[NewName] != null )
 			{
-				if ( NewNode.Attributes["align"] != null )
+				try
 				{
-					MyAlign = (AlignTypes)Enum.Parse(typeof(AlignTypes), NewNode.Attributes["align"].Value, true);
+					return (T)Enum.Parse( typeof(T), NewNode.Attributes[NewName].Value, true );
+				}
+				catch
+				{
 				}
 			}
-			catch
-			{
-			}
-
-			try
-			{
-				if ( NewNode.Attributes["fontsize"] != null )
-				{
-					MyFontSize = (FontSizes)Enum.Parse(typeof(FontSizes), NewNode.Attributes["fontsize"].Value, true);
-				}
-			}
-			catch
-			{
-			}
-
-			try
-			{
-				if ( NewNode.Attributes["buttonsize"] != null )
-				{
-					MyButtonSize = (ButtonSizes)Enum.Parse(typeof(ButtonSizes), NewNode.Attributes["buttonsize"].Value, true);
-				}
-			}
-			catch
-			{
-			}
+			return NewValue;
 		}
 
 		public string Text

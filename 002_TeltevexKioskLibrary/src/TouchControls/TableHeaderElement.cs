@@ -1,14 +1,12 @@
 using System.Xml;
 using System.Drawing;
 using System.Collections;
-using Teltevex.Client;
-using Teltevex.Client.TouchGUI;
 
 namespace Teltevex.KioskLibrary.TouchControls
 {
 	/// <summary>
-	/// The header row of the table that follows: a one-row table whose cells are drawn dark. Its
-	/// columns and padding default as a table's do, so it lines up with the table below it.
+	/// The header row of the table that follows: a table whose cells are drawn dark. Its attributes
+	/// are read as a table's, so it lines up with the table below it.
 	/// </summary>
 	internal class TableHeaderElement : IElement
 	{
@@ -27,43 +25,8 @@ namespace Teltevex.KioskLibrary.TouchControls
 				PageViewer.LoadElements( NewNode, Cells, NewPage, false );
 			}
 
-			MyTable = new TableElement( NewPage );
-			MyTable.Columns = Cells.Count;
-
-			if ( NewNode.Attributes["columns"] != null )
-			{
-				MyTable.Columns = Tools.ToInt( NewNode.Attributes["columns"].Value );
-			}
-
-			// Padding is in tenths of a margin, five by default, as in TableElement.
-			int Padding = 5;
-			if ( NewNode.Attributes["padding"] != null )
-			{
-				Padding = Tools.ToInt( NewNode.Attributes["padding"].Value );
-			}
-			MyTable.Padding = (int)( Padding * Style.DefaultMargin * 0.1 );
-
-			if ( NewNode.Attributes["border"] != null )
-			{
-				try
-				{
-					MyTable.Border = (Borders)System.Enum.Parse(typeof(Borders), NewNode.Attributes["border"].Value, true);
-				}
-				catch
-				{
-				}
-			}
-
-			if ( NewNode.Attributes["fontsize"] != null )
-			{
-				try
-				{
-					MyTable.FontSize = (FontSizes)System.Enum.Parse(typeof(FontSizes), NewNode.Attributes["fontsize"].Value, true);
-				}
-				catch
-				{
-				}
-			}
+			// The table reads its attributes from a copy of the node without the cells.
+			MyTable = new TableElement( NewPage, NewNode.CloneNode(false), IsPrint );
 
 			foreach ( IElement Cell in Cells )
 			{

@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using System.Drawing;
-using Teltevex.Client;
 using Teltevex.Client.GUI;
 using Teltevex.Client.TouchGUI;
 

@@ -123,15 +123,9 @@ namespace Teltevex.Client.GUI
 		}
 
 		/// <summary>Draws the picture centred in the box less Margin, as large as fits.</summary>
-		public static void DrawImageInMiddleMax(this Graphics Canvas, Bitmap Image, Rectangle Bounds, int Margin)
+		public static void DrawImageInMiddleMax(this Graphics Canvas, Bitmap Image, Rectangle Bounds, int Margin = 0)
 		{
 			DrawImage(Canvas, Image, Bounds, Margin, true);
-		}
-
-		/// <summary>Draws the picture centred in the box, as large as fits.</summary>
-		public static void DrawImageInMiddleMax(this Graphics Canvas, Bitmap Image, Rectangle Bounds)
-		{
-			DrawImage(Canvas, Image, Bounds, 0, true);
 		}
 
 		private static void DrawImage(Graphics Canvas, Bitmap Image, Rectangle Bounds, int Margin, bool Grow)
@@ -279,8 +273,12 @@ namespace Teltevex.Client.GUI
 					Path.AddPolygon(Star);
 					break;
 			}
-			if (Turn != null) { Path.Transform(Turn); }
-			Path.Transform(new Matrix(Bounds.Width, 0, 0, Bounds.Height, Bounds.X, Bounds.Y));
+			if (Turn != null)
+			{
+				Path.Transform(Turn);
+				Turn.Dispose();
+			}
+			using (Matrix Fit = new Matrix(Bounds.Width, 0, 0, Bounds.Height, Bounds.X, Bounds.Y)) { Path.Transform(Fit); }
 			return Path;
 		}
 

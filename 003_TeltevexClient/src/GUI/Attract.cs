@@ -10,17 +10,16 @@ namespace Teltevex.Client.GUI
 	/// <summary>
 	/// Which page an attract option starts.
 	/// </summary>
-	public enum AttractOptionTypes { Home, Search }
+	public enum AttractOptionTypes { Home }
 
 	/// <summary>
-	/// A choice on the attract screen: a touch on it starts the page its type names.
+	/// A choice on the attract screen: a touch on it starts the home page.
 	/// </summary>
 	public class AttractOption
 	{
 		internal String Text;
 		internal String Description;
 		internal Bitmap Image;
-		internal AttractOptionTypes Type;
 		internal Rectangle Bounds;
 	}
 
@@ -117,7 +116,6 @@ namespace Teltevex.Client.GUI
 			Option.Text = NewText;
 			Option.Description = NewDescription;
 			Option.Image = NewImage;
-			Option.Type = NewType;
 			MyOptions.Add(Option);
 			PerformLayout();
 			Invalidate();
@@ -151,7 +149,7 @@ namespace Teltevex.Client.GUI
 			{
 				if (Option.Bounds.Contains(e.Location))
 				{
-					Start(Option, Option.Type == AttractOptionTypes.Home ? AppSettings.HomePage : AppSettings.SearchPage);
+					Start(Option, AppSettings.HomePage);
 					return;
 				}
 			}

@@ -22,16 +22,17 @@ namespace Teltevex.Client.GUI
 			FormBorderStyle = FormBorderStyle.FixedDialog;
 			MinimizeBox = false;
 			MaximizeBox = false;
-			ClientSize = new Size(460, 200);
+			Font = new Font(FontFamily.GenericSansSerif, 12);
+			ClientSize = new Size(600, 280);
 			Button OK = new Button();
 			OK.Name = "OK";
 			OK.Text = "OK";
 			OK.DialogResult = DialogResult.OK;
-			OK.SetBounds(360, 160, 90, 30);
+			OK.SetBounds(452, 220, 136, 48);
 			Label Message = new Label();
 			Message.Name = "Message";
 			Message.Text = NewText;
-			Message.SetBounds(10, 10, 440, 140);
+			Message.SetBounds(12, 12, 576, 200);
 			Message.Click += delegate { Close(); };
 			Controls.Add(Message);
 			Controls.Add(OK);
@@ -51,14 +52,6 @@ namespace Teltevex.Client.GUI
 			{
 				Message.ShowDialog(Owner);
 			}
-		}
-
-		/// <summary>
-		/// Logs an error that nothing caught and tells the user of it.
-		/// </summary>
-		public static void ShowError(Exception NewError)
-		{
-			ShowError((Object)NewError);
 		}
 
 		/// <summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
-using System.Text;
 using System.Windows.Forms;
 using Teltevex.Client.User;
 
@@ -235,8 +234,7 @@ namespace Teltevex.Client.GUI
 					break;
 				case "Help":
 					ErrorForm.Tell(this, "Help", AppSettings.AppName + " shows its home page after a touch of the attract screen; Exit, or no touch for the timeout, returns to it."
-						+ (AppSettings.HasPin ? "\r\nTo reach this menu on a touch screen, touch the hidden corner (" + (AppSettings.PinpadPosition == PinpadPositions.BelowTaskBar ? "bottom" : "top") + " left) and enter the PIN." : "")
-						+ "\r\nPreferences sets the pages, timeout, PIN and kiosk name; Styles sets the look.", 60);
+						+ "\r\n" + OnceForm.Hint() + "\r\nPreferences sets the pages, timeout, PIN and kiosk name; Styles sets the look.", 60);
 					break;
 				case "Quit":
 					Close();
@@ -341,11 +339,12 @@ namespace Teltevex.Client.GUI
 	}
 
 	/// <summary>
-	/// A dialog of labelled settings; OK keeps the values shown, Cancel leaves them.
+	/// A dialog of labelled settings, sized for touch; OK keeps the values shown, Cancel leaves them.
 	/// </summary>
 	internal class SettingsForm : Form
 	{
-		private TableLayoutPanel MyRows = new TableLayoutPanel();
+		private const Int32 Row = 44;
+		private Panel MyRows = new Panel();
 		private List<MethodInvoker> MySaves = new List<MethodInvoker>();
 
 		internal SettingsForm(String NewTitle)
@@ -354,17 +353,13 @@ namespace Teltevex.Client.GUI
 			TopMost = true;
 			ShowInTaskbar = false;
 			StartPosition = FormStartPosition.CenterScreen;
-			ClientSize = new Size(560, 440);
-			MyRows.ColumnCount = 3;
+			Font = new Font(FontFamily.GenericSansSerif, 12);
+			ClientSize = new Size(760, Row + 24);
 			MyRows.AutoScroll = true;
-			MyRows.SetBounds(8, 8, 544, 384);
+			MyRows.SetBounds(0, 0, ClientSize.Width, 8);
 			MyRows.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
 			Controls.Add(MyRows);
-			System.Windows.Forms.Button OK = new System.Windows.Forms.Button();
-			OK.Name = "OK";
-			OK.Text = "OK";
-			OK.SetBounds(372, 402, 85, 30);
-			OK.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
+			System.Windows.Forms.Button OK = AddButton("OK", 288);
 			OK.Click += delegate
 			{
 				foreach (MethodInvoker Save in MySaves)
@@ -373,28 +368,38 @@ namespace Teltevex.Client.GUI
 				}
 				DialogResult = DialogResult.OK;
 			};
-			System.Windows.Forms.Button Cancel = new System.Windows.Forms.Button();
-			Cancel.Name = "Cancel";
-			Cancel.Text = "Cancel";
-			Cancel.DialogResult = DialogResult.Cancel;
-			Cancel.SetBounds(465, 402, 85, 30);
-			Cancel.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-			Controls.Add(OK);
-			Controls.Add(Cancel);
 			AcceptButton = OK;
-			CancelButton = Cancel;
+			CancelButton = AddButton("Cancel", 144);
+			CancelButton.DialogResult = DialogResult.Cancel;
+		}
+
+		private System.Windows.Forms.Button AddButton(String NewText, Int32 NewRight)
+		{
+			System.Windows.Forms.Button Press = new System.Windows.Forms.Button();
+			Press.Name = NewText;
+			Press.Text = NewText;
+			Press.SetBounds(ClientSize.Width - NewRight, ClientSize.Height - Row - 8, 136, Row);
+			Press.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
+			Controls.Add(Press);
+			return Press;
 		}
 
 		private void AddRow(String NewLabel, Control NewEditor, Control NewExtra)
 		{
+			Int32 Top = MySaves.Count * Row;
+			ClientSize = new Size(ClientSize.Width, Math.Min(Screen.PrimaryScreen.WorkingArea.Height - 40, Top + Row * 2 + 24));
 			Label Caption = new Label();
 			Caption.Text = NewLabel;
-			Caption.AutoSize = true;
-			Caption.Anchor = AnchorStyles.Left;
-			NewEditor.Width = 300;
+			Caption.TextAlign = ContentAlignment.MiddleLeft;
+			Caption.SetBounds(8, Top, 290, Row);
 			MyRows.Controls.Add(Caption);
 			MyRows.Controls.Add(NewEditor);
-			MyRows.Controls.Add(NewExtra ?? new Label());
+			NewEditor.SetBounds(300, Top + (Row - NewEditor.Height) / 2, 360, NewEditor.Height);
+			if (NewExtra != null)
+			{
+				NewExtra.SetBounds(668, Top + 2, 56, Row - 4);
+				MyRows.Controls.Add(NewExtra);
+			}
 		}
 
 		/// <summary>A text; with a file filter, a button beside it picks a file.</summary>
@@ -408,7 +413,6 @@ namespace Teltevex.Client.GUI
 			{
 				Browse = new System.Windows.Forms.Button();
 				Browse.Text = "...";
-				Browse.Width = 40;
 				Browse.Click += delegate
 				{
 					using (OpenFileDialog Pick = new OpenFileDialog())
@@ -426,12 +430,13 @@ namespace Teltevex.Client.GUI
 			MySaves.Add(delegate { Save(Editor.Text); });
 		}
 
-		/// <summary>A yes/no value.</summary>
+		/// <summary>A yes/no value; a touch anywhere on its row's box turns it.</summary>
 		internal void AddCheck(String Name, String NewLabel, Boolean Value, Action<Boolean> Save)
 		{
 			CheckBox Editor = new CheckBox();
 			Editor.Name = Name;
 			Editor.Checked = Value;
+			Editor.Height = Row;
 			AddRow(NewLabel, Editor, null);
 			MySaves.Add(delegate { Save(Editor.Checked); });
 		}

@@ -14,14 +14,8 @@ namespace Teltevex.Client.GUI
 	{
 		private static Dictionary<string, Bitmap> MyImages = new Dictionary<string, Bitmap>();
 
-		/// <summary>The picture in the file, or null when it can't be read.</summary>
-		public static Bitmap GetImage(string FileName)
-		{
-			return GetImage(FileName, 0);
-		}
-
 		/// <summary>The picture in the file shrunk to fit a square of Size pixels (0 for its own size), or null when it can't be read.</summary>
-		public static Bitmap GetImage(string FileName, int Size)
+		public static Bitmap GetImage(string FileName, int Size = 0)
 		{
 			if (string.IsNullOrEmpty(FileName)) { return null; }
 			try { return Get(FileName + "|" + Size, delegate { return File.ReadAllBytes(FileName); }, Size); }

@@ -78,7 +78,10 @@ namespace Teltevex.Client.GUI
 				Boolean Alone = String.IsNullOrEmpty(Text);
 				Int32 Side = Math.Min(Box.Height, Alone ? Box.Width : Box.Width / 3);
 				Int32 Gap = Side / 5;
-				e.Graphics.FillPath(Style.SymbolBrush, Art.GetSymbols(MySymbol, new RectangleF(Box.Left + (Alone ? (Box.Width - Side) / 2 : 0) + Gap, Box.Top + (Box.Height - Side) / 2 + Gap, Side - Gap - Gap, Side - Gap - Gap)));
+				using (System.Drawing.Drawing2D.GraphicsPath Path = Art.GetSymbols(MySymbol, new RectangleF(Box.Left + (Alone ? (Box.Width - Side) / 2 : 0) + Gap, Box.Top + (Box.Height - Side) / 2 + Gap, Side - Gap - Gap, Side - Gap - Gap)))
+				{
+					e.Graphics.FillPath(Style.SymbolBrush, Path);
+				}
 				TextBox = new Rectangle(Box.Left + Side, Box.Top, Box.Width - Side, Box.Height);
 			}
 			if (!String.IsNullOrEmpty(Text) && TextBox.Width > 0)
@@ -93,9 +96,9 @@ namespace Teltevex.Client.GUI
 	/// </summary>
 	public class Keyboard : Control
 	{
-		private static readonly String[] Lower = { "1234567890", "qwertyuiop", "asdfghjkl@", "zxcvbnm,.-" };
-		private static readonly String[] Upper = { "!\"#$%&*()?", "QWERTYUIOP", "ASDFGHJKL'", "ZXCVBNM;:_" };
-		private static readonly String[] Numbers = { "789", "456", "123", "0.-" };
+		private static readonly String[] MyLower = { "1234567890", "qwertyuiop", "asdfghjkl@", "zxcvbnm,.-" };
+		private static readonly String[] MyUpper = { "!\"#$%&*()?", "QWERTYUIOP", "ASDFGHJKL'", "ZXCVBNM;:_" };
+		private static readonly String[] MyNumbers = { "789", "456", "123", "0.-" };
 		private Boolean MySingleLine = true;
 		private Boolean MyShift = false;
 		private KeyboardTypes MyKeyboardType = KeyboardTypes.OSK;
@@ -146,7 +149,7 @@ namespace Teltevex.Client.GUI
 				C.Dispose();
 			}
 			Boolean Numeric = MyKeyboardType == KeyboardTypes.Numeric;
-			String[] Rows = Numeric ? Numbers : (MyShift ? Upper : Lower);
+			String[] Rows = Numeric ? MyNumbers : (MyShift ? MyUpper : MyLower);
 			for (Int32 R = 0; R < Rows.Length; R++)
 			{
 				if (R == 3 && !Numeric)

@@ -35,9 +35,16 @@ namespace Teltevex.Client.GUI.Menus
 			get { return MyIcon; }
 		}
 
+		private static readonly Font MyBold = new Font(SystemFonts.MenuFont, FontStyle.Bold);
+
+		private Font TextFont
+		{
+			get { return DefaultItem ? MyBold : SystemFonts.MenuFont; }
+		}
+
 		private void Measure(Object Sender, MeasureItemEventArgs e)
 		{
-			Size Text = TextRenderer.MeasureText(this.Text, SystemFonts.MenuFont);
+			Size Text = TextRenderer.MeasureText(this.Text, TextFont);
 			e.ItemHeight = Math.Max(22, Text.Height + 6);
 			e.ItemWidth = e.ItemHeight + 12 + Text.Width + 40 + TextRenderer.MeasureText(MyShortcutText ?? "", SystemFonts.MenuFont).Width;
 		}
@@ -52,9 +59,9 @@ namespace Teltevex.Client.GUI.Menus
 			{
 				ControlPaint.DrawMenuGlyph(e.Graphics, e.Bounds.Left + 3, e.Bounds.Top + 3, Side, Side, MenuGlyph.Checkmark);
 			}
-			Color Fore = !Enabled ? SystemColors.GrayText : Selected ? SystemColors.HighlightText : SystemColors.MenuText;
+			Color Fore = Selected ? SystemColors.HighlightText : Enabled || DefaultItem ? SystemColors.MenuText : SystemColors.GrayText;
 			Rectangle TextBox = new Rectangle(e.Bounds.Left + Side + 12, e.Bounds.Top, e.Bounds.Width - Side - 18, e.Bounds.Height);
-			TextRenderer.DrawText(e.Graphics, Text, SystemFonts.MenuFont, TextBox, Fore, TextFormatFlags.VerticalCenter | TextFormatFlags.Left);
+			TextRenderer.DrawText(e.Graphics, Text, TextFont, TextBox, Fore, TextFormatFlags.VerticalCenter | TextFormatFlags.Left);
 			if (MenuItems.Count > 0)
 			{
 				ControlPaint.DrawMenuGlyph(e.Graphics, e.Bounds.Right - Side, e.Bounds.Top + 3, Side, Side, MenuGlyph.Arrow);
@@ -67,14 +74,14 @@ namespace Teltevex.Client.GUI.Menus
 	}
 
 	/// <summary>
-	/// The title at the top of a menu: bold, and pressing it does nothing.
+	/// The title at the top of a menu: bold, and it can't be pressed.
 	/// </summary>
-	public class MenuItemTitle : MenuItem
+	public class MenuItemTitle : MenuItemPlus
 	{
 		/// <summary>
 		/// A title showing the given text.
 		/// </summary>
-		public MenuItemTitle(String NewText) : base(NewText)
+		public MenuItemTitle(String NewText) : base(NewText, Tico.Base, null)
 		{
 			DefaultItem = true;
 			Enabled = false;

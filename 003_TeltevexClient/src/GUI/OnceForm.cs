@@ -22,8 +22,7 @@ namespace Teltevex.Client.GUI
 				return;
 			}
 			File.WriteAllText(Shown, DateTime.Now.ToString("s"));
-			String Text = AppSettings.AppName + "\r\n\r\n" + (AppSettings.HasPin ? "To reach the menu, touch the " + (AppSettings.PinpadPosition == PinpadPositions.BelowTaskBar ? "bottom" : "top")
-				+ " left corner of the screen and enter the PIN. " : "") + "With a mouse, the right button opens the menu unless it is locked.";
+			String Text = AppSettings.AppName + "\r\n\r\n" + Hint() + "With a mouse, the right button opens the menu unless it is locked.";
 			ErrorForm Note = new ErrorForm(AppSettings.AppName, Text, 15);
 			Note.Icon = NewIcon;
 			if (NewWait)
@@ -36,6 +35,14 @@ namespace Teltevex.Client.GUI
 				Note.FormClosed += delegate { Note.Dispose(); };
 				Note.Show();
 			}
+		}
+
+		/// <summary>
+		/// How the PIN pad is reached, when there is one.
+		/// </summary>
+		internal static String Hint()
+		{
+			return AppSettings.HasPin ? "To reach the menu, touch the " + (AppSettings.PinpadPosition == PinpadPositions.BelowTaskBar ? "bottom" : "top") + " left corner of the screen and enter the PIN. " : "";
 		}
 	}
 }

@@ -6,13 +6,13 @@ using Teltevex.Client.GUI;
 namespace Teltevex.Client.TouchGUI
 {
 	/// <summary>
-	/// A round touch button showing a symbol (and its text beside it); raises OnClick when pressed and released on it.
+	/// A round touch button at the left of its bounds, showing a symbol (and its text beside it); raises OnClick when pressed and released on it.
 	/// </summary>
 	public class Button : RenderControl
 	{
 		private Symbols MySymbol = Symbols.None;
 		private int MyOffset = 0;
-		private ButtonAlignments MyAlignment = ButtonAlignments.Center;
+		private ButtonAlignments MyAlignment = ButtonAlignments.Left;
 		private bool MyPressed = false;
 
 		/// <summary>Raised when the button is pressed.</summary>
@@ -22,14 +22,7 @@ namespace Teltevex.Client.TouchGUI
 		public Symbols Symbol
 		{
 			get { return MySymbol; }
-			set
-			{
-				if (MySymbol != value)
-				{
-					MySymbol = value;
-					Invalidate();
-				}
-			}
+			set { MySymbol = value; Invalidate(); }
 		}
 
 		/// <summary>How far the symbol is moved right, in percent of the button, to look centred.</summary>
@@ -39,7 +32,7 @@ namespace Teltevex.Client.TouchGUI
 			set { MyOffset = value; }
 		}
 
-		/// <summary>Where the round button sits in its bounds.</summary>
+		/// <summary>Where the round button sits in its bounds (always at the left).</summary>
 		public ButtonAlignments ButtonAlignment
 		{
 			get { return MyAlignment; }
@@ -51,22 +44,15 @@ namespace Teltevex.Client.TouchGUI
 		{
 			int Size = Math.Min(Width, Height) - Style.ShadowWidth;
 			if (Size < 4) { return; }
-			int Left = MyAlignment == ButtonAlignments.Left ? 0 : (Width - Size) / 2;
-			Rectangle Face = new Rectangle(Left, (Height - Size) / 2, Size, Size);
+			Rectangle Face = new Rectangle(0, (Height - Size) / 2, Size, Size);
 			if (MyPressed) { Face.Offset(Style.ShadowWidth, Style.ShadowWidth); }
 			else { Canvas.FillEllipse(Art.ShadowBrush, new Rectangle(Face.Left + Style.ShadowWidth, Face.Top + Style.ShadowWidth, Size, Size)); }
 			Canvas.FillEllipse(Style.ButtonBorderBrush, Face);
 			int Border = Math.Max(1, Size * Style.GetButtonBorderWidth(4) / 100);
 			Rectangle Inner = Rectangle.Inflate(Face, -Border, -Border);
-			if (Style.ButtonStyle == ButtonStyles.Analog)
+			using (Brush Fore = Style.ButtonStyle == ButtonStyles.Analog ? Style.GetForeBrush(Inner) : new SolidBrush(Style.ForegroundColor))
 			{
-				Brush Fore = Style.GetForeBrush(Inner);
 				Canvas.FillEllipse(Fore, Inner);
-				Fore.Dispose();
-			}
-			else
-			{
-				using (Brush Fore = new SolidBrush(Style.ForegroundColor)) { Canvas.FillEllipse(Fore, Inner); }
 			}
 			int Gap = Size / 4;
 			using (GraphicsPath Path = Art.GetSymbols(MySymbol, new RectangleF(Face.Left + Gap + Size * MyOffset / 100f, Face.Top + Gap, Size - Gap - Gap, Size - Gap - Gap)))

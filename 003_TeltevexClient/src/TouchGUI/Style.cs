@@ -18,8 +18,8 @@ namespace Teltevex.Client.TouchGUI
 	/// <summary>How round buttons are drawn: shaded (Analog) or flat.</summary>
 	public enum ButtonStyles { Analog, Flat }
 
-	/// <summary>Where a button's symbol sits.</summary>
-	public enum ButtonAlignments { Center, Left }
+	/// <summary>Where a round button sits in its bounds.</summary>
+	public enum ButtonAlignments { Left }
 
 	/// <summary>
 	/// The kiosk's look: colours, brushes, sizes that scale with the primary screen, page alignment and
@@ -201,13 +201,18 @@ namespace Teltevex.Client.TouchGUI
 		/// <summary>A shaded brush of the foreground colour over the rectangle.</summary>
 		public static Brush GetForeBrush(int X, int Y, int Width, int Height)
 		{
-			return new LinearGradientBrush(new Rectangle(X, Y - 1, Math.Max(1, Width), Math.Max(1, Height) + 2), Art.Adjust(MyFore, 60), Art.Adjust(MyFore, -40), 90f);
+			return Shade(MyFore, 60, -40, X, Y, Width, Height);
 		}
 
 		/// <summary>A shaded brush of the label colour over the rectangle.</summary>
 		public static Brush GetLabelBrush(Rectangle Bounds)
 		{
-			return new LinearGradientBrush(new Rectangle(Bounds.X, Bounds.Y - 1, Math.Max(1, Bounds.Width), Math.Max(1, Bounds.Height) + 2), Art.Adjust(MyLabel, 50), Art.Adjust(MyLabel, -30), 90f);
+			return Shade(MyLabel, 50, -30, Bounds.X, Bounds.Y, Bounds.Width, Bounds.Height);
+		}
+
+		private static Brush Shade(Color Colour, int Light, int Dark, int X, int Y, int Width, int Height)
+		{
+			return new LinearGradientBrush(new Rectangle(X, Y - 1, Math.Max(1, Width), Math.Max(1, Height) + 2), Art.Adjust(Colour, Light), Art.Adjust(Colour, Dark), 90f);
 		}
 
 		/// <summary>Width of a button's border, in percent of the button; the given default unless the style sets one.</summary>
@@ -279,14 +284,9 @@ namespace Teltevex.Client.TouchGUI
 		public static void PaintBackground(Graphics Canvas, int Width, int Height, bool Plain, bool Dim)
 		{
 			Color Back = Dim ? Art.Adjust(MyBack, -80) : MyBack;
-			Rectangle Area = new Rectangle(0, 0, Math.Max(1, Width), Math.Max(1, Height));
-			if (Plain)
+			using (Brush B = Plain ? new SolidBrush(Back) : Shade(Back, 30, -30, 0, 0, Width, Height))
 			{
-				using (Brush B = new SolidBrush(Back)) { Canvas.FillRectangle(B, Area); }
-			}
-			else
-			{
-				using (Brush B = new LinearGradientBrush(Area, Art.Adjust(Back, 30), Art.Adjust(Back, -30), 90f)) { Canvas.FillRectangle(B, Area); }
+				Canvas.FillRectangle(B, 0, 0, Width, Height);
 			}
 		}
 	}

@@ -35,14 +35,7 @@ namespace Teltevex.Client.TouchGUI
 		public Symbols Symbol
 		{
 			get { return MySymbol; }
-			set
-			{
-				if (MySymbol != value)
-				{
-					MySymbol = value;
-					Invalidate();
-				}
-			}
+			set { MySymbol = value; Invalidate(); }
 		}
 
 		/// <summary>Whether the symbol flashes while the tip shows.</summary>
@@ -79,9 +72,7 @@ namespace Teltevex.Client.TouchGUI
 			Art.FillRoundRectangle(Canvas, Style.AlertBrush, Label, 0.5f);
 			Art.DrawTextInMiddle(Canvas, Language.Parse(Text), Size * 0.4f, Style.AlertTextBrush, new Rectangle(Style.DefaultMargin / 2, Label.Top, Width - Size - Style.DefaultMargin, Label.Height));
 			Rectangle Round = new Rectangle(Width - Size, 0, Size - 1, Size - 1);
-			Brush Fore = Style.GetForeBrush(Round);
-			Canvas.FillEllipse(Fore, Round);
-			Fore.Dispose();
+			using (Brush Fore = Style.GetForeBrush(Round)) { Canvas.FillEllipse(Fore, Round); }
 			if (MyLit || !MyFlash)
 			{
 				using (GraphicsPath Path = Art.GetSymbols(MySymbol, RectangleF.Inflate(Round, -Size / 5f, -Size / 5f)))
