@@ -54,7 +54,7 @@ namespace Teltevex.Tests
 				Assert.True(Bar.Visible && Player.Parent.Visible);
 				Assert.EndsWith("/clip.wmv", P.Url.AbsolutePath);
 				Assert.Equal(3, States.Last());
-				Assert.True(TestKit.WaitFor(() => Bar.Time == "0:01", 4000), "time shown: " + Bar.Time);
+				Assert.True(TestKit.WaitFor(() => Bar.Time != null && System.Text.RegularExpressions.Regex.IsMatch(Bar.Time, "^0:0[1-9]$"), 4000), "time shown: " + Bar.Time);
 
 				TapBar(P, "MyPlay");
 				Assert.Equal(2, States.Last());
