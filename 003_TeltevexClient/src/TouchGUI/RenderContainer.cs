@@ -27,6 +27,13 @@ namespace Teltevex.Client.TouchGUI
 			if (!IsHandleCreated) { base.CreateHandle(); }
 		}
 
+		/// <summary>Redraws the control when it is resized or laid out again, as Windows does for ResizeRedraw (Mono does not).</summary>
+		protected override void OnResize(System.EventArgs e)
+		{
+			base.OnResize(e);
+			Invalidate();
+		}
+
 		/// <summary>The area of the content inside the control.</summary>
 		public Rectangle InnerBounds
 		{
