@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -90,6 +91,26 @@ namespace Teltevex.Tests
 		private bool Shows(string File)
 		{
 			return !MyForm.IsAttractVisible && MyPage.Visible && MyPage.Url != null && MyPage.Url.AbsolutePath.EndsWith(File);
+		}
+
+		/// <summary>Waits until the window itself has drawn the page's button, then touches it.</summary>
+		private void TouchButton()
+		{
+			ButtonElement Button = ((ArrayList)TestKit.Get(MyPage, "Elements")).OfType<ButtonElement>().Single();
+			Assert.True(TestKit.WaitFor(() => !Button.Bounds.IsEmpty), "the page was not drawn");
+			Touch(MyPage, Button.Bounds.X + Button.Bounds.Width / 2, Button.Bounds.Y + Button.Bounds.Height / 2);
+		}
+
+		[Fact]
+		public void PreviousDrawsThePreviousPageWhoseButtonAnswers()
+		{
+			Begin();
+			TouchButton();
+			Assert.True(Shows("second.xml"));
+			PressNav("Previous");
+			Assert.True(Shows("home.xml"));
+			TouchButton();
+			Assert.True(Shows("second.xml"));
 		}
 
 		[Fact]
