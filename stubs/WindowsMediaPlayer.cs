@@ -3,6 +3,8 @@
 // which Mono can't host. It decodes nothing: setting URL moves it through the player's play states
 // (3 playing, 2 paused, 1 stopped), the position runs in real time while playing,
 // and a medium that can't be opened is reported through MediaError and ErrorEvent.
+// A file's length is read with TagLibSharp; when the position reaches it the clip ends (state 1).
+// A file TagLib can't read, or a web stream, has no length and plays until stopped.
 using System;
 using System.Net;
 using System.Windows.Forms;
@@ -56,6 +58,14 @@ namespace WMPLib
 			set
 			{
 				MyURL = value;
+				try
+				{
+					using (TagLib.File Media = TagLib.File.Create(value)) Ctlcontrols.currentItem.duration = Media.Properties.Duration.TotalSeconds;
+				}
+				catch
+				{
+					Ctlcontrols.currentItem.duration = 0;
+				}
 				Ctlcontrols.currentPosition = 0;
 				try
 				{
@@ -87,12 +97,25 @@ namespace WMPLib
 		private int MyState = 0;
 		private double MyPosition = 0;
 		private DateTime MyStart = DateTime.Now;
-		/// <summary>The medium playing; its duration stays 0 (unknown), nothing is decoded.</summary>
+		private Timer MyEnd = new Timer();
+		/// <summary>The medium playing; its duration is the file's length, 0 when unknown.</summary>
 		public readonly WMPMedia currentItem = new WMPMedia();
 
 		internal WMPControls(AxWindowsMediaPlayer NewPlayer)
 		{
 			MyPlayer = NewPlayer;
+			MyEnd.Tick += delegate { stop(); };
+		}
+
+		/// <summary>
+		/// Sets the end of the clip to come when the position reaches its length while playing.
+		/// </summary>
+		private void TimeEnd()
+		{
+			MyEnd.Stop();
+			if (MyState != 3 || currentItem.duration <= 0) return;
+			MyEnd.Interval = Math.Max(1, (int)((currentItem.duration - currentPosition) * 1000));
+			MyEnd.Start();
 		}
 
 		/// <summary>
@@ -101,12 +124,13 @@ namespace WMPLib
 		public double currentPosition
 		{
 			get { return MyPosition + (MyState == 3 ? (DateTime.Now - MyStart).TotalSeconds : 0); }
-			set { MyPosition = value; MyStart = DateTime.Now; }
+			set { MyPosition = value; MyStart = DateTime.Now; TimeEnd(); }
 		}
 
 		private void SetState(int NewState)
 		{
 			MyState = NewState;
+			TimeEnd();
 			MyPlayer.RaisePlayStateChange(NewState);
 		}
 

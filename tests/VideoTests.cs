@@ -14,7 +14,7 @@ using Xunit;
 namespace Teltevex.Tests
 {
 	/// <summary>
-	/// A video element opens the player page with its bar; the bar's buttons reach the player.
+	/// A video element opens the player page with its bar; the bar's buttons reach the player; a clip ends by itself.
 	/// </summary>
 	[Collection("Kiosk")]
 	public class VideoTests
@@ -78,6 +78,14 @@ namespace Teltevex.Tests
 				Assert.False(Bar.Visible);
 				Assert.EndsWith("/video.xml", P.Url.AbsolutePath);
 				Assert.Equal(0, P.HistoryPosition);
+
+				// A clip with a length shows it beside the elapsed time and, when it ends, the page comes back by itself.
+				TapVideo(P, "Short clip");
+				Assert.True(TestKit.WaitFor(() => Bar.Time.EndsWith(" / 0:02"), 2500), "time shown: " + Bar.Time);
+				Assert.True(TestKit.WaitFor(() => !Player.Parent.Visible, 3000));
+				Assert.Equal(1, States.Last());
+				Assert.False(Bar.Visible);
+				Assert.EndsWith("/video.xml", P.Url.AbsolutePath);
 			}
 		}
 	}
