@@ -37,7 +37,8 @@ namespace Teltevex.Client
 		{
 			if (File.Exists(NewUrl)) { return Load(NewUrl); }
 			Uri Address = new Uri(NewUrl);
-			if (Address.IsFile) { return Load(Address.LocalPath); }
+			// A query is no part of a file's name; Mono keeps it in the path of an address resolved against a plain path.
+			if (Address.IsFile) { return Load(Address.LocalPath.Split('?')[0]); }
 			WebRequest Request = WebRequest.Create(Address);
 			Request.Timeout = Timeout;
 			if (NewNoCache) { Request.CachePolicy = new RequestCachePolicy(RequestCacheLevel.NoCacheNoStore); }

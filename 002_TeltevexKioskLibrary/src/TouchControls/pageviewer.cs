@@ -665,6 +665,10 @@ namespace Teltevex.KioskLibrary.TouchControls {
 					PrintDocument doc = new PrintDocument();
 					doc.PrintController = new StandardPrintController();
 					RectangleF r = doc.DefaultPageSettings.PrintableArea;
+					// Mono gives no printable area; its page Bounds leave out the margins, as the print event's MarginBounds do.
+					if (r.IsEmpty) {
+						r = doc.DefaultPageSettings.Bounds;
+					}
 					int m = (int)(r.Width * 0.04f);
 					int w = (int)Math.Round(r.Width) - 1 - m - m;
 					int h = (int)Math.Round(r.Height) - 1 - m - m;
@@ -691,7 +695,14 @@ namespace Teltevex.KioskLibrary.TouchControls {
 			e.Graphics.SmoothingMode = SmoothingMode.AntiAlias;
 			e.Graphics.TextRenderingHint = TextRenderingHint.AntiAlias;
 
+			// Mono places text in points whatever the page unit: points scaled to hundredths of an inch put text, lines and pictures alike.
+			e.Graphics.PageUnit = GraphicsUnit.Point;
+			e.Graphics.ResetTransform();
+			e.Graphics.ScaleTransform(0.72f, 0.72f);
 			RectangleF r = e.PageSettings.PrintableArea;
+			if (r.IsEmpty) {
+				r = e.MarginBounds;
+			}
 			int m = (int)(r.Width * 0.04f);
 			float y = r.Top + m;
 			float w = r.Width - 1 - m - m;
