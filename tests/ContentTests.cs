@@ -186,8 +186,11 @@ namespace Teltevex.Tests
 				P.Tap(((Array)TestKit.Get(Compare, "MyView")).GetValue(1));
 				Assert.Equal("product.xml?Id=1", Path.GetFileName(P.Url.LocalPath) + P.Url.Query);
 				P.Go(F + "compare3.xml");
-				P.Tap(((Array)TestKit.Get(P.Element("CompareElement"), "MyButtons")).GetValue(0));
+				Compare = P.Element("CompareElement");
+				object Table = ((Array)TestKit.Get(Compare, "MyTables")).GetValue(1);
+				P.Tap(((Array)TestKit.Get(Compare, "MyButtons")).GetValue(0));
 				Assert.Equal(new long[] { 1 }, Products.Compare.Select(X => X.Id));
+				Assert.Equal(new[] { Table, null }, ((Array)TestKit.Get(Compare, "MyTables")).Cast<object>().Take(2));
 
 				// A product the catalogue lacks leaves the page up without its product part.
 				File.WriteAllText(F + "missing.xml", File.ReadAllText(F + "product.xml").Replace("id=\"1\"", "id=\"99\""));
@@ -228,11 +231,17 @@ namespace Teltevex.Tests
 			{
 				string F = Copy();
 				Server.Pages["categories.xml"] = File.ReadAllText(F + "categories.xml");
-				Server.Pages["products.txt"] = File.ReadAllText(F + "products.txt");
+				string Png = new Uri(TestKit.Data("draw", "red.png")).AbsoluteUri;
+				Server.Pages["products.txt"] = File.ReadAllText(F + "products.txt").Replace("\n", "^" + Png + "\n").Replace("Value^" + Png, "Value^Image_Name");
 				using (TestPage P = Open(Server.Root + "categories.xml"))
 				{
-					ProductDatabase Products = (ProductDatabase)TestKit.Get(P.Element("CategoriesElement"), "MyProducts");
-					Assert.True(TestKit.WaitFor(() => Products.Count == 9));
+					// The first visit shows the categories and their total once the download ends, then their pictures.
+					object Categories = P.Element("CategoriesElement");
+					ProductDatabase Products = (ProductDatabase)TestKit.Get(Categories, "MyProducts");
+					Assert.True(TestKit.WaitFor(() => (int)TestKit.Get(Categories, "MyCount") == 9));
+					Assert.Equal(2, ((IList)TestKit.Get(Categories, "Categories")).Count);
+					Point Tile = FirstTile(Categories);
+					Assert.True(TestKit.WaitFor(() => { using (Bitmap B = P.Paint()) { return B.GetPixel(Tile.X, Tile.Y) == Color.FromArgb(200, 30, 30); } }));
 					Assert.True(File.Exists(AppSettings.ContentFolder + "ProductCache/Products__products.txt"));
 
 					// A catalogue loaded again (the next day, or after a restart) comes from the cache, not the server.
@@ -261,11 +270,18 @@ namespace Teltevex.Tests
 			using (LocalServer Server = new LocalServer())
 			{
 				string F = Copy();
-				Func<double, string> Ago = Minutes => DateTime.UtcNow.AddMinutes(-Minutes).ToString("ddd, dd MMM yyyy HH:mm:ss +0000", CultureInfo.InvariantCulture);
+				Func<double, string> Ago = Minutes => DateTime.UtcNow.AddMinutes(-Minutes).ToString("ddd, dd MMM yyyy HH:mm:ss 'GMT'", CultureInfo.InvariantCulture);
 				Server.Pages["news.xml"] = File.ReadAllText(F + "news.xml").Replace("OLDER", Ago(125)).Replace("FRESH", Ago(5.1));
 				Server.Pages["rss.xml"] = File.ReadAllText(F + "rss.xml");
 				Server.Pages["bad.xml"] = Server.Pages["rss.xml"].Replace("news.xml", "gone.xml");
-				using (TestPage P = Open(Server.Root + "rss.xml"))
+				// The ages are the same whatever the machine's time zone.
+				string Zone = Environment.GetEnvironmentVariable("TZ");
+				Environment.SetEnvironmentVariable("TZ", "Europe/Berlin");
+				TimeZoneInfo.ClearCachedData();
+				TestPage Page;
+				try { Page = Open(Server.Root + "rss.xml"); }
+				finally { Environment.SetEnvironmentVariable("TZ", Zone); TimeZoneInfo.ClearCachedData(); }
+				using (TestPage P = Page)
 				{
 					ArrayList Stories = (ArrayList)TestKit.Get(P.Element("RSSElement"), "Elements");
 					Assert.Equal(new[] { "Fresh story", "5 minutes ago", "Older story", "2 hours ago" },

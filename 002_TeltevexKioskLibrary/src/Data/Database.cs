@@ -288,14 +288,16 @@ namespace Teltevex.KioskLibrary.Data {
 	        Console.WriteLine("Download Images");
 
 	        int i=0;
+	        bool Fetched = false;
 	        while (i<MyProducts.Count) {
                 try {
 		            if (String.IsNullOrEmpty(MyProducts[i].ImageName) == false) {
-			            string ImageFile = this.ImageDir + Path.GetFileName(MyProducts[i].ImageName);
+			            string ImageFile = (this.ImageDir + Path.GetFileName(MyProducts[i].ImageName)).Replace('\\', Path.DirectorySeparatorChar);
 			            // An image is fetched only when it is missing or older than thirty days,
 			            // so each tick after the first mostly just checks file dates.
 			            if (File.Exists(ImageFile) == false || (DateTime.Now - new FileInfo(ImageFile).LastWriteTime).TotalDays > 30.0) {
 				            Console.WriteLine(i + ". " + MyProducts[i].ImageName);
+				            Fetched = true;
 				            WebRequest myRequest = null;
 				            myRequest = WebRequest.Create(MyProducts[i].ImageName);
 			                myRequest.Timeout = 100000;
@@ -395,6 +397,8 @@ namespace Teltevex.KioskLibrary.Data {
 
 	        Console.WriteLine("Download Complete.");
 	        this.Busy = false;
+	        // OnDownloaded fires again once pictures were fetched, so they are shown.
+	        if (Fetched == true && OnDownloaded != null) { OnDownloaded(); }
         }
 
         public int Count { get { return MyProducts.Count; } }

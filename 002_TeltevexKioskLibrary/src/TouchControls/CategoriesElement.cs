@@ -105,6 +105,7 @@ namespace Teltevex.KioskLibrary.TouchControls
                 // Without a src attribute MyProducts and MyCategories stay null and the warning
                 // icon is shown instead of the grid.
                 MyProducts = ProductDatabases.Get(NewPage.Url, MySrc, MyType);
+                MyProducts.OnDownloaded += new VEmpty(MyProducts_OnDownloaded);
                 // Reset is called before categories are read and before any search is added below.
                 MyProducts.Reset();
                 MyCategories = MyProducts.GetCategories();
@@ -235,7 +236,25 @@ namespace Teltevex.KioskLibrary.TouchControls
 
         public void Dispose()
         {
+            if (MyProducts != null)
+            {
+                MyProducts.OnDownloaded -= new VEmpty(MyProducts_OnDownloaded);
+            }
+        }
 
+        /// <summary>
+        /// A catalogue downloaded on its own thread is shown once it has loaded: the categories are
+        /// read again and the page redrawn on the page's thread.
+        /// </summary>
+        void MyProducts_OnDownloaded()
+        {
+            if (OwnerPage.InvokeRequired)
+            {
+                OwnerPage.BeginInvoke(new VEmpty(MyProducts_OnDownloaded));
+                return;
+            }
+            Categories = MyProducts.GetCategories();
+            OwnerPage.Refresh();
         }
 
         public Size Measure(Graphics Canvas, int Wide, int High, bool IsPrinter)

@@ -290,14 +290,16 @@ namespace Teltevex.KioskLibrary.TouchControls
 		}
 
 		/// <summary>
-		/// Removing a product shifts later products left; Arrange then moves the Menu label to the
-		/// new first empty slot.
+		/// Removing a product shifts later products left, each with its table; Arrange then moves the
+		/// Menu label to the new first empty slot.
 		/// </summary>
 		void Clear1()
 		{
 			if ( MyProducts.Compare.Count > 0 )
 			{
 				MyProducts.Compare.RemoveAt(0);
+				System.Array.Copy( MyTables, 1, MyTables, 0, 3 );
+				MyTables[3] = null;
 				Arrange();
 				OwnerPage.Invalidate();
 			}
@@ -308,6 +310,8 @@ namespace Teltevex.KioskLibrary.TouchControls
 			if ( MyProducts.Compare.Count > 1 )
 			{
 				MyProducts.Compare.RemoveAt(1);
+				System.Array.Copy( MyTables, 2, MyTables, 1, 2 );
+				MyTables[3] = null;
 				Arrange();
 				OwnerPage.Invalidate();
 			}
@@ -318,6 +322,8 @@ namespace Teltevex.KioskLibrary.TouchControls
 			if ( MyProducts.Compare.Count > 2 )
 			{
 				MyProducts.Compare.RemoveAt(2);
+				System.Array.Copy( MyTables, 3, MyTables, 2, 1 );
+				MyTables[3] = null;
 				Arrange();
 				OwnerPage.Invalidate();
 			}
@@ -328,6 +334,7 @@ namespace Teltevex.KioskLibrary.TouchControls
 			if ( MyProducts.Compare.Count > 3 )
 			{
 				MyProducts.Compare.RemoveAt(3);
+				MyTables[3] = null;
 				Arrange();
 				OwnerPage.Invalidate();
 			}

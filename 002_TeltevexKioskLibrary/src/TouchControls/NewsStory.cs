@@ -36,14 +36,14 @@ namespace Teltevex.KioskLibrary.TouchControls
                         try { 
                             string Date = Node.InnerText.ToLower();
                             // A trailing space plus three letters, such as a zone name, is cut off
-                            // so only the date and time are parsed. If parsing fails, PubDate
-                            // keeps its default value.
+                            // so only the date and time are parsed, read as GMT and shown in local
+                            // time. If parsing fails, PubDate keeps its default value.
                             if (Date != null && Date.Length > 4 && Char.IsLetter(Date[Date.Length - 1])
                                 && Char.IsLetter(Date[Date.Length - 2]) && Char.IsLetter(Date[Date.Length - 3]) && Date[Date.Length - 4] == ' ')
                             {
                                 Date = Date.Substring(0, Date.Length - 4);
                             }
-                            PubDate = DateTime.Parse(Date);
+                            PubDate = DateTime.Parse(Date, null, System.Globalization.DateTimeStyles.AssumeUniversal);
                         }
                         catch { }
                         break;

@@ -73,6 +73,7 @@ namespace Teltevex.KioskLibrary.TouchControls
             {
                 MySrc = NewNode.Attributes["src"].Value;
                 MyProducts = ProductDatabases.Get(NewPage.Url, MySrc, MyType);
+                MyProducts.OnDownloaded += new VEmpty(MyProducts_OnDownloaded);
                 // A null search is always added when a source is given. The search attribute, if
                 // present, adds its own search after it.
                 MyProducts.AddSearch(null);
@@ -270,6 +271,25 @@ namespace Teltevex.KioskLibrary.TouchControls
 
         public void Dispose()
         {
+            if (MyProducts != null)
+            {
+                MyProducts.OnDownloaded -= new VEmpty(MyProducts_OnDownloaded);
+            }
+        }
+
+        /// <summary>
+        /// A catalogue downloaded on its own thread is shown once it has loaded, on the page's thread.
+        /// </summary>
+        void MyProducts_OnDownloaded()
+        {
+            if (OwnerPage.InvokeRequired)
+            {
+                OwnerPage.BeginInvoke(new VEmpty(MyProducts_OnDownloaded));
+                return;
+            }
+            FilterList = MyProducts.GetFilters(Category, SubCategory);
+            Items = MyProducts.GetProducts(Category, SubCategory);
+            OwnerPage.Refresh();
         }
 
         public Size Measure(System.Drawing.Graphics Canvas, int Wide, int High, bool IsPrinter)

@@ -77,6 +77,7 @@ namespace Teltevex.KioskLibrary.TouchControls {
 				// The database is only looked up when src is given; without it MyProducts stays
 				// null and the element shows the ProductsInvalid warning instead of tiles.
 				MyProducts = ProductDatabases.Get(NewPage.Url, MySrc, MyType);
+				MyProducts.OnDownloaded += new Client.GUI.ThreadSafe.VEmpty(MyProducts_OnDownloaded);
 				MyProducts.Reset();
 			}
 
@@ -161,6 +162,19 @@ namespace Teltevex.KioskLibrary.TouchControls {
 		}
 
 		public void Dispose() {
+			if (MyProducts != null) MyProducts.OnDownloaded -= new Client.GUI.ThreadSafe.VEmpty(MyProducts_OnDownloaded);
+		}
+
+		/// <summary>
+		/// A catalogue downloaded on its own thread is shown once it has loaded, on the page's thread.
+		/// </summary>
+		void MyProducts_OnDownloaded() {
+			if (OwnerPage.InvokeRequired) {
+				OwnerPage.BeginInvoke(new Client.GUI.ThreadSafe.VEmpty(MyProducts_OnDownloaded));
+				return;
+			}
+			Categories = MyProducts.GetSubCategories(Category);
+			OwnerPage.Refresh();
 		}
 
 		public Size Measure(Graphics Canvas, int Wide, int High, bool IsPrinter) {
