@@ -147,6 +147,7 @@ namespace Teltevex.Tests
 			string F = Copy();
 			using (TestPage P = Open(F + "categories.xml"))
 			{
+				Assert.True((int)TestKit.Get(P.Element("CategoriesElement"), "MyCount") > 0);
 				P.Tap(FirstTile(P.Element("CategoriesElement")));
 				Assert.Equal("sub.xml?Category=Kitchen", Path.GetFileName(P.Url.LocalPath) + P.Url.Query);
 				P.Tap(FirstTile(P.Element("SubCategoriesElement")));

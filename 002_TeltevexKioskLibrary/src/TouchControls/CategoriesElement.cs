@@ -108,7 +108,7 @@ namespace Teltevex.KioskLibrary.TouchControls
                 MyProducts.OnDownloaded += new VEmpty(MyProducts_OnDownloaded);
                 // Reset is called before categories are read and before any search is added below.
                 MyProducts.Reset();
-                MyCategories = MyProducts.GetCategories();
+                Categories = MyProducts.GetCategories();
             }
 
             if (NewNode.Attributes["search"] != null)
