@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# Builds every part and runs the xunit tests under Xvfb with Mono; the last line counts them.
+# Builds every part and runs the xunit tests under Xvfb (with the openbox window manager) with Mono; the last line counts them.
 # The printer tests run in a process of their own: every page viewer of a process watches the printer.
 set -uo pipefail
 cd "$(dirname "$0")"
@@ -8,7 +8,7 @@ export MONO_IOMAP=all XDG_CONFIG_HOME="$(mktemp -d)"
 log=$(mktemp)
 rc=0
 for run in "-noclass Teltevex.Tests.PrintTests" "-class Teltevex.Tests.PrintTests"; do
-	timeout 1200 xvfb-run -a mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe \
+	timeout 1200 xvfb-run -a bash -c 'openbox >/dev/null 2>&1 & exec mono "$@"' mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe \
 		tests/bin/Debug/net48/Teltevex.Tests.dll -noshadow -noappdomain $run "$@" | tee -a "$log"
 	[ "${PIPESTATUS[0]}" = 0 ] || rc=1
 done

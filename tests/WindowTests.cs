@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Teltevex.Client;
 using Teltevex.Client.GUI;
@@ -37,25 +36,6 @@ namespace Teltevex.Tests
 		{
 			AppSettings.Timeout = 0;
 			MyForm.Dispose();
-		}
-
-		[DllImport("libX11")] private static extern IntPtr XOpenDisplay(IntPtr Name);
-		[DllImport("libX11")] private static extern IntPtr XDefaultRootWindow(IntPtr Display);
-		[DllImport("libX11")] private static extern IntPtr XInternAtom(IntPtr Display, string Name, bool OnlyIfExists);
-		[DllImport("libX11")] private static extern int XChangeProperty(IntPtr Display, IntPtr Window, IntPtr Property, IntPtr Type, int Format, int Mode, ref IntPtr Data, int Count);
-		[DllImport("libX11")] private static extern int XCloseDisplay(IntPtr Display);
-
-		/// <summary>
-		/// Xvfb runs no window manager, so nothing marks the kiosk window active and SendKeys finds no
-		/// target: this says what a window manager would (_NET_ACTIVE_WINDOW on the root window).
-		/// </summary>
-		private static void MarkActive(Form Window)
-		{
-			IntPtr Display = XOpenDisplay(IntPtr.Zero);
-			IntPtr Handle = Window.Handle;
-			XChangeProperty(Display, XDefaultRootWindow(Display), XInternAtom(Display, "_NET_ACTIVE_WINDOW", false), (IntPtr)33, 32, 0, ref Handle, 1);
-			XCloseDisplay(Display);
-			TestKit.WaitFor(() => Form.ActiveForm == Window, 1000);
 		}
 
 		/// <summary>A touch on a control, as the touch screen gives it.</summary>
@@ -128,7 +108,6 @@ namespace Teltevex.Tests
 		public void KeyboardShowsOnInputPageAndTypesIntoTheField()
 		{
 			MyForm.ShowPage(Pages + "input.xml", true);
-			MarkActive(MyForm);
 			Keyboard Board = MyForm.Controls.OfType<Keyboard>().Single();
 			Assert.True(Board.Visible);
 			Press(Board, "h");
