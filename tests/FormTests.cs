@@ -29,10 +29,10 @@ namespace Teltevex.Tests
 		}
 
 		/// <summary>A touch on a control.</summary>
-		private static void Touch(Control Target)
+		private static void Touch(Control Target, bool Pump = true)
 		{
 			typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Target, new object[] { EventArgs.Empty });
-			Application.DoEvents();
+			if (Pump) { Application.DoEvents(); }
 		}
 
 		private static Control Find(Control Parent, string Name)
@@ -40,12 +40,13 @@ namespace Teltevex.Tests
 			return Parent.Controls.Find(Name, true).FirstOrDefault();
 		}
 
-		private static void EnterPin(Form Kiosk, string Pin)
+		/// <summary>Enters the PIN on the pad; without Pump the OK leaves its messages to the loop that runs.</summary>
+		private static void EnterPin(Form Kiosk, string Pin, bool Pump = true)
 		{
 			Touch(Find(Kiosk, "PinCorner"));
 			foreach (char Digit in Pin + "K")
 			{
-				Touch(Find(Kiosk, Digit == 'K' ? "PinOK" : "Pin" + Digit));
+				Touch(Find(Kiosk, Digit == 'K' ? "PinOK" : "Pin" + Digit), Pump || Digit != 'K');
 			}
 		}
 
@@ -68,23 +69,37 @@ namespace Teltevex.Tests
 			return Seen;
 		}
 
+		/// <summary>
+		/// Runs the kiosk's loop as Main does, doing Step once in it; false when closing the kiosk did not end
+		/// the loop and it had to be ended after 30 seconds.
+		/// </summary>
+		private static bool Run(Form Kiosk, Action Step)
+		{
+			bool Ended = true;
+			Timer Go = new Timer { Interval = 100 }, Guard = new Timer { Interval = 30000 };
+			Go.Tick += delegate { Go.Dispose(); Step(); };
+			Guard.Tick += delegate { Guard.Dispose(); Ended = false; Application.ExitThread(); };
+			Go.Start();
+			Guard.Start();
+			Application.Run(Kiosk);
+			Guard.Dispose();
+			return Ended;
+		}
+
 		[Fact]
-		public void RightPinOpensControlPanelWhoseButtonsCarryOutTheMenuWrongPinDoesNothing()
+		public void RightPinOpensControlPanelWhoseQuitEndsTheRunWrongPinDoesNothing()
 		{
 			string Pin = AppSettings.Pin;
 			AppSettings.Pin = "2468";
 			using (KioskForm Kiosk = TestKit.StartKiosk<KioskForm>())
 			{
-				string[] Panel = Answer("Control Panel", P => Touch(P.Controls.OfType<Button>().Single(B => B.Text == "About")));
-				string[] About = Answer("About");
+				string[] Panel = Answer("Control Panel", P => Touch(P.Controls.OfType<Button>().Single(B => B.Text == "Quit")));
 				EnterPin(Kiosk, "1111");
 				TestKit.WaitFor(() => false, 300);
 				Assert.Null(Panel[0]);
-				EnterPin(Kiosk, "2468");
-				Assert.True(TestKit.WaitFor(() => About[0] != null));
-				Assert.Contains("Preferences", Panel[0]);
-				Assert.Contains("Version", About[0]);
+				Assert.True(Run(Kiosk, () => EnterPin(Kiosk, "2468", false)));
 				AppSettings.Pin = Pin;
+				Assert.Contains("Preferences", Panel[0]);
 			}
 		}
 
@@ -103,9 +118,15 @@ namespace Teltevex.Tests
 				AppSettings.Timeout = 0;
 				AppSettings.Name = Name;
 
-				Answer("Styles", S => { Assert.NotNull(Find(S, "HorizontalPageAlignment")); Find(S, "BackgroundColor").Text = "#102030"; Touch(Find(S, "OK")); });
+				// On a first start (no Style.txt) the dialog shows the defaults, and OK keeps them.
+				File.Delete(AppSettings.ContentFolder + "Style.txt");
+				typeof(Teltevex.Client.TouchGUI.Style).GetMethod("Load", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+				string Shown = null;
+				Answer("Styles", S => { Shown = Find(S, "BackgroundColor").Text + " " + Find(S, "HorizontalPageAlignment").Text + " " + Find(S, "FillPage").Text; Find(S, "BackgroundColor").Text = "#102030"; Touch(Find(S, "OK")); });
 				Item("Styles").PerformClick();
+				Assert.Equal("#28384A Center False", Shown);
 				Assert.Equal(Color.FromArgb(0x10, 0x20, 0x30), Teltevex.Client.TouchGUI.Style.BackgroundColor);
+				Assert.Equal("Center False False", Teltevex.Client.TouchGUI.Style.HorizontalPageAlignment + " " + Teltevex.Client.TouchGUI.Style.FillPage + " " + Teltevex.Client.TouchGUI.Style.ReversePageDragArrows);
 				Teltevex.Client.TouchGUI.Style.Save(Styles);
 
 				foreach (string[] Told in new[] { new[] { "License", "License", "not licensed" }, new[] { "About", "About", "Version" }, new[] { "Check For Updates", "Updates", "update service" }, new[] { "Help", "Help", "PIN" } })
@@ -165,20 +186,54 @@ namespace Teltevex.Tests
 		}
 
 		[Fact]
-		public void StartEndsAtTheLicenceCheck()
+		public void FirstStartNoteShowsAboveTheKiosk()
+		{
+			File.Delete(AppSettings.ContentFolder + "Once.txt");
+			// The note waits for the kiosk window, then is seen: the screen under its text shows its colour, not the kiosk's.
+			OnceForm.Show(null, false, false);
+			Assert.DoesNotContain(Application.OpenForms.OfType<ErrorForm>(), Note => Note.Visible);
+			using (KioskForm Kiosk = TestKit.StartKiosk<KioskForm>())
+			using (Bitmap Screen = new Bitmap(1, 1))
+			using (Graphics Shot = Graphics.FromImage(Screen))
+			{
+				bool Seen = false;
+				Assert.True(Run(Kiosk, () =>
+				{
+					Seen = TestKit.WaitFor(() => Application.OpenForms.OfType<ErrorForm>().Any(Note =>
+					{
+						Shot.CopyFromScreen(Note.PointToScreen(new Point(300, 215)), Point.Empty, Screen.Size);
+						return Note.Visible && Screen.GetPixel(0, 0).ToArgb() == Note.BackColor.ToArgb();
+					}));
+					foreach (ErrorForm Note in Application.OpenForms.OfType<ErrorForm>().ToArray()) { Note.Close(); }
+					Kiosk.Close();
+				}));
+				Assert.True(Seen);
+			}
+		}
+
+		[Fact]
+		public void ASecondStartClosesTheFirstAndEndsAtTheLicenceCheck()
 		{
 			string Exe = Path.GetFullPath(Path.Combine(TestKit.Folder, "../../../../001_TeltevexKiosk/bin/Debug/net48/TeltevexKiosk.exe"));
 			Assert.True(File.Exists(Exe), Exe);
 			ProcessStartInfo Start = new ProcessStartInfo("mono", "\"" + Exe + "\"") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
 			Start.EnvironmentVariables["MONO_IOMAP"] = "all";
-			using (Process Kiosk = Process.Start(Start))
+			using (Process First = Process.Start(Start))
 			{
-				var Error = Kiosk.StandardError.ReadToEndAsync();
-				Kiosk.StandardOutput.ReadToEndAsync();
-				bool Ended = Kiosk.WaitForExit(60000);
-				if (!Ended) { Kiosk.Kill(); }
-				Assert.True(Ended);
-				Assert.Contains("not licensed", Error.Result);
+				// The first waits at its licence window (a few seconds) when the second starts.
+				First.StandardOutput.ReadToEndAsync();
+				while (!(First.StandardError.ReadLine() ?? "not licensed").Contains("not licensed")) { }
+				using (Process Kiosk = Process.Start(Start))
+				{
+					var Error = Kiosk.StandardError.ReadToEndAsync();
+					Kiosk.StandardOutput.ReadToEndAsync();
+					bool Ended = Kiosk.WaitForExit(60000);
+					if (!Ended) { Kiosk.Kill(); }
+					Assert.True(Ended);
+					Assert.Contains("not licensed", Error.Result);
+				}
+				Assert.True(First.WaitForExit(10000));
+				Assert.NotEqual(0, First.ExitCode);
 			}
 		}
 	}

@@ -125,16 +125,19 @@ namespace Teltevex.Client
 		}
 
 		/// <summary>
-		/// Closes the other running instances of this program (same process name) or windows with the title.
+		/// Closes the other running instances of this program (same process name, or under Mono a process that
+		/// has this program's file loaded, as /proc tells) or windows with the title.
 		/// </summary>
 		public static void CloseOld(string NewTitle)
 		{
 			Process Me = Process.GetCurrentProcess();
+			string Exe = System.Reflection.Assembly.GetEntryAssembly().Location;
 			foreach (Process Old in Process.GetProcesses())
 			{
 				try
 				{
-					if (Old.Id != Me.Id && (Old.ProcessName == Me.ProcessName || Old.MainWindowTitle == NewTitle))
+					string Maps = "/proc/" + Old.Id + "/maps";
+					if (Old.Id != Me.Id && (Old.ProcessName == Me.ProcessName || Old.MainWindowTitle == NewTitle || (File.Exists(Maps) && File.ReadAllText(Maps).Contains(Exe))))
 					{
 						if (!Old.CloseMainWindow() || !Old.WaitForExit(5000)) { Old.Kill(); }
 					}

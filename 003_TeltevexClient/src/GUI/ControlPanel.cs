@@ -50,15 +50,19 @@ namespace Teltevex.Client.GUI
 			}
 		}
 
-		protected override void OnFormClosed(FormClosedEventArgs e)
+		/// <summary>
+		/// Shows the panel and, once it is gone, carries out the item pressed (in the caller's loop, so Quit ends the program).
+		/// </summary>
+		public new DialogResult ShowDialog()
 		{
-			base.OnFormClosed(e);
+			DialogResult Result = base.ShowDialog();
 			MenuItem Chosen = MyChosen;
 			MyChosen = null;
 			if (Chosen != null)
 			{
 				Chosen.PerformClick();
 			}
+			return Result;
 		}
 
 		private void Build()

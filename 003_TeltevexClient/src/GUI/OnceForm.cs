@@ -12,7 +12,8 @@ namespace Teltevex.Client.GUI
 	{
 		/// <summary>
 		/// Shows the note if it was never shown (or always when NewAlways); it closes by itself after some
-		/// seconds. With NewWait the call returns when it has closed.
+		/// seconds. With NewWait the call returns when it has closed; without, it shows once the message loop
+		/// runs, above the kiosk window that loop shows.
 		/// </summary>
 		public static void Show(Icon NewIcon, Boolean NewAlways, Boolean NewWait)
 		{
@@ -33,7 +34,9 @@ namespace Teltevex.Client.GUI
 			else
 			{
 				Note.FormClosed += delegate { Note.Dispose(); };
-				Note.Show();
+				EventHandler Later = null;
+				Later = delegate { Application.Idle -= Later; Note.Show(); };
+				Application.Idle += Later;
 			}
 		}
 

@@ -73,6 +73,11 @@ namespace Teltevex.Client.TouchGUI
 			lock (MyValues)
 			{
 				MyValues.Clear();
+				if (!File.Exists(MyFile))
+				{
+					try { File.WriteAllText(MyFile, "BackgroundColor=#28384A\nForegroundColor=#1E64B4\nMenuColor=#FFFFFF\nMenuOpacity=225\nTextColor=#202020\nLabelColor=#E07B10\nButtonStyle=Analog\nFillPage=False\nHorizontalPageAlignment=Center\nVerticalPageAlignment=Top\nPageDragFriction=50\nPageDragBounce=50\nPageDragSensitivity=50\nReversePageDragArrows=False\nLogo=\n", Encoding.UTF8); }
+					catch { }
+				}
 				if (File.Exists(MyFile))
 				{
 					foreach (string Line in File.ReadAllLines(MyFile, Encoding.UTF8))
@@ -80,11 +85,6 @@ namespace Teltevex.Client.TouchGUI
 						int Index = Line.IndexOf('=');
 						if (Index > 0) { MyValues[Line.Substring(0, Index).Trim()] = Line.Substring(Index + 1).Trim(); }
 					}
-				}
-				else
-				{
-					try { File.WriteAllText(MyFile, "BackgroundColor=#28384A\nForegroundColor=#1E64B4\nMenuColor=#FFFFFF\nMenuOpacity=225\nTextColor=#202020\nLabelColor=#E07B10\nButtonStyle=Analog\nFillPage=False\nHorizontalPageAlignment=Center\nVerticalPageAlignment=Top\nPageDragFriction=50\nPageDragBounce=50\nPageDragSensitivity=50\nReversePageDragArrows=False\nLogo=\n", Encoding.UTF8); }
-					catch { }
 				}
 				Rectangle Screen = Display.GetPrimaryDisplay().Bounds;
 				int Unit = Math.Max(240, Math.Min(Screen.Width, Screen.Height));
