@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading;
 using Teltevex.Client;
 using Teltevex.Client.User;
@@ -29,7 +30,7 @@ namespace Teltevex.Tests
 			KioskClient.Count("Page", "Home");
 			KioskClient.Count("Page", "Home");
 			KioskClient.Count("Search");
-			KioskClient.SendReports();
+			Assert.True(TestKit.WaitFor(() => User.Reports.Count > 0));
 			KioskClient.SendReports();
 			Assert.Single(User.Reports);
 			Assert.Contains("<count group=\"Page\" value=\"Home\">2</count>", User.Reports[0]);
@@ -40,6 +41,28 @@ namespace Teltevex.Tests
 			KioskClient.Stop();
 			Assert.False(User.IsLoggedIn);
 			KioskClient.Stop();
+		}
+
+		[DllImport("libX11")] private static extern IntPtr XOpenDisplay(IntPtr Name);
+		[DllImport("libX11")] private static extern int XGetScreenSaver(IntPtr Display, out int Timeout, out int Interval, out int Blanking, out int Exposures);
+
+		/// <summary>The X screen saver's timeout, in seconds (0: off).</summary>
+		private static int SaverTimeout()
+		{
+			int Timeout, Other;
+			XGetScreenSaver(XOpenDisplay(IntPtr.Zero), out Timeout, out Other, out Other, out Other);
+			return Timeout;
+		}
+
+		[Fact]
+		public void SleepKeepsTheScreenSaverOffAndThenGivesItBack()
+		{
+			int Before = SaverTimeout();
+			Assert.NotEqual(0, Before);
+			Teltevex.Client.GUI.Utilities.Sleep.On = true;
+			Assert.Equal(0, SaverTimeout());
+			Teltevex.Client.GUI.Utilities.Sleep.On = false;
+			Assert.Equal(Before, SaverTimeout());
 		}
 
 		[Fact]

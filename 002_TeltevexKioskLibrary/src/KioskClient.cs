@@ -78,6 +78,7 @@ namespace Teltevex.KioskLibrary
 		{
 			if (User.IsLoggedIn)
 			{
+				Reports.SendReports();
 			}
 		}
 		public static void AddError(string NewTitle, string NewDetails, bool NewImportant)
