@@ -28,6 +28,7 @@ namespace Teltevex.Client.GUI
 			OK.Name = "OK";
 			OK.Text = "OK";
 			OK.DialogResult = DialogResult.OK;
+			OK.Click += delegate { Close(); };
 			OK.SetBounds(452, 220, 136, 48);
 			Label Message = new Label();
 			Message.Name = "Message";
