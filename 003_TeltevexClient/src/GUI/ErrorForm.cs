@@ -27,7 +27,6 @@ namespace Teltevex.Client.GUI
 			Button OK = new Button();
 			OK.Name = "OK";
 			OK.Text = "OK";
-			OK.DialogResult = DialogResult.OK;
 			OK.Click += delegate { Close(); };
 			OK.SetBounds(452, 220, 136, 48);
 			Label Message = new Label();
