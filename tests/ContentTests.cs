@@ -167,6 +167,43 @@ namespace Teltevex.Tests
 
 				P.Tap(FirstTile(List));
 				Assert.Equal("product.xml?Id=1", Path.GetFileName(P.Url.LocalPath) + P.Url.Query);
+
+				// A list with no source shows its warning, and Previous leaves it.
+				File.WriteAllText(F + "nosrc.xml", "<kiosk><productlist category=\"Kitchen\" subcategory=\"Fridges\" /></kiosk>");
+				P.Go(F + "nosrc.xml");
+				P.GoBack();
+				Assert.Equal("product.xml", Path.GetFileName(P.Url.LocalPath));
+			}
+		}
+
+		[Fact]
+		public void FiltersGroupPricesIntoRangesThatHoldEveryValue()
+		{
+			Func<double[], Filter> Prices = Values =>
+			{
+				Filter Made = new Filter("Price", FilterTypes.FilterMoney);
+				foreach (double Value in Values) { Made.AddValue(Value); }
+				return Made;
+			};
+			// A smallest price that rounds up in single precision still lands in the first range.
+			Assert.Equal(new[] { 1, 2, 1 }, Prices(new[] { 999999.99, 1000500, 1001000, 1002000 }).GetItems(3).Select(Group => Group.Length));
+			// Prices in the millions get ranges wider than the largest step, not ranges one pound wide.
+			Assert.Equal(new[] { 2, 1, 1 }, Prices(new double[] { 1000000, 2500000, 4000000, 9000000 }).GetItems(3).Select(Group => Group.Length));
+			Assert.Equal("Price = ", Prices(new double[0]).ToString(3));
+		}
+
+		[Fact]
+		public void CatalogueTakesRowsWithEmptyNumbersNoModelAndABadCode()
+		{
+			string F = Copy();
+			File.WriteAllText(F + "products.txt", "Stock_Code^Brand^Description^Category^Sub_Category^Selling_Price^Stock_On_Order^Vat_Rate^EAN\n"
+				+ "F100^Frosta^Tall fridge^Kitchen^Fridges^279.99^^^50123X5678900\nF200^Frosta^Slim fridge^Kitchen^Fridges^299.99^3^17.5^96385074\n");
+			using (TestPage P = Open(F + "product.xml"))
+			{
+				Assert.Equal(2, ((ProductDatabase)TestKit.Get(P.Element("ProductElement"), "MyProducts")).Count);
+				Assert.Equal(new Size(0, 0), TestKit.Get(TestKit.Get(P.Element("ProductElement"), "MyBarcode"), "Size"));
+				P.Go(F + "compare.xml");
+				Assert.Null(TestKit.Get(P.Element("CompareElement"), "Error"));
 			}
 		}
 
@@ -175,6 +212,13 @@ namespace Teltevex.Tests
 		{
 			string F = Copy();
 			File.WriteAllText(F + "compare3.xml", File.ReadAllText(F + "compare.xml").Replace("id=\"1\"", "id=\"3\""));
+			// On a narrow page the buttons start on the product.
+			using (TestPage Narrow = Open(F + "product.xml"))
+			{
+				Rectangle Product = (Rectangle)TestKit.Get(Narrow.Element("ProductElement"), "Bounds");
+				Assert.True(Product.Contains((Rectangle)TestKit.Get(TestKit.Get(Narrow.Element("ProductElement"), "MyPrint"), "Bounds")));
+				Assert.True(Product.Contains(((Rectangle)TestKit.Get(TestKit.Get(Narrow.Element("ProductElement"), "MyCompare"), "Bounds")).Location));
+			}
 			using (TestPage P = Open(F + "product.xml", 800))
 			{
 				P.Tap(TestKit.Get(P.Element("ProductElement"), "MyCompare"));
@@ -197,6 +241,16 @@ namespace Teltevex.Tests
 				File.WriteAllText(F + "missing.xml", File.ReadAllText(F + "product.xml").Replace("id=\"1\"", "id=\"99\""));
 				P.Go(F + "missing.xml");
 				Assert.Null(TestKit.Get(P.Element("ProductElement"), "Product"));
+
+				// A compare page with an id the catalogue lacks, or with no id or no source, shows a
+				// page that takes a touch.
+				File.WriteAllText(F + "compare99.xml", File.ReadAllText(F + "compare.xml").Replace("id=\"1\"", "id=\"99\""));
+				P.Go(F + "compare99.xml");
+				Assert.Equal(new long[] { 1 }, Products.Compare.Select(X => X.Id));
+				File.WriteAllText(F + "noid.xml", "<kiosk><compare src=\"products.txt\" /><compare /></kiosk>");
+				P.Go(F + "noid.xml");
+				P.Tap(P.Element("CompareElement"));
+				Assert.NotNull(TestKit.Get(P.Element("CompareElement"), "Error"));
 			}
 		}
 
@@ -293,6 +347,13 @@ namespace Teltevex.Tests
 					P.Paint().Dispose();
 					ArrayList Rows = (ArrayList)TestKit.Get(P.Element("RSSElement"), "Rows");
 					Assert.Equal(Stories.ToArray().Select(E => ((Size)TestKit.Get(E, "Size")).Height), Rows.Cast<int>());
+
+					// When the feed can't be fetched again, the stories kept from before are shown.
+					foreach (string Cache in Directory.GetFiles(AppSettings.ContentFolder + "FeedCache")) { File.SetLastWriteTime(Cache, DateTime.Now.AddHours(-1)); }
+					lock (Server.Posted) { Server.Pages.Remove("news.xml"); }
+					P.Go(Server.Root + "rss.xml");
+					Assert.Null(TestKit.Get(P.Element("RSSElement"), "Error"));
+					Assert.Equal(Stories.Count, ((ArrayList)TestKit.Get(P.Element("RSSElement"), "Elements")).Count);
 
 					P.Go(Server.Root + "bad.xml");
 					Assert.Equal(Language.Get("RSSInvalid"), TestKit.Get(TestKit.Get(P.Element("RSSElement"), "Error"), "MyText"));

@@ -39,7 +39,7 @@ namespace Teltevex.Tests
 			using (Bitmap B = P.Paint())
 			{
 				ArrayList Elements = (ArrayList)TestKit.Get(P, "Elements");
-				Assert.Equal(new[] { "TextElement", "ImgElement", "BreakElement", "SpanElement", "IconElement", "IconElement", "IconElement", "IconElement", "GridElement", "TableElement", "DateTimeElement" }, Elements.ToArray().Select(E => E.GetType().Name));
+				Assert.Equal(new[] { "TextElement", "ImgElement", "BreakElement", "SpanElement", "IconElement", "IconElement", "IconElement", "IconElement", "GridElement", "TableElement", "LabelElement", "DateTimeElement" }, Elements.ToArray().Select(E => E.GetType().Name));
 				Rectangle Inner = P.InnerBounds;
 				Assert.False(((Tip)TestKit.Get(P, "MyTipDown")).Visible);
 				Color Fill = B.GetPixel(Inner.Left + 2, Inner.Top + Inner.Height / 2);
@@ -56,6 +56,14 @@ namespace Teltevex.Tests
 				Assert.True(Top <= Inner.Bottom);
 				Rectangle Outside = new Rectangle(0, Inner.Bottom, B.Width, B.Height - Inner.Bottom);
 				Assert.Equal(0, Ink(B, Outside, C => C.ToArgb() != Color.Black.ToArgb()));
+
+				// Laid out again on a narrower page, the grid and the table keep one row entry per row, and
+				// the help text, now taller than its icon, starts at the icon's top.
+				P.Size = new Size(200, 1600);
+				P.Paint().Dispose();
+				Assert.Equal(2, ((ArrayList)TestKit.Get(Elements[8], "Rows")).Count);
+				Assert.Equal(new[] { 2, 2 }, new[] { "Rows", "Heights" }.Select(N => ((ArrayList)TestKit.Get(Elements[9], N)).Count));
+				Assert.Equal(0, TestKit.Get(Elements[4], "Middle"));
 			}
 		}
 

@@ -99,7 +99,7 @@ namespace Teltevex.Tests
 			using (PageViewer P = new PageViewer())
 			{
 				P.Size = new Size(800, 600);
-				Server.Pages["print.xml"] = "<print forwardurl=\"" + Server.Root + "done.xml\"><logo /><title>Receipt</title><text>" + Words + "</text>"
+				Server.Pages["print.xml"] = "<print forwardurl=\"done.xml\"><logo /><title>Receipt</title><text>" + Words + "</text>"
 					+ "<table columns=\"2\"><text>" + string.Join("</text><text>", Cells) + "</text></table></print>";
 				Server.Pages["done.xml"] = "<kiosk><text>Printed</text></kiosk>";
 				string Pdf = Printout(() => P.SetPage(new Uri(Server.Root + "print.xml"), "GET", null));

@@ -66,6 +66,13 @@ namespace Teltevex.Tests
 				TapBar(P, "MyRestart");
 				Assert.True(Player.Ctlcontrols.currentPosition < 0.5);
 
+				// Back from the page after it plays the clip again.
+				P.Go(TestKit.Data("elem", "second.xml"));
+				P.GoBack();
+				Assert.True(Bar.Visible && Player.Parent.Visible);
+				Assert.EndsWith("/clip.wmv", P.Url.AbsolutePath);
+				Assert.Equal(3, States.Last());
+
 				P.GoBack();
 				Assert.Equal(1, States.Last());
 				Assert.False(Bar.Visible || Player.Parent.Visible);

@@ -128,8 +128,11 @@ namespace Teltevex.Tests
 		[Fact]
 		public void KeyboardShowsOnInputPageAndTypesIntoTheField()
 		{
-			MyForm.ShowPage(Pages + "input.xml", true);
+			// A numeric page shows the number keys; the input page after it shows the letters again.
+			MyForm.ShowPage(Pages + "number.xml", true);
 			Keyboard Board = MyForm.Controls.OfType<Keyboard>().Single();
+			Assert.DoesNotContain(Board.Controls.OfType<Key>(), K => K.Text == "h");
+			MyForm.ShowPage(Pages + "input.xml", false);
 			Assert.True(Board.Visible);
 			Press(Board, "h");
 			Press(Board, "i");

@@ -36,7 +36,7 @@ namespace Teltevex.KioskLibrary
             Teltevex.Client.Language.AddWord("PageTypeWarning", "This kind of web page is not allowed.");
             Teltevex.Client.Language.AddWord("EMailWarning", "E-mail is not allowed.");
             Teltevex.Client.Language.AddWord("FTPWarning", "FTP is not allowed");
-            Teltevex.Client.Language.AddWord("DialogWarning", "FTP is not allowed");
+            Teltevex.Client.Language.AddWord("DialogWarning", "A dialog window has been blocked.");
             // The {1} slot follows a literal dot, so the value filled in goes without its own
             // leading dot.
             Teltevex.Client.Language.AddWord("ExtensionWarning", "The extension '.{1}' is not allowed");

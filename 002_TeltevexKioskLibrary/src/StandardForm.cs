@@ -590,9 +590,9 @@ namespace Teltevex.KioskLibrary
                     PageImage = null;
                 }
             }
-            // The layout is redone only when the keyboard requirement changes, because Arrange can
-            // pump messages.
-            if (ShowKeyboard != MyPage.ShowKeyboard)
+            // The layout is redone only when the keyboard requirement or its layout changes, because
+            // Arrange can pump messages.
+            if (ShowKeyboard != MyPage.ShowKeyboard || MyKeyboard.SingleLine != MyPage.ShowSingleLine || MyKeyboard.KeyboardType != MyPage.KeyboardType)
             {
                 ShowKeyboard = MyPage.ShowKeyboard;
                 MyKeyboard.SingleLine = MyPage.ShowSingleLine;
@@ -939,6 +939,13 @@ namespace Teltevex.KioskLibrary
         /// </summary>
         void MyNavBar_OnExit(object Sender)
         {
+            // The attract screen has nothing to time out from; activity on the next page starts
+            // the countdown again.
+            if (Timeout != null)
+            {
+                Timeout.Dispose();
+                Timeout = null;
+            }
             Spooler.ClearOld();
             MyKeyboard.Visible = false;
             MyNavBar.Visible = false;

@@ -134,7 +134,9 @@ namespace Teltevex.KioskLibrary.Data {
         }
 
         private void LoadProducts() {
-            MyProducts.Clear();
+            // The catalogue is read into a new list and swapped in whole, so pages reading the
+            // products meanwhile never see it half loaded.
+            List<Product> Products = new List<Product>();
             Console.WriteLine("Load Products");
             string Data = "";
             try {
@@ -188,7 +190,7 @@ namespace Teltevex.KioskLibrary.Data {
 						        // Products in the "Misc" category are dropped at load, yet they
 						        // still use up a Count value.
 						        if (p.Category != "Misc") {
-							        MyProducts.Add(p);
+							        Products.Add(p);
 						        }
 					        } catch (Exception e) {
 						        Errors.AddError("Add Product", "Unable to add product " + Count + ".\r\n" + e.Message, true);
@@ -197,6 +199,7 @@ namespace Teltevex.KioskLibrary.Data {
 			        }
 		        }
 	        }while(LinePos<Data.Length);
+            MyProducts = Products;
 
             MySpotlights.Clear();
             int Spotlights = 0;
@@ -225,7 +228,8 @@ namespace Teltevex.KioskLibrary.Data {
                 } while (Spotlights < MinSpots);
             }
             // The timer first fires after one second and then every six minutes; each tick either
-            // starts a catalogue refresh or walks the images. A new timer is made on every load.
+            // starts a catalogue refresh or walks the images. Each load replaces the timer before.
+            if (MyTimer != null) { MyTimer.Dispose(); }
             MyTimer = new System.Threading.Timer(OnTick, null, 1000, 6*60*1000);
             if (OnDownloaded != null) { OnDownloaded(); }
         }

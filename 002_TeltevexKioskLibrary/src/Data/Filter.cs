@@ -211,7 +211,7 @@ namespace Teltevex.KioskLibrary.Data
                 // Example: Min 3, Max 47, Options 4 gives Needed 11 and Gap 20. Current starts at
                 // floor(3/20)*20 = 0, so the buckets are (0,20], (20,40], (40,60].
                 Int32 Gap = GetGap(Min, Max, Options);
-                Int32 Current = (Int32)(Gap * Math.Floor((Single)Min / Gap));
+                Int32 Current = (Int32)(Gap * Math.Floor(Min / Gap));
                 // Buckets exclude their lower bound, so a Min sitting exactly on a multiple of Gap
                 // needs a bucket that starts one Gap lower to contain it.
                 if (Current == Min) Current -= Gap;
@@ -292,7 +292,7 @@ namespace Teltevex.KioskLibrary.Data
         /// <summary>
         /// Picks the smallest step in the table that is at least range/Options. With Min 0, Max 430
         /// and Options 5, Needed is 86 and the step is 100. If no step is large enough, the result
-        /// stays 1.
+        /// is the next multiple of the largest step.
         /// </summary>
         public Int32 GetGap(Double Min, Double Max, Int32 Options)
         {
@@ -305,7 +305,7 @@ namespace Teltevex.KioskLibrary.Data
             // gap falls back to 1.
             Double Needed = Length / Options;
 
-            Int32 Remember = 1;
+            Int32 Remember = Needed > Gaps[Gaps.Length - 1] && Needed < Int32.MaxValue ? (Int32)(Math.Ceiling(Needed / Gaps[Gaps.Length - 1]) * Gaps[Gaps.Length - 1]) : 1;
 
             for (Int32 i = 0; i < Gaps.Length; i++)
             {
@@ -335,6 +335,7 @@ namespace Teltevex.KioskLibrary.Data
             Response.Append(MyName + " = ");
 
             List<FilterItem[]> Items = GetItems(Options);
+            if (Items.Count == 0) return Response.ToString();
 
             FilterItem[] Single;
             Int32 Count = 0;
@@ -346,7 +347,6 @@ namespace Teltevex.KioskLibrary.Data
             Double Max = 0;
             if (MyType == FilterTypes.FilterDouble || MyType == FilterTypes.FilterMoney)
             {
-                // Items[0] throws when the filter has no values.
                 Min = (Double)Items[0][0].Value;
                 Max = (Double)Items[Items.Count - 1][Items[Items.Count - 1].Length - 1].Value;
             }

@@ -65,7 +65,7 @@ namespace Teltevex.KioskLibrary.Data
 
 		private string MyStockCode = null;
 		private string MyBrand = null;
-		private string MyModel = null;
+		private string MyModel = "";
 		private string MySubModel = null;
 		private string MyDescription = null;
 		private string MyStockDueDate = null;
@@ -144,7 +144,7 @@ namespace Teltevex.KioskLibrary.Data
 						}
 						break;
 					case "Stock_On_Order":
-						MyStockOnOrder = Convert.ToInt32(NewValues[Index]);
+						MyStockOnOrder = Tools.ToInt(NewValues[Index]);
 						break;
 					case "Stock_Due_Comment":
 						MyStockDueComment = NewValues[Index];
@@ -162,7 +162,7 @@ namespace Teltevex.KioskLibrary.Data
 						MyEAN = NewValues[Index];
 						break;
 					case "Vat_Rate":
-						MyVatRate = Convert.ToDouble(NewValues[Index]);
+						MyVatRate = Tools.ToDouble(NewValues[Index]);
 						break;
 					case "Image_Name":
 						// Image names are stored with "detail" swapped for "zoom".
@@ -179,7 +179,7 @@ namespace Teltevex.KioskLibrary.Data
 						// and the next holds its value, so Index++ steps over the value column.
 						if (NewNames[Index].StartsWith("Atrib"))
 						{
-							if (!string.IsNullOrEmpty(NewValues[Index]) && !string.IsNullOrEmpty(NewValues[Index + 1]) )
+							if (Index + 1 < NewValues.Length && !string.IsNullOrEmpty(NewValues[Index]) && !string.IsNullOrEmpty(NewValues[Index + 1]) )
 							{
 								// "Additional Info" replaces the description while "Special
 								// Offers" appends to it, so the order of these columns decides

@@ -231,6 +231,15 @@ namespace Teltevex.KioskLibrary.Players
 			catch { }
 		}
 
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				Timers.OnSecond -= new SimpleEventHandler(Timers_OnSecond);
+			}
+			base.Dispose(disposing);
+		}
+
 		public void Stop()
 		{
 			try

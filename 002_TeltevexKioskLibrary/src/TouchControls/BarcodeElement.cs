@@ -137,8 +137,8 @@ namespace Teltevex.KioskLibrary.TouchControls
         }
 
         /// <summary>
-        /// The size stays 0×0 unless the code has 8 or 13 characters and at least one of them is
-        /// not '0'; an empty size makes Render draw nothing.
+        /// The size stays 0×0 unless the code has 8 or 13 digits and at least one of them is not
+        /// '0'; an empty size makes Render draw nothing.
         /// </summary>
         public Size Measure(Graphics Canvas, Int32 Wide, Int32 High, Boolean IsPrinter)
         {
@@ -148,6 +148,11 @@ namespace Teltevex.KioskLibrary.TouchControls
             {
                 for (Int32 i = 0; i < Code.Length; i++)
                 {
+                    if (Code[i] < '0' || Code[i] > '9')
+                    {
+                        MySize = new Size(0, 0);
+                        break;
+                    }
                     if (Code[i] != '0')
                     {
                         MySize = new Size(200, 100);
@@ -284,6 +289,7 @@ namespace Teltevex.KioskLibrary.TouchControls
                     // unknown coding name throws.
                     throw new Exception("Barcode coding not supported.");
             }
+            FF.Dispose();
         }
 
         /// <summary>

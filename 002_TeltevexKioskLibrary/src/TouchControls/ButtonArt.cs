@@ -49,7 +49,10 @@ namespace Teltevex.KioskLibrary.TouchControls
 			}
 			else
 			{
-				Canvas.FillEllipse(new SolidBrush(Style.ForegroundColor), new Rectangle(r.Left - 1, r.Top - 1, r.Width + 2, r.Height + 2));
+				using (SolidBrush Face = new SolidBrush(Style.ForegroundColor))
+				{
+					Canvas.FillEllipse(Face, new Rectangle(r.Left - 1, r.Top - 1, r.Width + 2, r.Height + 2));
+				}
 			}
 		  
 			// The symbol sits 10 percent of the button width inside the face, with a further gap
@@ -102,24 +105,24 @@ namespace Teltevex.KioskLibrary.TouchControls
 			}
 			else if(Symbol != Symbols.None && !string.IsNullOrEmpty(Text))
 			{
-				// With text present, Gap becomes the symbol's size and top margin. The symbol
-				// fills roughly the upper half of the box and the text goes in a band below it.
-				Gap = ((Box.Height / 2) - Gap - Gap / 2);
+				// With text present, the symbol is SymbolSize square, a Gap below the top. It fills
+				// roughly the upper half of the box and the text goes in a band below it.
+				int SymbolSize = ((Box.Height / 2) - Gap - Gap / 2);
 				
-				GP = Art.GetSymbols(Symbol, new RectangleF(Box.Left + ((Box.Width - Gap) / 2) + (Style.ShadowWidth / 2), Box.Top + Gap + (Style.ShadowWidth / 2), Gap, Gap));
+				GP = Art.GetSymbols(Symbol, new RectangleF(Box.Left + ((Box.Width - SymbolSize) / 2) + (Style.ShadowWidth / 2), Box.Top + Gap + (Style.ShadowWidth / 2), SymbolSize, SymbolSize));
 				Canvas.FillPath(Art.ShadowBrush, GP);
-				GP = Art.GetSymbols(Symbol, new RectangleF(Box.Left + ((Box.Width - Gap) / 2), Box.Top + Gap, Gap, Gap));
-				Canvas.FillPath(Style.SymbolBrush, GP);
+				GP = Art.GetSymbols(Symbol, new RectangleF(Box.Left + ((Box.Width - SymbolSize) / 2), Box.Top + Gap, SymbolSize, SymbolSize));
+				Canvas.FillPath(SymbolBrush, GP);
 
-				Rectangle R = new Rectangle(Box.Left + Gap, Box.Top + (Box.Height / 2) + (Gap / 2), Box.Width - Gap - Gap, Gap);
-				Art.DrawTextInMiddle(Canvas, Text, TextArt.GetFontHeight(FontSize), SymbolBrush, R);
+				Rectangle R = new Rectangle(Box.Left + SymbolSize, Box.Top + (Box.Height / 2) + (Gap / 2), Box.Width - SymbolSize - SymbolSize, SymbolSize);
+				Art.DrawTextInMiddle(Canvas, Text, TextArt.GetFontHeight(FontSize), TextBrush, R);
 			}
 			else
 			{
 				if(!string.IsNullOrEmpty(Text))
 				{
 					Rectangle R = new Rectangle(Box.Left + Gap, Box.Top + Gap, Box.Width - Gap - Gap, Box.Height - Gap - Gap);
-					Art.DrawTextInMiddle(Canvas, Text, TextArt.GetFontHeight(FontSize), SymbolBrush, R);
+					Art.DrawTextInMiddle(Canvas, Text, TextArt.GetFontHeight(FontSize), TextBrush, R);
 				}
 			}
 		}

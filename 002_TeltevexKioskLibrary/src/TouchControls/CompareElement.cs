@@ -104,8 +104,11 @@ namespace Teltevex.KioskLibrary.TouchControls
 					}
 
 					// The product for this page always takes slot 0, pushing earlier compared
-					// products one place to the right.
-					MyProducts.Compare.Insert(0, MyProducts.GetProduct( MyId ) );
+					// products one place to the right; an id the catalogue lacks adds nothing.
+					if ( MyProducts.GetProduct( MyId ) != null )
+					{
+						MyProducts.Compare.Insert(0, MyProducts.GetProduct( MyId ) );
+					}
 
 					// All four slots get buttons and help icons, even the empty ones, because
 					// Measure, Arrange and OnMouseDown index all four unconditionally.
@@ -205,9 +208,9 @@ namespace Teltevex.KioskLibrary.TouchControls
 				}
 			}
 
-			// Without a src attribute there is no database; the element then only measures and
-			// draws this warning.
-			if ( MyProducts == null )
+			// Without a src or an id attribute there are no columns; the element then only measures
+			// and draws this warning.
+			if ( MyProducts == null || MyButtons[0] == null )
 			{
 				Error = new IconElement( NewPage, Language.Get("ProductsInvalid"), "Warning" );
 			}
@@ -479,12 +482,12 @@ namespace Teltevex.KioskLibrary.TouchControls
 			// Bounds are recorded before drawing so hit testing matches the last layout.
 			MyBounds = new Rectangle( Center - FinalWide / 2, TopPosY, FinalWide, MySize.Height );
 
-			// Labels are refreshed on every render, so a Compare list changed elsewhere still
-			// shows Menu on the right slot.
-			Arrange();
-
-			if ( MyProducts != null )
+			if ( Error == null )
 			{
+				// Labels are refreshed on every render, so a Compare list changed elsewhere still
+				// shows Menu on the right slot.
+				Arrange();
+
 				Bitmap Img;
 
 				int Left = Center - FinalWide / 2;
@@ -597,8 +600,8 @@ namespace Teltevex.KioskLibrary.TouchControls
 			IMouseElement Next;
 
 			// The first button that claims the point wins; Clear buttons are tested before View
-			// buttons in each column.
-			for ( int i = 0; i < 4; i++ )
+			// buttons in each column. The warning has no buttons.
+			for ( int i = 0; i < 4 && Error == null; i++ )
 			{
 				Next = MyButtons[i].OnMouseDown( X, Y );
 

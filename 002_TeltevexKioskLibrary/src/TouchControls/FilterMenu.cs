@@ -158,7 +158,7 @@ namespace Teltevex.KioskLibrary.TouchControls
                         Max = (int)MyItems[MyItems.Count - 1][MyItems[MyItems.Count - 1].Length - 1].Value;
                     }
                     GapSize = Filter.GetGap(Min, Max, Filter.Options);
-                    int Start = (int)(GapSize * Math.Floor((float)Min / GapSize));
+                    int Start = (int)(GapSize * Math.Floor(Min / GapSize));
                     if (Start == Min) { Start -= GapSize; }
                     bool Range = false;
                     // If any group holds more than one item, every row is drawn as a group: a
@@ -269,9 +269,9 @@ namespace Teltevex.KioskLibrary.TouchControls
       
 
         /// <summary>
-        /// Collapsed: a press anywhere on the bar is held until release. Expanded: the top ItemHigh
-        /// px are ignored, and the row is (Y - top - header) / (ItemHigh + 3), so the 3 px gap
-        /// belongs to the row above. The element is returned only when the highlighted row changed.
+        /// Collapsed: a press anywhere on the bar is held until release. Expanded: the header is
+        /// ignored, and the row is (Y - top - header) / (ItemHigh + 3), so the 3 px gap belongs
+        /// to the row above. The element is returned only when the highlighted row changed.
         /// </summary>
         public IMouseElement OnMouseDown(int X, int Y)
         {
@@ -293,7 +293,7 @@ namespace Teltevex.KioskLibrary.TouchControls
                 //Find the index of the item
                 int ItemHigh = (int)(Style.DefaultBarHeight * 0.8);
                 int YPos = Y - MyBounds.Top;
-                if (YPos < ItemHigh )
+                if (YPos < Style.DefaultMargin * 2 + 6)
                 {
                     return null;
                 }

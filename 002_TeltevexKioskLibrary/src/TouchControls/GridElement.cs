@@ -310,6 +310,7 @@ namespace Teltevex.KioskLibrary.TouchControls
 			}
 
 			// Pass 2 after we have figured out the cell widths
+			Rows.Clear();
 
 			Size eSize;
 			int QueuedCol = 0;

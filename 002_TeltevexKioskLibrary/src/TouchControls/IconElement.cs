@@ -222,6 +222,7 @@ namespace Teltevex.KioskLibrary.TouchControls
 				// When the text is shorter than the scaled icon, Middle shifts the text down by
 				// half the difference so it sits centred beside the icon; Render reads Middle, so
 				// Measure has to run first.
+				Middle = 0;
 				if (MyExtents.Height < MyIcon.Height*s)
 					Middle = (int)(MyIcon.Height*s-MyExtents.Height)/2;
 				// The height is whichever is taller, the text or the scaled icon.

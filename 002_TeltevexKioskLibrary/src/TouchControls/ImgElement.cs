@@ -20,8 +20,7 @@ namespace Teltevex.KioskLibrary.TouchControls
         private Bitmap B = null;
         private int Middle = 0;
         /// <summary>
-        /// Zoom is set only in Measure and never grows back. After one shrink, a later Measure with
-        /// a wider area still uses the smaller factor.
+        /// Zoom is set in Measure, from 1 again on every call.
         /// </summary>
         private float Zoom = 1f;
 
@@ -207,6 +206,7 @@ namespace Teltevex.KioskLibrary.TouchControls
             {
                 // The image is only scaled down, never enlarged. For example, a 560-wide image
                 // with a 280 limit gets Zoom 0.5.
+                Zoom = 1f;
                 if (B.Width > MaxColWidth)
                 {
                     Zoom = (float)MaxColWidth / (float)B.Width;
@@ -218,8 +218,9 @@ namespace Teltevex.KioskLibrary.TouchControls
                     Font WantedFont = TextArt.GetFont(this.FontSize);
 
                     Size TextSize = TextArt.MeasureAroundBox(MyText, WantedFont, Canvas, new Size((int)(B.Width * Zoom) + (Style.DefaultMargin / 4), (int)(B.Height * Zoom) + (Style.DefaultMargin / 4)), Wide, this.AllowBreaks);
-                    // Middle is set only when the text is shorter than the image. Otherwise it
-                    // keeps whatever value it had before.
+                    // Middle is set only when the text is shorter than the image. Otherwise it is
+                    // 0.
+                    Middle = 0;
                     if (TextSize.Height < B.Height * Zoom)
                     {
                         if (this.VAlign == VAlignTypes.Middle) { Middle = (int)((B.Height * Zoom) - TextSize.Height) / 2; }

@@ -332,7 +332,7 @@ namespace Teltevex.KioskLibrary.TouchControls
 			Region OldRegion = Canvas.Clip;
 
 			// Clip to the textbox
-   			Canvas.Clip = new Region(TextBoxArea);
+   			Canvas.SetClip(TextBoxArea);
 
 			// Display the text
 			int StartRenderX = (TextBoxArea.Left + Style.DefaultMargin);
@@ -391,6 +391,7 @@ namespace Teltevex.KioskLibrary.TouchControls
 
 			// Restore clip
 			Canvas.Clip = OldRegion;
+			OldRegion.Dispose();
 
 			// Save this area so we know if we pressed it
 			MyBounds = new Rectangle(Left, PosY, Size.Width, Size.Height);

@@ -336,7 +336,7 @@ namespace Teltevex.KioskLibrary.TouchControls
             // The clip is narrowed to the text box so that scrolled text cannot draw over the
             // label or the button. The saved region is put back at the end.
             Region MyClip = Canvas.Clip;
-            Canvas.Clip = new Region(rcText);
+            Canvas.SetClip(rcText);
 
             int TextPosX = rcText.Left + Style.DefaultMargin;
             int MyOfsetX = 0;
@@ -375,6 +375,7 @@ namespace Teltevex.KioskLibrary.TouchControls
             Art.FillRoundRectangle(Canvas, Style.GetForeBrush(rcCursor), rcCursor, 0.4f);
 
             Canvas.Clip = MyClip;
+            MyClip.Dispose();
             // Bounds are recorded only here, so mouse hit tests use the position from the most
             // recent render.
             MyBounds = new Rectangle(X, PosY, Size.Width, Size.Height);
@@ -458,6 +459,8 @@ namespace Teltevex.KioskLibrary.TouchControls
                 LabelSize.Width, LabelSize.Height);
             Rectangle rcText = new Rectangle(rcLabel.Right + Style.DefaultMargin, MyBounds.Top + (MySize.Height - TextBoxSize.Height) / 2,
                 TextBoxSize.Width, TextBoxSize.Height);
+            // With no label the text box starts after the left margin, as Render draws it.
+            if (String.IsNullOrEmpty(MyText)) { rcText.X = MyBounds.Left + Style.DefaultMargin; }
             Rectangle rcButton = new Rectangle(rcText.Right + Style.DefaultMargin, MyBounds.Top + (MySize.Height - ButtonSize.Height) / 2,
                 ButtonSize.Width, ButtonSize.Height);
 
@@ -493,6 +496,7 @@ namespace Teltevex.KioskLibrary.TouchControls
                     LabelSize.Width, LabelSize.Height);
                 Rectangle rcText = new Rectangle(rcLabel.Right + Style.DefaultMargin, MyBounds.Top + (MySize.Height - TextBoxSize.Height) / 2,
                     TextBoxSize.Width, TextBoxSize.Height);
+                if (String.IsNullOrEmpty(MyText)) { rcText.X = MyBounds.Left + Style.DefaultMargin; }
                 Rectangle rcButton = new Rectangle(rcText.Right + Style.DefaultMargin, MyBounds.Top + (MySize.Height - ButtonSize.Height) / 2,
                     ButtonSize.Width, ButtonSize.Height);
 

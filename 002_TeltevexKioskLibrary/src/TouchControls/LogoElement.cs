@@ -248,10 +248,11 @@ namespace Teltevex.KioskLibrary.TouchControls
 			Size TS;
 			if(B != null)
 			{
+				Zoom = 1.0f;
 				if(B.Width > MaxWide)
 				{
-					// Zoom only ever shrinks the image, never enlarges it. It is not reset between
-					// calls, so a later, wider Measure keeps the smaller zoom.
+					// Zoom only ever shrinks the image, never enlarges it. It starts from 1 on
+					// every call, so a later, wider Measure grows the image back.
 					Zoom = (float)MaxWide / (float)B.Width;
 				}
 
@@ -263,7 +264,8 @@ namespace Teltevex.KioskLibrary.TouchControls
 					TS = TextArt.MeasureAroundBox(MyText, F, Canvas, new Size((int)(B.Width * Zoom) + TouchGUI.Style.DefaultMargin / 4, (int)(B.Height * Zoom) + TouchGUI.Style.DefaultMargin / 4), Wide, AllowBreaks);
 					// Text shorter than the image is placed in the middle or at the bottom of it,
 					// depending on valign. Top, or text as tall as the image or taller, leaves the
-					// offset unchanged.
+					// offset at 0.
+					Middle = 0;
 					if(TS.Height < B.Height * Zoom)
 					{
 						if(VAlign == VAlignTypes.Middle)

@@ -89,6 +89,11 @@ namespace Teltevex.KioskLibrary.TouchControls
                 else if (C == '>' && !InValue)
                 {
                     InTag = false;
+                    // A tag with no space in it, such as <br> or <br/>, is named only here.
+                    if (CurTag != null && (CurTag.ToLower() == "br" || CurTag.ToLower() == "br/") && Value[Index - CurTag.Length - 1] == '<')
+                    {
+                        TagName.Append(" \n ");
+                    }
                     // Each closed tag leaves at most one space, so words on either side of a tag
                     // do not run together.
                     if (TagName.Length > 0 && TagName[TagName.Length - 1] != ' ')
@@ -174,8 +179,9 @@ namespace Teltevex.KioskLibrary.TouchControls
             return Value.Trim();
         }
         /// <summary>
-        /// Replaces the listed named entities case-insensitively, and "&amp;#" decimal forms as a
-        /// single char (for example "&amp;#38;" gives '&amp;'). Unknown entities are kept verbatim.
+        /// Replaces the listed named entities case-insensitively, and "&amp;#" decimal or "&amp;#x" hex
+        /// forms as a single char (for example "&amp;#38;" gives '&amp;'). Unknown entities are kept
+        /// verbatim.
         /// An '&amp;' with no ';' after it is appended unchanged at the end.
         /// </summary>
         private string DecodeXml(string Value)
@@ -223,6 +229,10 @@ namespace Teltevex.KioskLibrary.TouchControls
                             if (EntName.Length > 3 && EntName[1] == '#')
                             {
                                 int IntPart = Tools.ToInt(EntName.Substring(2, EntName.Length - 3));
+                                if (EntName[2] == 'x' || EntName[2] == 'X')
+                                {
+                                    int.TryParse(EntName.Substring(3, EntName.Length - 4), System.Globalization.NumberStyles.AllowHexSpecifier, null, out IntPart);
+                                }
                                 TagName.Append(((char)IntPart).ToString());
                             }
                             else

@@ -365,7 +365,7 @@ namespace Teltevex.KioskLibrary.TouchControls
                         // In the narrow layout the picture spans the full width less both margins
                         // and is 0.6 of the width high, placed below the print help and the title
                         // bar.
-                        ViewRect=new Rectangle(0,MyPrintHelp.Size.Height+(int)(Style.DefaultBarHeight*TextAdjust),
+                        ViewRect=new Rectangle(0,MyHelp.Size.Height+MyPrintHelp.Size.Height+(int)(Style.DefaultBarHeight*TextAdjust),
                             Wide-Style.DefaultMargin-Style.DefaultMargin,(int)(Wide*0.6));
                     }
 
@@ -402,6 +402,11 @@ namespace Teltevex.KioskLibrary.TouchControls
                         if(WidthIsVeryShort)
                         {
                             ViewHeight+=Style.DefaultMargin*3;
+                            // On screen the buttons sit under the picture.
+                            if(!MyIsPrint)
+                            {
+                                ViewHeight+=MyPrint.Size.Height+Style.DefaultMargin/2;
+                            }
                         }
 
                         if(MyBarcode!=null)
@@ -496,7 +501,7 @@ namespace Teltevex.KioskLibrary.TouchControls
 
                 if (WidthIsVeryShort)
                 {
-                    ProductNameRect = new Rectangle(LeftPosX, TopPosY + MyPrintHelp.Size.Height,
+                    ProductNameRect = new Rectangle(LeftPosX, TopPosY + MyHelp.Size.Height + MyPrintHelp.Size.Height,
                         FinalWide, (int)(Style.DefaultBarHeight*TextAdjust));
                 }
 
@@ -692,6 +697,11 @@ namespace Teltevex.KioskLibrary.TouchControls
                     // width place the buttons and the want text.
                     Rectangle DescriptionRect = new Rectangle(ProductRect.Right + Style.DefaultMargin, HelpRect.Top
                         + MyHelp.Size.Height + MyPrintHelp.Size.Height + Style.DefaultMargin + 2, FinalWide - Style.DefaultMargin - ProductRect.Width, ProductRect.Width);
+                    if (WidthIsVeryShort)
+                    {
+                        // The narrow layout puts the buttons under the picture.
+                        DescriptionRect = new Rectangle(LeftPosX, ProductRect.Bottom + Style.DefaultMargin / 2, FinalWide, ProductRect.Width);
+                    }
 
                         //Price
                         if (MyProduct.RetailPrice > MyProduct.SellingPrice)
@@ -762,6 +772,10 @@ namespace Teltevex.KioskLibrary.TouchControls
                     }
 
                     int BottomOfThing=ProductRect.Bottom;
+                    if (WidthIsVeryShort && !MyIsPrint)
+                    {
+                        BottomOfThing = DescriptionRect.Top + MyPrint.Size.Height;
+                    }
 
                     // On print sheets the barcode goes straight under the picture and pushes the
                     // headers down. On screen it is drawn last, after the description.

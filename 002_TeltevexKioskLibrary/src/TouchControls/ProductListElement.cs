@@ -162,8 +162,8 @@ namespace Teltevex.KioskLibrary.TouchControls
         public bool GoBack()
         {
             // Only refresh when a history step was actually undone. The result also tells the
-            // caller whether going back was handled here.
-            bool Result = MyProducts.UndoHistory();
+            // caller whether going back was handled here; without a database it never is.
+            bool Result = MyProducts != null && MyProducts.UndoHistory();
             if (Result)
             {
                 FilterList = MyProducts.GetFilters(Category, SubCategory);
@@ -526,7 +526,7 @@ namespace Teltevex.KioskLibrary.TouchControls
                             }
                         }
                     }
-                    int MaxHeight = MyBounds.Height - Style.DefaultBarHeight + (Style.DefaultMargin / 2);
+                    int MaxHeight = MyBounds.Height - Style.DefaultBarHeight;
                     int ExpectedHeight = 0;
                     if(MyProducts.FilterCount > 0)
                     {

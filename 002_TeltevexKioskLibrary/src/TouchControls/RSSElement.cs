@@ -142,7 +142,10 @@ namespace Teltevex.KioskLibrary.TouchControls
                         {
                             Errors.AddError("Download RSS Feed", Err.Message, true);
 
-                            Error = new IconElement(NewPage, Language.Get("RSSInvalid"), "Warning");
+                            if (!System.IO.File.Exists(FileName))
+                            {
+                                Error = new IconElement(NewPage, Language.Get("RSSInvalid"), "Warning");
+                            }
                         }
                     }
 
@@ -283,6 +286,11 @@ namespace Teltevex.KioskLibrary.TouchControls
 
         public void Dispose()
         {
+            for (int i = 0; i < Elements.Count; i++)
+            {
+                if (Elements[i] is RSSDateElement) { ((ITextElement)Elements[i]).TextBrush.Dispose(); }
+                ((IElement)Elements[i]).Dispose();
+            }
         }
 
         /// <summary>
@@ -334,12 +342,11 @@ namespace Teltevex.KioskLibrary.TouchControls
                         {
                             MyTitleElement.Render(Canvas, ClipRectangle, Center, PosY, FinalWide / 2, IsPrinter);
                         }
-
-                        if (MyTitleElement.Size.Height > R)
-                        {
-                            PosY += MyTitleElement.Size.Height - R;
-                        }
                     }
+                }
+                if (MyTitleElement != null && MyTitleElement.Size.Height > R)
+                {
+                    PosY += MyTitleElement.Size.Height - R;
                 }
                 PosY += R;
 
@@ -358,8 +365,7 @@ namespace Teltevex.KioskLibrary.TouchControls
 
         /// <summary>
         /// The header height is at least 5 margins, or the title's height when that is larger, and
-        /// the story heights are stacked below it. Rows gets more entries on every call and is
-        /// never cleared.
+        /// the story heights are stacked below it. Rows gets one entry per element on every call.
         /// </summary>
         public Size Measure(Graphics Canvas, int Wide, int High, bool IsPrinter)
         {

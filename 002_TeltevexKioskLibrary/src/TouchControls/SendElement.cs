@@ -267,6 +267,13 @@ namespace Teltevex.KioskLibrary.TouchControls
 
         public void Dispose()
         {
+            foreach (ArrayList List in new ArrayList[] { SuccessList, FailList })
+            {
+                if (List != null)
+                {
+                    foreach (IElement E in List) { E.Dispose(); }
+                }
+            }
         }
 
         /// <summary>

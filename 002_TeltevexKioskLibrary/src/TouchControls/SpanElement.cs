@@ -164,7 +164,10 @@ namespace Teltevex.KioskLibrary.TouchControls
 		/// </summary>
 		public void Dispose ()
 		{
-			
+			for (int Count = 0; Count < Elements.Count; Count++)
+			{
+				((IElement) Elements[Count]).Dispose();
+			}
 		}
 
 		/// <summary>

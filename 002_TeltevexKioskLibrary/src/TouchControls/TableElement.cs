@@ -318,15 +318,14 @@ namespace Teltevex.KioskLibrary.TouchControls
             CornerType CT;
             // Only one rounded corner is chosen per cell, in the order top-left, top-right,
             // bottom-right, bottom-left. A one-column table gets only its top-left corner rounded.
-            // Bottom-left is tested against Elements.Count - Columns, which equals the first cell
-            // of the last row only when that row is full.
+            // Bottom-left is the first cell of the last row, full or not.
             for (int i = 0; i < Elements.Count; i++)
             {
                 CT = CornerType.None;
                 if (i == 0 && RoundTopLeft) CT = CornerType.TopLeft;
                 else if (i == Columns - 1 && RoundTopRight) CT = CornerType.TopRight;
                 else if (i == Elements.Count - 1 && RoundBottomRight) CT = CornerType.BottomRight;
-                else if (i == Elements.Count - Columns && RoundBottomLeft) CT = CornerType.BottomLeft;
+                else if (i == (Elements.Count - 1) / Columns * Columns && RoundBottomLeft) CT = CornerType.BottomLeft;
 
                 TableWide = (int)Rows[RowIdx];
 
@@ -424,8 +423,9 @@ namespace Teltevex.KioskLibrary.TouchControls
                     RowHeight = 0;
                 }
             }
-
-
+            P.Dispose();
+            P2.Dispose();
+            Print.Dispose();
         }
 
         /// <summary>
@@ -489,6 +489,7 @@ namespace Teltevex.KioskLibrary.TouchControls
                 Path.CloseFigure();
 
                 Canvas.FillPath(P, Path);
+                Path.Dispose();
             }
 
         }
@@ -550,6 +551,7 @@ namespace Teltevex.KioskLibrary.TouchControls
                 Path.CloseFigure();
 
                 Canvas.DrawPath(P, Path);
+                Path.Dispose();
             }
 
         }
@@ -577,6 +579,8 @@ namespace Teltevex.KioskLibrary.TouchControls
             // row is ignored.
             ColWidths = new int[MyColumns];
             bool[] Assigned = new bool[MyColumns];
+            Rows.Clear();
+            Heights.Clear();
 
             //Calculate width
             //Set col widths first
@@ -709,9 +713,8 @@ namespace Teltevex.KioskLibrary.TouchControls
                     {
                         MaxWide = RowWide;
                     }
-                    // Rows and Heights are only added to, never cleared, so every call to Measure
-                    // appends more entries. A full row's height is its tallest cell plus two
-                    // paddings.
+                    // Rows and Heights get one entry per row of this Measure. A full row's height
+                    // is its tallest cell plus two paddings.
                     Rows.Add(RowWide);
                     RowHigh += Padding + Padding;
                     MaxHigh += RowHigh;

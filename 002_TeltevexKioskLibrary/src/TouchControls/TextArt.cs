@@ -323,11 +323,12 @@ namespace Teltevex.KioskLibrary.TouchControls
         /// <summary>
         /// Shrinks F by 10% per pass until the text fits on one line within Width, or the size
         /// drops to 4 or below. For example, 20 gives 18, then 16.2, and so on. The caller's Font
-        /// is replaced through ref, and each new Font is allocated.
+        /// is replaced through ref; the fonts made on the way are disposed.
         /// </summary>
         public static Size MeasureNW(string Text, ref Font F, Graphics Canvas, int Width)
         {
             Size S;
+            Font Given = F;
             do
             {
                 // The width is multiplied so Measure never wraps, which gives the single-line
@@ -336,7 +337,11 @@ namespace Teltevex.KioskLibrary.TouchControls
                 // A Width of 0 or less disables shrinking, so the loop cannot run forever on a
                 // zero width.
                 if (S.Width > Width && Width > 0 && F.Size > 4)   //and it's doesn't fit, attemp to lower the fontsize
-                    F = new Font(F.FontFamily, F.Size * 0.9f, F.Style);
+                {
+                    Font Smaller = new Font(F.FontFamily, F.Size * 0.9f, F.Style);
+                    if (F != Given) { F.Dispose(); }
+                    F = Smaller;
+                }
                 else
                     break;
             } while (true);
@@ -346,7 +351,8 @@ namespace Teltevex.KioskLibrary.TouchControls
 
         public static void DrawNW(string Text, Font F, Brush B, Graphics Canvas, Point Location, int Width)
         {
-            Draw(Text, F, B, Canvas, Location, Width, false);
+            // The same unwrapped line that MeasureNW measures.
+            Draw(Text, F, B, Canvas, Location, Width * 1000, false);
         }
 
         /// <summary>

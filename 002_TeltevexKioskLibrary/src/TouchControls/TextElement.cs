@@ -71,9 +71,9 @@ namespace Teltevex.KioskLibrary.TouchControls
 
 			if ( NewNode.Attributes["nowrap"] != null )
 			{
-				// Convert.ToBoolean accepts only "true" or "false" in any letter case; any other
-				// value throws, unlike the enum attributes above, whose parse errors are ignored.
-				MyNoWrap = System.Convert.ToBoolean( NewNode.Attributes["nowrap"].Value );
+				// Only "yes", "true" or "1", in any case, turn wrapping off.
+				string x = NewNode.Attributes["nowrap"].Value.ToLower();
+				MyNoWrap = x == "yes" || x == "true" || x == "1";
 			}
 		}
 

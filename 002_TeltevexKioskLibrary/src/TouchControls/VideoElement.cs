@@ -230,8 +230,10 @@ namespace Teltevex.KioskLibrary.TouchControls
 			Rectangle Dimensions = new Rectangle(StartX + OffsetWide + SpaceHeight, PosY + OffsetWide + SpaceHeight, Size.Width - 1 - OffsetWide - OffsetWide - GUIStyle.ShadowWidth - SpaceHeight - SpaceHeight, Size.Height - 1 - OffsetWide - OffsetWide - GUIStyle.ShadowWidth - SpaceHeight - SpaceHeight);
 			GUI.Art.FillRoundRectangle(Canvas, Brushes.White, Dimensions, 0.2f);
 			// The play symbol is a square at the right end whose side equals the inner height.
+			Symbol.Dispose();
 			Symbol = GUI.Art.GetSymbols(GUI.Symbols.PlayMedia, new RectangleF(Dimensions.Right - Dimensions.Height, Dimensions.Top, Dimensions.Height, Dimensions.Height));
 			Canvas.FillPath(Brushes.Black, Symbol);
+			Symbol.Dispose();
 			GUI.Art.DrawImageInMiddle(Canvas, MyVideo, new Rectangle(Dimensions.Left + 2, Dimensions.Top + 4, Dimensions.Height - 4, Dimensions.Height - 8), 0);
 			// Text sits between the icon square on the left and the symbol on the right, at half
 			// the inner height.
@@ -369,8 +371,9 @@ namespace Teltevex.KioskLibrary.TouchControls
 
 			if (NewNode.Attributes["nowrap"] != null)
 			{
-				// Convert.ToBoolean accepts only "true" or "false", in any case.
-				MyNoWrap = Convert.ToBoolean(NewNode.Attributes["nowrap"].Value);
+				// Only "yes", "true" or "1", in any case, turn wrapping off.
+				string x = NewNode.Attributes["nowrap"].Value.ToLower();
+				MyNoWrap = x == "yes" || x == "true" || x == "1";
 			}
 
 			if (NewNode.Attributes["padding"] != null)
@@ -528,9 +531,12 @@ namespace Teltevex.KioskLibrary.TouchControls
 				{
 					// On a near-white background a white fill would not show, so only a light grey
 					// outline is drawn.
-					if (GUIStyle.BackgroundColor.A > 245 && GUIStyle.BackgroundColor.B > 245 && GUIStyle.BackgroundColor.G > 245)
+					if (GUIStyle.BackgroundColor.R > 245 && GUIStyle.BackgroundColor.B > 245 && GUIStyle.BackgroundColor.G > 245)
 					{
-						GUI.Art.DrawRoundRectangle(Canvas, new Pen(Color.FromArgb(225, 225, 225)), Dimensions, 0.2f);
+						using (Pen Light = new Pen(Color.FromArgb(225, 225, 225)))
+						{
+							GUI.Art.DrawRoundRectangle(Canvas, Light, Dimensions, 0.2f);
+						}
 					}
 					else
 					{
@@ -550,7 +556,10 @@ namespace Teltevex.KioskLibrary.TouchControls
 
 				if (IsPrinter)
 				{
-					GUI.Art.FillRoundRectangle(Canvas, new SolidBrush(GUIStyle.LabelColor), Dimensions, 0.2f);
+					using (SolidBrush LabelBrush = new SolidBrush(GUIStyle.LabelColor))
+					{
+						GUI.Art.FillRoundRectangle(Canvas, LabelBrush, Dimensions, 0.2f);
+					}
 				}
 				else
 				{

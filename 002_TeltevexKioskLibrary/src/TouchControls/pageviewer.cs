@@ -243,6 +243,10 @@ namespace Teltevex.KioskLibrary.TouchControls {
 		protected override void Dispose(bool disposing) {
 			if (disposing) {
 				Timers.OnTenth -= new SimpleEventHandler(Timers_OnTenth);
+				AppSettings.OnPrinterChanged -= new SimpleEventHandler(AppSettings_OnPrinterChanged);
+				if (MyPrintTimer != null) {
+					MyPrintTimer.Dispose();
+				}
 			}
 			base.Dispose(disposing);
 		}
@@ -687,7 +691,7 @@ namespace Teltevex.KioskLibrary.TouchControls {
 			}
 			Console.WriteLine("Done Print");
 			if (PrintForwardUrl != null) {
-				SetPage(PrintForwardUrl);
+				SetPage(GetUrl(PrintForwardUrl).ToString());
 			}
 		}
 
@@ -730,7 +734,7 @@ namespace Teltevex.KioskLibrary.TouchControls {
 			} else {
 				xml = CreateCustomError(Teltevex.Client.Language.Get("PageError"), Teltevex.Client.Language.Get("PageInvalid"), null);
 			}
-			SetXMLPage("http://xml.Error", xml);
+			SetXMLPage("Error", xml);
 		}
 
 		public void SetPage(Uri Url, string Method, string PostData) {
@@ -813,6 +817,11 @@ namespace Teltevex.KioskLibrary.TouchControls {
 			MyTipUp.Hide();
 			MyTipDown.Hide();
 			string xml = Item.Source;
+			// A video keeps no page source: it is played again.
+			if (xml == null) {
+				SetVideo(Item.Url, null);
+				return;
+			}
 			try {
 				XmlDocument doc = new XmlDocument();
 				doc.XmlResolver = null;
