@@ -218,8 +218,7 @@ namespace Teltevex.KioskLibrary.TouchControls
                     Font WantedFont = TextArt.GetFont(this.FontSize);
 
                     Size TextSize = TextArt.MeasureAroundBox(MyText, WantedFont, Canvas, new Size((int)(B.Width * Zoom) + (Style.DefaultMargin / 4), (int)(B.Height * Zoom) + (Style.DefaultMargin / 4)), Wide, this.AllowBreaks);
-                    // Middle is set only when the text is shorter than the image. Otherwise it is
-                    // 0.
+                    // Middle is set only when the text is shorter than the image; otherwise it is 0.
                     Middle = 0;
                     if (TextSize.Height < B.Height * Zoom)
                     {
