@@ -305,7 +305,8 @@ namespace Teltevex.KioskLibrary.Data
             // gap falls back to 1.
             Double Needed = Length / Options;
 
-            Int32 Remember = Needed > Gaps[Gaps.Length - 1] && Needed < Int32.MaxValue ? (Int32)(Math.Ceiling(Needed / Gaps[Gaps.Length - 1]) * Gaps[Gaps.Length - 1]) : 1;
+            Int32 Largest = Gaps[Gaps.Length - 1];
+            Int32 Remember = Needed > Largest && Needed < Int32.MaxValue ? (Int32)(Math.Ceiling(Needed / Largest) * Largest) : 1;
 
             for (Int32 i = 0; i < Gaps.Length; i++)
             {

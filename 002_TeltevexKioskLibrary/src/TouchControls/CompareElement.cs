@@ -105,9 +105,10 @@ namespace Teltevex.KioskLibrary.TouchControls
 
 					// The product for this page always takes slot 0, pushing earlier compared
 					// products one place to the right; an id the catalogue lacks adds nothing.
-					if ( MyProducts.GetProduct( MyId ) != null )
+					Product Found = MyProducts.GetProduct( MyId );
+					if ( Found != null )
 					{
-						MyProducts.Compare.Insert(0, MyProducts.GetProduct( MyId ) );
+						MyProducts.Compare.Insert(0, Found );
 					}
 
 					// All four slots get buttons and help icons, even the empty ones, because
