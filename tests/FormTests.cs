@@ -214,7 +214,7 @@ namespace Teltevex.Tests
 		[Fact]
 		public void ASecondStartClosesTheFirstAndEndsAtTheLicenceCheck()
 		{
-			string Exe = Path.GetFullPath(Path.Combine(TestKit.Folder, "../../../../001_TeltevexKiosk/bin/Debug/net48/TeltevexKiosk.exe"));
+			string Exe = Path.GetFullPath(Path.Combine(TestKit.Folder, "../../../../Teltevex.Kiosk/bin/Debug/net48/TeltevexKiosk.exe"));
 			Assert.True(File.Exists(Exe), Exe);
 			ProcessStartInfo Start = new ProcessStartInfo("mono", "\"" + Exe + "\"") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
 			Start.EnvironmentVariables["MONO_IOMAP"] = "all";
