@@ -25,15 +25,15 @@ namespace Teltevex.Kiosk
 			if (!Client.AppSettings.AllowMultipleInstances) { Client.Tools.CloseOld("Teltevex Kiosk"); }
 
 			// ---------- Logo Images
-			Client.AppSettings.LogoWhite = new System.Drawing.Bitmap(typeof(KioskForm), "TeltevexKioskWhite.png");
 			// Both logos are read from resources embedded next to KioskForm, so the resource names
 			// must match exactly.
+			Client.AppSettings.LogoWhite = new System.Drawing.Bitmap(typeof(KioskForm), "TeltevexKioskWhite.png");
 			Client.AppSettings.LogoBlack = new System.Drawing.Bitmap(typeof(KioskForm), "TeltevexKioskBlack.png");
 
 			// ---------- Options
-			Client.AppSettings.HasPin = true;
 			// These flags are set before the language, icon cache and kiosk client start, so those
 			// steps see the final options.
+			Client.AppSettings.HasPin = true;
 			Client.AppSettings.PinpadPosition = Client.PinpadPositions.BelowTaskBar;
 			
 			Client.AppSettings.HasLanguageFile = true;
@@ -134,9 +134,9 @@ namespace Teltevex.Kiosk
 
 			// The filter is added before Application.Run so it sees every message from the first
 			// one the kiosk form receives.
-			Client.GUI.RightClick Message = new Client.GUI.RightClick();
-			Message.AllowDoubleClick = false;
-			Application.AddMessageFilter(Message);
+			Client.GUI.RightClick MessageFilter = new Client.GUI.RightClick();
+			MessageFilter.AllowDoubleClick = false;
+			Application.AddMessageFilter(MessageFilter);
 			Application.ThreadException += Application_ThreadException;
 			AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
 
