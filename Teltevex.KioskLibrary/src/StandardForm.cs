@@ -150,12 +150,12 @@ namespace Teltevex.KioskLibrary
             SpareMenu.MenuItems.Add(new MenuItemPlus("Quit", Tico.Exit, OnMenuPress, Shortcut.CtrlQ, "Ctrl+Q"));
                         
             MyControlPanel = new ControlPanel(SpareMenu, Icon, 4, true);
-            AppSettings.OnMenuLockChanged += new SimpleEventHandler(AppSettings_OnKeyboardChanged);
+            AppSettings.OnMenuLockChanged += new SimpleEventHandler(AppSettings_OnMenuLockChanged);
             AppSettings.OnTouchKeyboardChanged += new SimpleEventHandler(AppSettings_OnTouchKeyboardChanged);
             AppSettings.OnTimeoutChanged += new SimpleEventHandler(AppSettings_OnTimeoutChanged);
 
             // When menus are locked, the context menu is removed. This is the same rule
-            // AppSettings_OnKeyboardChanged applies later.
+            // AppSettings_OnMenuLockChanged applies later.
             if (AppSettings.MenuLock)
             {
                 this.ContextMenu = null;
@@ -900,7 +900,7 @@ namespace Teltevex.KioskLibrary
             MyNavBar_OnExit(this);
         }
 
-        void AppSettings_OnKeyboardChanged(object Sender)
+        void AppSettings_OnMenuLockChanged(object Sender)
         {
             if (AppSettings.MenuLock)
             {
