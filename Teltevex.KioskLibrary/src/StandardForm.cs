@@ -325,7 +325,7 @@ namespace Teltevex.KioskLibrary
             MyNavBar.ChangeCustomVisibility(Text, Visible);
         }
 
-        private void MyManagementControl_OnChoiceEdit(String Value, String Value2, String[] Choices)
+        private void MyManagementControl_OnChoiceEdit(String NewName, String NewValue, String[] Choices)
         {
             //Management edit choice
             MyAttract.Visible = false;
@@ -337,31 +337,31 @@ namespace Teltevex.KioskLibrary
 
             StringBuilder ToAppend = new StringBuilder();
             ToAppend.Append("<kiosk>");
-            String UsedValue = Value;
+            String UsedValue = NewName;
             //Localise name
-            if (Value.StartsWith("~"))
+            if (NewName.StartsWith("~"))
             {
-                UsedValue = Language.Get(Value.Substring(1));
-                ToAppend.Append("<title>" + Tools.XmlEncode(Language.Get(Value.Substring(1))) + "</title>");
+                UsedValue = Language.Get(NewName.Substring(1));
+                ToAppend.Append("<title>" + Tools.XmlEncode(Language.Get(NewName.Substring(1))) + "</title>");
             }
             else
             {
-                ToAppend.Append("<title>" + Tools.XmlEncode(Value) + "</title>");
+                ToAppend.Append("<title>" + Tools.XmlEncode(NewName) + "</title>");
             }
             ToAppend.Append("<br />");
             //Localise help text
-            if (Value.StartsWith("~"))
+            if (NewName.StartsWith("~"))
             {
-                ToAppend.Append("<info fontsize=\"small\">" + Tools.XmlEncode(Language.Get(Value.Substring(1) + "Help")) + "</info>");
+                ToAppend.Append("<info fontsize=\"small\">" + Tools.XmlEncode(Language.Get(NewName.Substring(1) + "Help")) + "</info>");
             }
             else
             {
-                ToAppend.Append("<info fontsize=\"small\">" + Tools.XmlEncode(Value) + "</info>");
+                ToAppend.Append("<info fontsize=\"small\">" + Tools.XmlEncode(NewName) + "</info>");
             }
             ToAppend.Append("<br />");
             // Submitting posts to "Management.ValueEdited". MyPage_OnXMLNavigateRequest intercepts
             // that name and returns to the management menu.
-            ToAppend.Append("<inputchoice fontsize=\"Small\" name=\"" + Tools.XmlEncode(Value) + "\" Symbol=\"Play\" url=\"xml:Management.ValueEdited\" >");
+            ToAppend.Append("<inputchoice fontsize=\"Small\" name=\"" + Tools.XmlEncode(NewName) + "\" Symbol=\"Play\" url=\"xml:Management.ValueEdited\" >");
             for (Int32 i = 0; i < Choices.Length; i++)
             {
                 ToAppend.Append("<option>" + Tools.XmlEncode(Choices[i]) + "</option>");
@@ -376,12 +376,12 @@ namespace Teltevex.KioskLibrary
             MyPage.Focus();
         }
 
-        private void MyPage_OnNewValue(String Value, Object Value2)
+        private void MyPage_OnNewValue(String NewName, Object NewValue)
         {
-            MyManagementControl.SetValue(Value, Value2);
+            MyManagementControl.SetValue(NewName, NewValue);
         }
 
-        private void MyManagementControl_OnValueEdit(String Value, String Value2)
+        private void MyManagementControl_OnValueEdit(String NewName, String NewValue)
         {
             MyAttract.Visible = false;
             MyKeyboard.Visible = false;
@@ -391,31 +391,31 @@ namespace Teltevex.KioskLibrary
 
             StringBuilder ToAppend = new StringBuilder();
             ToAppend.Append("<kiosk>");
-            String UsedValue = Value;
+            String UsedValue = NewName;
             //Localise name
-            if (Value.StartsWith("~"))
+            if (NewName.StartsWith("~"))
             {
-                UsedValue = Language.Get(Value.Substring(1));
-                ToAppend.Append("<title>" + Tools.XmlEncode(Language.Get(Value.Substring(1))) + "</title>");
+                UsedValue = Language.Get(NewName.Substring(1));
+                ToAppend.Append("<title>" + Tools.XmlEncode(Language.Get(NewName.Substring(1))) + "</title>");
             }
             else
             {
-                ToAppend.Append("<title>" + Tools.XmlEncode(Value) + "</title>");
+                ToAppend.Append("<title>" + Tools.XmlEncode(NewName) + "</title>");
             }
             ToAppend.Append("<br />");
             //Localise help text
-            if (Value.StartsWith("~"))
+            if (NewName.StartsWith("~"))
             {
-                ToAppend.Append("<info fontsize=\"small\">" + Tools.XmlEncode(Language.Get(Value.Substring(1) + "Help")) + "</info>");
+                ToAppend.Append("<info fontsize=\"small\">" + Tools.XmlEncode(Language.Get(NewName.Substring(1) + "Help")) + "</info>");
             }
             else
             {
-                ToAppend.Append("<info fontsize=\"small\">" + Tools.XmlEncode(Value) + "</info>");
+                ToAppend.Append("<info fontsize=\"small\">" + Tools.XmlEncode(NewName) + "</info>");
             }
             ToAppend.Append("<br />");
             // The current value goes into the value attribute, and the localised name becomes the
             // element text.
-            ToAppend.Append("<inputtext name=\"" + Tools.XmlEncode(Value) + "\" Symbol=\"Play\" url=\"xml:Management.ValueEdited\" value=\""+Tools.XmlEncode(Value2)+"\">"+Tools.XmlEncode(UsedValue)+"</inputtext>");
+            ToAppend.Append("<inputtext name=\"" + Tools.XmlEncode(NewName) + "\" Symbol=\"Play\" url=\"xml:Management.ValueEdited\" value=\""+Tools.XmlEncode(NewValue)+"\">"+Tools.XmlEncode(UsedValue)+"</inputtext>");
             ToAppend.Append("</kiosk>");
             MyPage.SetXMLPage("Management.ValueEdit", ToAppend.ToString());
             MyNavBar.CanGoBackward(true, true);
