@@ -156,29 +156,29 @@ namespace Teltevex.KioskLibrary.Data {
 		        LinePos = LineEnd+1;
 		        if (GotLine == true) {
 			        // Get the greater part of the line if all of it did not fit.
-			        int HL = CountFields(SubLine)+1;
+			        int FieldCount = CountFields(SubLine)+1;
 			        // The header row's field count sets the target: data lines are joined with the
 			        // next line until they hold as many '^'-separated fields as there are names,
 			        // e.g. 12 names need 11 carets. The join drops the newline itself, so a value
 			        // split across lines is rejoined with no separator.
-			        while (HL<Names.Length && LinePos<Data.Length) {
+			        while (FieldCount<Names.Length && LinePos<Data.Length) {
 				        LineEnd = Data.IndexOf('\n',LinePos);
 				        if (LineEnd == -1) { LineEnd = Data.Length; }
 				        SubLine += Data.Substring(LinePos, LineEnd - LinePos);
 				        LinePos = LineEnd+1;
-				        HL = CountFields(SubLine)+1;
+				        FieldCount = CountFields(SubLine)+1;
 			        }
 		        }
 		        SubLine = SubLine.Trim();
 		        // Lines of ten characters or fewer are skipped, so blank lines and stray fragments
 		        // never become the header or a product.
 		        if (SubLine.Length > 10) {
-			        string[] fell = SubLine.Trim().Split('^');
-			        if (fell.Length > 1) {
+			        string[] Fields = SubLine.Trim().Split('^');
+			        if (Fields.Length > 1) {
 				        // The first qualifying line is taken as the column names; every later line
 				        // is a product whose fields are matched to those names by position.
 				        if (GotLine == false) {
-					        Names = fell;
+					        Names = Fields;
 					        GotLine = true;
 				        }else{
 					        // Count numbers the data rows from 1 and is passed in as the product
@@ -186,7 +186,7 @@ namespace Teltevex.KioskLibrary.Data {
 					        // above a product.
 					        Count++;
 					        try {
-						        Product p = new Product(Count, Names,fell);
+						        Product p = new Product(Count, Names,Fields);
 						        // Products in the "Misc" category are dropped at load, yet they
 						        // still use up a Count value.
 						        if (p.Category != "Misc") {
@@ -245,11 +245,11 @@ namespace Teltevex.KioskLibrary.Data {
             for (int i=0; i<Cats.Count; i++) {
                 List<Category> SubCats = GetSubCategories(Cats[i].Name);
                 for (int j=0; j<SubCats.Count; j++) {
-                    List<Filter> fell = GetFilters(Cats[i].Name, SubCats[j].Name);
+                    List<Filter> Filters = GetFilters(Cats[i].Name, SubCats[j].Name);
                     XML.Append("\t<filter category=\"" + Cats[i].Name + ":" + SubCats[j].Name + "\" order=\"");
-                    for (int k=0; k<fell.Count; k++) {
+                    for (int k=0; k<Filters.Count; k++) {
                         if (k > 0) { XML.Append(","); }
-                        XML.Append(fell[k].Name);
+                        XML.Append(Filters[k].Name);
                     }
                     XML.Append("\" />\r\n");
                 }
