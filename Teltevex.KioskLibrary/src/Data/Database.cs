@@ -628,7 +628,7 @@ namespace Teltevex.KioskLibrary.Data {
                         }
                         // Handle Price.
                         if (p.RetailPrice > 0.0) {
-                            Filters["Price"].AddValue((object)p.RetailPrice);
+                            Filters["Price"].AddValue(p.RetailPrice);
                         }
                         // Handle values.
                         Dictionary<string,string>.Enumerator v = p.Values.GetEnumerator();
@@ -679,7 +679,7 @@ namespace Teltevex.KioskLibrary.Data {
                                 // Numeric attributes are turned to integers before being added, so
                                 // their values group and compare as numbers rather than text.
                                 if (Filters[v.Current.Key].Type == FilterTypes.FilterInt32) {
-                                    Filters[v.Current.Key].AddValue((object)Tools.ToInt(v.Current.Value));
+                                    Filters[v.Current.Key].AddValue(Tools.ToInt(v.Current.Value));
                                 } else {
                                     Filters[v.Current.Key].AddValue(v.Current.Value);
                                 }
