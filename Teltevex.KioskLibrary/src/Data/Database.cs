@@ -55,9 +55,7 @@ namespace Teltevex.KioskLibrary.Data {
 		        }
 
 		        // We need to download a new copy of the file.
-		        ThreadStart t = new ThreadStart(StartDownload);
-		        Thread mythread = new Thread(t);
-		        mythread.Start();
+		        new Thread(new ThreadStart(StartDownload)).Start();
 	        }
         }
 
@@ -279,9 +277,7 @@ namespace Teltevex.KioskLibrary.Data {
                 // timer, and later ticks do the image pass.
                 if ((DateTime.Now - new FileInfo(SaveFile).LastWriteTime).TotalDays > 1.0) {
                     // We need to download a new copy of the file.
-		            ThreadStart t = new ThreadStart(StartDownload);
-		            Thread mythread = new Thread(t);
-		            mythread.Start();
+		            new Thread(new ThreadStart(StartDownload)).Start();
 		            this.Busy = false;
 		            return;
 		        }
