@@ -556,8 +556,8 @@ namespace Teltevex.KioskLibrary.Data {
 
         public Product GetProduct(long NewId) {
 		    for (int i = 0; i < MyProducts.Count; i++) {
-			    Product p2 = MyProducts[i];
-			    if (p2.Id == NewId) { return p2; }
+			    Product p = MyProducts[i];
+			    if (p.Id == NewId) { return p; }
 		    }
             return null;
         }
