@@ -171,8 +171,7 @@ namespace Teltevex.KioskLibrary.Data
 
                 for (Int32 i = 0; i < Options - 1 && i < Items.Count; i++)
                 {
-                    FilterItem[] Single;
-                    Results.Add(Single = new FilterItem[] { Items[i] });
+                    Results.Add(new FilterItem[] { Items[i] });
                 }
 
                 // With 7 strings and Options 3, values 0 and 1 stand alone and the remaining 5
