@@ -179,11 +179,11 @@ namespace Teltevex.KioskLibrary.Data
                 Int32 Left = Items.Count - Options + 1;
                 if (Left > 0)
                 {
-                    FilterItem[] Single = new FilterItem[Left];
+                    FilterItem[] Group = new FilterItem[Left];
                     for (Int32 i = 0; i < Left; i++)
-                        Single[i] = Items[i + Options - 1];
+                        Group[i] = Items[i + Options - 1];
 
-                    Results.Add(Single);
+                    Results.Add(Group);
                 }
             }
             else if (Items.Count <= Options)
@@ -235,22 +235,22 @@ namespace Teltevex.KioskLibrary.Data
 
                         if (Total > 0)
                         {
-                            FilterItem[] Single = new FilterItem[Total];
+                            FilterItem[] Group = new FilterItem[Total];
                             Count = 0;
                             for (Int32 i = 0; i < Items.Count; i++)
                             {
                                 if (Gap == 1 && (Int32)Items[i].Value == Current)
                                 {
-                                    Single[Count] = Items[i];
+                                    Group[Count] = Items[i];
                                     Count++; All++;
                                 }
                                 else if (Gap > 1 && (Int32)Items[i].Value > Current && (Int32)Items[i].Value <= Current + Gap)
                                 {
-                                    Single[Count] = Items[i];
+                                    Group[Count] = Items[i];
                                     Count++; All++;
                                 }
                             }
-                            Results.Add(Single);
+                            Results.Add(Group);
                         }
 
                         Current += Gap;
@@ -267,17 +267,17 @@ namespace Teltevex.KioskLibrary.Data
 
                         if (Total > 0)
                         {
-                            FilterItem[] Single = new FilterItem[Total];
+                            FilterItem[] Group = new FilterItem[Total];
                             Count = 0;
                             for (Int32 i = 0; i < Items.Count; i++)
                             {
                                 if ((Double)Items[i].Value > Current && (Double)Items[i].Value <= Current + Gap)
                                 {
-                                    Single[Count] = Items[i];
+                                    Group[Count] = Items[i];
                                     Count++; All++;
                                 }
                             }
-                            Results.Add(Single);
+                            Results.Add(Group);
                         }
 
                         Current += Gap;
@@ -337,7 +337,7 @@ namespace Teltevex.KioskLibrary.Data
             List<FilterItem[]> Items = GetItems(Options);
             if (Items.Count == 0) return Response.ToString();
 
-            FilterItem[] Single;
+            FilterItem[] Group;
             Int32 Count = 0;
             Int32 Start2 = 0;
 
@@ -364,18 +364,18 @@ namespace Teltevex.KioskLibrary.Data
             {
                 if (q > 0) Response.Append(",");
 
-                Single = Items[q];
+                Group = Items[q];
 
-                if (Single.Length == 1)
+                if (Group.Length == 1)
                 {
-                    Response.Append(Single[0].Value + " (" + Single[0].Count + ")");
+                    Response.Append(Group[0].Value + " (" + Group[0].Count + ")");
                 }
                 else
                 {
                     Count = 0;
-                    for (Int32 p = 0; p < Single.Length; p++)
+                    for (Int32 p = 0; p < Group.Length; p++)
                     {
-                        Count += Single[p].Count;
+                        Count += Group[p].Count;
                     }
 
                     if (MyType == FilterTypes.FilterString)
@@ -385,9 +385,9 @@ namespace Teltevex.KioskLibrary.Data
                     else
                     {
                         if (MyType == FilterTypes.FilterDouble || MyType == FilterTypes.FilterMoney)
-                            Start2 = (Int32)(Gap * Math.Floor((Double)Single[0].Value / Gap));
+                            Start2 = (Int32)(Gap * Math.Floor((Double)Group[0].Value / Gap));
                         else
-                            Start2 = (Int32)(Gap * Math.Floor((Int32)Single[0].Value / (Double)Gap));
+                            Start2 = (Int32)(Gap * Math.Floor((Int32)Group[0].Value / (Double)Gap));
 
                         Response.Append(Start2 + " - " + (Start2 + Gap) + " (" + Count + ")");
                     }
