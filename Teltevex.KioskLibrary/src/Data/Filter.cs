@@ -298,8 +298,8 @@ namespace Teltevex.KioskLibrary.Data
             Int32[] Gaps = new Int32[] { 1, 2, 5, 10, 20, 25, 50, 100, 200, 250, 500, 1000, 2000, 2500, 5000, 10000, 20000, 25000, 50000, 100000 };
 
             Double Length = Max - Min;
-            Double CurY = 100000;
-            Double Comp = 0;
+            Double SmallestDifference = 100000;
+            Double Difference = 0;
             // When Options is zero this divides by zero to Infinity, no step qualifies, and the
             // gap falls back to 1.
             Double Needed = Length / Options;
@@ -311,10 +311,10 @@ namespace Teltevex.KioskLibrary.Data
             {
                 if (Gaps[i] >= Needed)
                 {
-                    Comp = Math.Abs(Gaps[i] - Needed);
-                    if (Comp < CurY)
+                    Difference = Math.Abs(Gaps[i] - Needed);
+                    if (Difference < SmallestDifference)
                     {
-                        CurY = Comp;
+                        SmallestDifference = Difference;
                         Remember = Gaps[i];
                     }
                 }
