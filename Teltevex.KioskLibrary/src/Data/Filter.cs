@@ -339,7 +339,7 @@ namespace Teltevex.KioskLibrary.Data
 
             FilterItem[] Group;
             Int32 Count = 0;
-            Int32 Start2 = 0;
+            Int32 GroupStart = 0;
 
             Int32 Gap = 0;
 
@@ -385,11 +385,11 @@ namespace Teltevex.KioskLibrary.Data
                     else
                     {
                         if (MyType == FilterTypes.FilterDouble || MyType == FilterTypes.FilterMoney)
-                            Start2 = (Int32)(Gap * Math.Floor((Double)Group[0].Value / Gap));
+                            GroupStart = (Int32)(Gap * Math.Floor((Double)Group[0].Value / Gap));
                         else
-                            Start2 = (Int32)(Gap * Math.Floor((Int32)Group[0].Value / (Double)Gap));
+                            GroupStart = (Int32)(Gap * Math.Floor((Int32)Group[0].Value / (Double)Gap));
 
-                        Response.Append(Start2 + " - " + (Start2 + Gap) + " (" + Count + ")");
+                        Response.Append(GroupStart + " - " + (GroupStart + Gap) + " (" + Count + ")");
                     }
                 }
 
