@@ -23,7 +23,7 @@ namespace Teltevex.KioskLibrary.Data
 		/// <summary>
 		/// Starts at the minimum date so the very first Get also clears and stamps today.
 		/// </summary>
-		private static DateTime MyDateTime = new DateTime(0).Date;
+		private static DateTime MyClearedDate = new DateTime(0).Date;
 
 		public static ProductDatabase Get(Uri PageUrl, string Url, string NewType)
 		{
@@ -31,10 +31,10 @@ namespace Teltevex.KioskLibrary.Data
 
 			// A database is therefore built at most once per reference per day; later calls that
 			// day return the same instance.
-			if (MyDateTime < Today)
+			if (MyClearedDate < Today)
 			{
 				MyDatabases.Clear();
-				MyDateTime = Today;
+				MyClearedDate = Today;
 			}
 
 			// The key is the resolved url, so different relative urls that resolve to the same
