@@ -53,7 +53,7 @@ namespace Teltevex.Client.GUI
 			}
 			else if (Value is String && (Row.Value is Boolean || Row.Value is Enum))
 			{
-				Value = Row.Value is Boolean ? (Object)Boolean.Parse((String)Value) : Enum.Parse(Row.Value.GetType(), (String)Value, true);
+				Value = Row.Value is Boolean ? Boolean.Parse((String)Value) : Enum.Parse(Row.Value.GetType(), (String)Value, true);
 			}
 			Row.Value = Value;
 			Row.Text = Convert.ToString(Value);
