@@ -11,7 +11,7 @@ namespace Teltevex.Client.GUI
 	/// </summary>
 	public class ErrorForm : Form
 	{
-		private Timer MyClose;
+		private Timer MyCloseTimer;
 
 		internal ErrorForm(String NewTitle, String NewText, Int32 NewSeconds)
 		{
@@ -37,10 +37,10 @@ namespace Teltevex.Client.GUI
 			Controls.Add(Message);
 			Controls.Add(OK);
 			AcceptButton = OK;
-			MyClose = new Timer();
-			MyClose.Interval = NewSeconds * 1000;
-			MyClose.Tick += delegate { MyClose.Stop(); Close(); };
-			MyClose.Start();
+			MyCloseTimer = new Timer();
+			MyCloseTimer.Interval = NewSeconds * 1000;
+			MyCloseTimer.Tick += delegate { MyCloseTimer.Stop(); Close(); };
+			MyCloseTimer.Start();
 		}
 
 		/// <summary>
@@ -75,7 +75,7 @@ namespace Teltevex.Client.GUI
 		{
 			if (disposing)
 			{
-				MyClose.Dispose();
+				MyCloseTimer.Dispose();
 			}
 			base.Dispose(disposing);
 		}
