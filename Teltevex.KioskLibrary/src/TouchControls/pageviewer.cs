@@ -458,8 +458,7 @@ namespace Teltevex.KioskLibrary.TouchControls {
 			MyVideoBar.Text = NewText;
 			MyVideoBar.Visible = true;
 			MediaPlayer.Visible = true;
-			string Text = null;
-			MyHistory.AddPage(NewUrl, Text);
+			MyHistory.AddPage(NewUrl, null);
 			try {
 				if (NewUrl.IsFile) {
 					MediaPlayer.Play(NewUrl.LocalPath, false);
@@ -1227,17 +1226,17 @@ namespace Teltevex.KioskLibrary.TouchControls {
 							Left = ((Width - minWidth) / 2 - Style.DefaultMargin) / 2;
 							break;
 						case Teltevex.Client.TouchGUI.HorizontalAlignment.Right:
-							Left = Width - (int)Math.Ceiling((float)minWidth) - Style.DefaultMargin * 2;
+							Left = Width - minWidth - Style.DefaultMargin * 2;
 							break;
 						case Teltevex.Client.TouchGUI.HorizontalAlignment.Complimentary:
-							Left = (Width - (int)Math.Ceiling((float)minWidth) - Style.DefaultMargin * 2 + ((Width - minWidth) / 2 - Style.DefaultMargin)) / 2;
+							Left = (Width - minWidth - Style.DefaultMargin * 2 + ((Width - minWidth) / 2 - Style.DefaultMargin)) / 2;
 							break;
 						default:
 							Left = (Width - minWidth) / 2 - Style.DefaultMargin;
 							break;
 					}
 
-					InnerBounds = new Rectangle(Left, Top, (int)Math.Ceiling((float)minWidth) + Style.DefaultMargin * 2, TotalHeight);
+					InnerBounds = new Rectangle(Left, Top, minWidth + Style.DefaultMargin * 2, TotalHeight);
 
 					if (RenderTop < -(TotalHeight - Height)) {
 						RenderTop = -(TotalHeight - Height);
@@ -1344,10 +1343,6 @@ namespace Teltevex.KioskLibrary.TouchControls {
 					break;
 				case PageTypes.Video:
 					if (StartRect.Width > corner && StartRect.Height > corner) {
-						int ImgOpacity = 12;
-
-						int BarHeight = (int)((Style.DefaultBarHeight * 2) * ImgOpacity) / 100;
-
 						r = new Rectangle(StartRect.Left, StartRect.Top, StartRect.Width, StartRect.Height - Style.DefaultBarHeight * 2 - Style.DefaultMargin);
 						Art.FillRoundRectangle(e.Graphics, Brushes.Black, r, 0.2f);
 						base.RenderControls(e);
@@ -1486,8 +1481,8 @@ namespace Teltevex.KioskLibrary.TouchControls {
 
 		protected override void OnMouseMove(MouseEventArgs e) {
 			if (Grabbed) {
-				int Height = e.Y - GrabY;
-				GrabMove = GrabMove + (Height * (0.1f + 0.8f * (Style.PageDragSensitivity / 100f)));
+				int MoveY = e.Y - GrabY;
+				GrabMove = GrabMove + (MoveY * (0.1f + 0.8f * (Style.PageDragSensitivity / 100f)));
 				if (GrabMove > 100) { GrabMove = 100; }
 				if (GrabMove < -100) { GrabMove = -100; }
 				GrabY = e.Y;
