@@ -139,38 +139,38 @@ namespace Teltevex.KioskLibrary.TouchControls
                         // Table rows are added in pairs, label cell then value cell, to match the
                         // two columns set above; adding an odd number of cells would shift every
                         // later row.
-                        TextElement Value=null;
+                        TextElement LabelCell=null;
                         if(!String.IsNullOrEmpty(MyProduct.Brand))
                         {
-                            Value=new TextElement(NewPage,"Brand",AlignTypes.Left);
-                            Value.DarkCell=true;
-                            Value.CellWidth="58%";
-                            Value.Align=AlignTypes.Left;
-                            MyTable.AddElement(Value);
+                            LabelCell=new TextElement(NewPage,"Brand",AlignTypes.Left);
+                            LabelCell.DarkCell=true;
+                            LabelCell.CellWidth="58%";
+                            LabelCell.Align=AlignTypes.Left;
+                            MyTable.AddElement(LabelCell);
 
                             MyTable.AddElement(new TextElement(NewPage,MyProduct.Brand,AlignTypes.Left));
                         }
 
                         if(!String.IsNullOrEmpty(MyProduct.Model))
                         {
-                            Value=new TextElement(NewPage,"Model",AlignTypes.Center);
-                            Value.DarkCell=true;
-                            Value.CellWidth="58%";
-                            Value.Align=AlignTypes.Left;
-                            MyTable.AddElement(Value);
+                            LabelCell=new TextElement(NewPage,"Model",AlignTypes.Center);
+                            LabelCell.DarkCell=true;
+                            LabelCell.CellWidth="58%";
+                            LabelCell.Align=AlignTypes.Left;
+                            MyTable.AddElement(LabelCell);
 
                             // Underscores in the model name are shown as spaces here and in the
                             // title, so an underscore stored in the data never reaches the screen.
-                            MyTable.AddElement(new TextElement(NewPage,MyProduct.Model.Replace('_','\u0020'),AlignTypes.Left));
+                            MyTable.AddElement(new TextElement(NewPage,MyProduct.Model.Replace('_',' '),AlignTypes.Left));
                         }
 
                         foreach(KeyValuePair<string,string> Row in MyProduct.Values)
                         {
-                            Value=new TextElement(NewPage,Row.Key,AlignTypes.Center);
-                            Value.DarkCell=true;
-                            Value.CellWidth="58%";
-                            Value.Align=AlignTypes.Left;
-                            MyTable.AddElement(Value);
+                            LabelCell=new TextElement(NewPage,Row.Key,AlignTypes.Center);
+                            LabelCell.DarkCell=true;
+                            LabelCell.CellWidth="58%";
+                            LabelCell.Align=AlignTypes.Left;
+                            MyTable.AddElement(LabelCell);
 
                             MyTable.AddElement(new TextElement(NewPage,Row.Value,AlignTypes.Left));
                         }
@@ -393,8 +393,7 @@ namespace Teltevex.KioskLibrary.TouchControls
 
                     // The table is measured to the picture width because Render places it under
                     // the picture at ProductRect.Width.
-                    Size TableSize=MyTable.Measure(Canvas, ViewRect.Width, High, IsPrinter);
-                    TableHeight=TableSize.Height;
+                    TableHeight=MyTable.Measure(Canvas, ViewRect.Width, High, IsPrinter).Height;
 
                         // Starts with the picture bottom plus room for the specification header,
                         // then adds the text blocks below.
@@ -493,11 +492,9 @@ namespace Teltevex.KioskLibrary.TouchControls
             if (MyProducts != null)
             {
                 int LeftPosX = Center - FinalWide / 2;
-                // Despite the name, this is one fifth of the width, the same unit that Measure
-                // uses.
-                int Third = FinalWide / 5;
+                int Fifth = FinalWide / 5;
 
-                Rectangle ProductNameRect = new Rectangle(LeftPosX + 2*Third+Style.DefaultMargin, TopPosY, (3*Third)-Style.DefaultMargin, Style.DefaultBarHeight);
+                Rectangle ProductNameRect = new Rectangle(LeftPosX + 2*Fifth+Style.DefaultMargin, TopPosY, (3*Fifth)-Style.DefaultMargin, Style.DefaultBarHeight);
 
                 if (WidthIsVeryShort)
                 {
@@ -619,8 +616,8 @@ namespace Teltevex.KioskLibrary.TouchControls
                             // Printed tags are a third of the picture width square, 5 pixels in
                             // from its bottom-right corner. Example: width 400 gives a 133 by 133
                             // tag.
-                            PriceRect = new Rectangle(ProductRect.Right - 5 - (int)((float)ProductRect.Width / 3.0F), ProductRect.Bottom - 5 - (ProductRect.Width / 3),
-                                (int)((float)ProductRect.Width / 3.0F), ProductRect.Width / 3);
+                            PriceRect = new Rectangle(ProductRect.Right - 5 - (int)(ProductRect.Width / 3.0F), ProductRect.Bottom - 5 - (ProductRect.Width / 3),
+                                (int)(ProductRect.Width / 3.0F), ProductRect.Width / 3);
                         }
                         else
                         {
@@ -665,8 +662,8 @@ namespace Teltevex.KioskLibrary.TouchControls
                         {
                             // Single-price printed tag is a third of the width by a fifth; on
                             // screen it is a quarter by a seventh.
-                            PriceRect = new Rectangle(ProductRect.Right - 5 - (int)((float)ProductRect.Width / 3.0F), ProductRect.Bottom - 5 - (ProductRect.Width / 5),
-                                (int)((float)ProductRect.Width / 3.0F), ProductRect.Width / 5);
+                            PriceRect = new Rectangle(ProductRect.Right - 5 - (int)(ProductRect.Width / 3.0F), ProductRect.Bottom - 5 - (ProductRect.Width / 5),
+                                (int)(ProductRect.Width / 3.0F), ProductRect.Width / 5);
                         }
                         else
                         {
@@ -721,9 +718,9 @@ namespace Teltevex.KioskLibrary.TouchControls
 
                             // The shadow copy is offset 3 pixels right and down and drawn first so
                             // the badge covers it.
-                            Rectangle DiscountRect2 = new Rectangle(DiscountRect.Left + 3, DiscountRect.Top + 3, DiscountRect.Width, DiscountRect.Height);
+                            Rectangle DiscountShadowRect = new Rectangle(DiscountRect.Left + 3, DiscountRect.Top + 3, DiscountRect.Width, DiscountRect.Height);
 
-                            Canvas.FillPath(Art.ShadowBrush, Art.GetSymbols(Symbols.Discount, DiscountRect2));
+                            Canvas.FillPath(Art.ShadowBrush, Art.GetSymbols(Symbols.Discount, DiscountShadowRect));
 
                             if (WidthIsVeryShort)
                             {
