@@ -265,15 +265,15 @@ namespace Teltevex.KioskLibrary.TouchControls
 			if (MyValue.Length > 0)
 			{
 				// Get the current caret line
-				for (int Re = 0; Re < Lines.Length; Re++)
+				for (int LineIndex = 0; LineIndex < Lines.Length; LineIndex++)
 				{
 					CurrentLineStart = Count;
 					// A line owns its characters plus the separator after it, so a caret sitting
 					// just after the last character of a line (before the '\r') still counts as on
 					// that line. Example: "ab\rcd" with MyPos 2 is line 0, MyPos 3 is line 1.
-					if (MyPos >= Count && MyPos < Count + Lines[Re].Length + 1)
+					if (MyPos >= Count && MyPos < Count + Lines[LineIndex].Length + 1)
 						break;
-					Count += Lines[Re].Length + 1;
+					Count += Lines[LineIndex].Length + 1;
 					CurrentLine++;
 				}
 			}
@@ -296,7 +296,7 @@ namespace Teltevex.KioskLibrary.TouchControls
 			Art.FillRoundRectangle(Canvas, Style.MenuBrush, new Rectangle(Left, PosY, MySize.Width, MySize.Height), 0.2F);
 
 			// Calculate the parts rectangles
-			Rectangle Textarea = new Rectangle(
+			Rectangle LabelArea = new Rectangle(
 				Left + Style.DefaultMargin, 
 				PosY + ((Math.Max(LabelSize.Height, ButtonSize.Height) + Style.DefaultMargin * 2 - LabelSize.Height) / 2), 
 				LabelSize.Width, 
@@ -305,7 +305,7 @@ namespace Teltevex.KioskLibrary.TouchControls
 			// centred only in the height of the taller of the two plus margins; OnMouseDown and
 			// OnMouseUp repeat this layout and must stay in step with it.
 			Rectangle TextBoxArea = new Rectangle(
-				Textarea.Right + Style.DefaultMargin, 
+				LabelArea.Right + Style.DefaultMargin, 
 				PosY + ((MySize.Height - TextBoxSize.Height) / 2), 
 				TextBoxSize.Width, 
 				TextBoxSize.Height);
@@ -316,7 +316,7 @@ namespace Teltevex.KioskLibrary.TouchControls
 				ButtonSize.Height);
 
 			// Draw the description
-			Art.DrawTextInMiddle(Canvas, MyText, Height, Style.TextBrush, Textarea);
+			Art.DrawTextInMiddle(Canvas, MyText, Height, Style.TextBrush, LabelArea);
 
 			// Draw the textbox
 			Art.FillRoundRectangle(Canvas, Brushes.White, TextBoxArea, 0.2F);
@@ -461,13 +461,13 @@ namespace Teltevex.KioskLibrary.TouchControls
 		public IMouseElement OnMouseDown (int X, int Y)
 		{
 			// Calculate the parts rectangles
-			Rectangle Textarea = new Rectangle(
+			Rectangle LabelArea = new Rectangle(
 				MyBounds.Left + Style.DefaultMargin, 
 				MyBounds.Top + ((Math.Max(LabelSize.Height, ButtonSize.Height) + Style.DefaultMargin * 2 - LabelSize.Height) / 2), 
 				LabelSize.Width, 
 				LabelSize.Height);
 			Rectangle TextBoxArea = new Rectangle(
-				Textarea.Right + Style.DefaultMargin, 
+				LabelArea.Right + Style.DefaultMargin, 
 				MyBounds.Top + ((MySize.Height - TextBoxSize.Height) / 2), 
 				TextBoxSize.Width, 
 				TextBoxSize.Height);
@@ -509,13 +509,13 @@ namespace Teltevex.KioskLibrary.TouchControls
 			{
 				EnterPress = false;
 
-				Rectangle Textarea = new Rectangle(
+				Rectangle LabelArea = new Rectangle(
 					MyBounds.Left + Style.DefaultMargin, 
 					MyBounds.Top + ((Math.Max(LabelSize.Height, ButtonSize.Height) + Style.DefaultMargin * 2 - LabelSize.Height) / 2), 
 					LabelSize.Width, 
 					LabelSize.Height);
 				Rectangle TextBoxArea = new Rectangle(
-					Textarea.Right + Style.DefaultMargin, 
+					LabelArea.Right + Style.DefaultMargin, 
 					MyBounds.Top + ((MySize.Height - TextBoxSize.Height) / 2), 
 					TextBoxSize.Width, 
 					TextBoxSize.Height);
@@ -611,18 +611,17 @@ namespace Teltevex.KioskLibrary.TouchControls
 			// Get the lines
 			string[] Lines = null;
 			// Get the start of the current line
-			int CurrentLine = 0;
+			int CurrentLineStart = 0;
 			// Get the text length
 			int Count = 0;
-			int NewCurrentLine = 0;
+			int CurrentLine = 0;
 			int NewStringCut1Length = 0;
 			int NewStringCut2Length = 0;
 
 			switch (NewCmdKey)
 			{
 				// Up, Down, Home, End, PageUp and PageDown all find the caret line the same way as
-				// Render. CurrentLine here holds the start offset of that line, and NewCurrentLine
-				// its index.
+				// Render.
 				case Keys.Up: // Up cursor
 				{
 					Lines = MyValue.Split('\r');
@@ -631,29 +630,29 @@ namespace Teltevex.KioskLibrary.TouchControls
 					if (MyValue.Length > 0)
 					{
 						// Get the current caret line
-						for (int Re = 0; Re < Lines.Length; Re++)
+						for (int LineIndex = 0; LineIndex < Lines.Length; LineIndex++)
 						{
-							CurrentLine = Count;
-							if (MyPos >= Count && MyPos < Count + Lines[Re].Length + 1)
+							CurrentLineStart = Count;
+							if (MyPos >= Count && MyPos < Count + Lines[LineIndex].Length + 1)
 								break;
-							Count += Lines[Re].Length + 1;
-							NewCurrentLine++;
+							Count += Lines[LineIndex].Length + 1;
+							CurrentLine++;
 						}
 					}
 
 					// Are we not already on the top line?
-					if (NewCurrentLine > 0)
+					if (CurrentLine > 0)
 					{
 						// What is the column we want to inherit (max number)?
-						NewStringCut1Length = MyPos - CurrentLine; 
+						NewStringCut1Length = MyPos - CurrentLineStart; 
 						NewStringCut2Length = NewStringCut1Length;
 
 						// Make sure its not longer than the line above (Outlook/Excel behaviour)
-						if (NewStringCut1Length > Lines[NewCurrentLine - 1].Length)
-							NewStringCut2Length = Lines[NewCurrentLine - 1].Length;
+						if (NewStringCut1Length > Lines[CurrentLine - 1].Length)
+							NewStringCut2Length = Lines[CurrentLine - 1].Length;
 
 						// Place the cursor
-						MyPos = CurrentLine - (Lines[NewCurrentLine - 1].Length - NewStringCut2Length) - 1;
+						MyPos = CurrentLineStart - (Lines[CurrentLine - 1].Length - NewStringCut2Length) - 1;
 					}
 					break;
 				}
@@ -665,29 +664,29 @@ namespace Teltevex.KioskLibrary.TouchControls
 					if (MyValue.Length > 0)
 					{
 						// Get the current caret line
-						for (int Re = 0; Re < Lines.Length; Re++)
+						for (int LineIndex = 0; LineIndex < Lines.Length; LineIndex++)
 						{
-							CurrentLine = Count;
-							if (MyPos >= Count && MyPos < Count + Lines[Re].Length + 1)
+							CurrentLineStart = Count;
+							if (MyPos >= Count && MyPos < Count + Lines[LineIndex].Length + 1)
 								break;
-							Count += Lines[Re].Length + 1;
-							NewCurrentLine++;
+							Count += Lines[LineIndex].Length + 1;
+							CurrentLine++;
 						}
 					}
 	
 					// Are we not already on the bottom line?
-					if (NewCurrentLine < Lines.Length - 1)
+					if (CurrentLine < Lines.Length - 1)
 					{
 						// What is the column we want to inherit (max number)?
-						NewStringCut1Length = MyPos - CurrentLine; 
+						NewStringCut1Length = MyPos - CurrentLineStart; 
 						NewStringCut2Length = NewStringCut1Length;
 
 						// Make sure its not longer than the line below (Outlook/Excel behaviour)
-						if (NewStringCut1Length > Lines[NewCurrentLine + 1].Length)
-							NewStringCut2Length = Lines[NewCurrentLine + 1].Length;
+						if (NewStringCut1Length > Lines[CurrentLine + 1].Length)
+							NewStringCut2Length = Lines[CurrentLine + 1].Length;
 
 						// Place the cursor
-						MyPos = CurrentLine + Lines[NewCurrentLine].Length + NewStringCut2Length + 1;
+						MyPos = CurrentLineStart + Lines[CurrentLine].Length + NewStringCut2Length + 1;
 					}
 					break;
 				}
@@ -711,17 +710,17 @@ namespace Teltevex.KioskLibrary.TouchControls
 					if (MyValue.Length > 0)
 					{
 						// Get the current caret line
-						for (int Re = 0; Re < Lines.Length; Re++)
+						for (int LineIndex = 0; LineIndex < Lines.Length; LineIndex++)
 						{
-							CurrentLine = Count;
-							if (MyPos >= Count && MyPos < Count + Lines[Re].Length + 1)
+							CurrentLineStart = Count;
+							if (MyPos >= Count && MyPos < Count + Lines[LineIndex].Length + 1)
 								break;
-							Count += Lines[Re].Length + 1;
-							NewCurrentLine++;
+							Count += Lines[LineIndex].Length + 1;
+							CurrentLine++;
 						}
 					}
 
-					MyPos = CurrentLine;
+					MyPos = CurrentLineStart;
 					break;
 				}
 				case Keys.End: // End key
@@ -732,19 +731,19 @@ namespace Teltevex.KioskLibrary.TouchControls
 					if (MyValue.Length > 0)
 					{
 						// Get the current caret line
-						for (int Re = 0; Re < Lines.Length; Re++)
+						for (int LineIndex = 0; LineIndex < Lines.Length; LineIndex++)
 						{
-							CurrentLine = Count;
-							if (MyPos >= Count && MyPos < Count + Lines[Re].Length + 1)
+							CurrentLineStart = Count;
+							if (MyPos >= Count && MyPos < Count + Lines[LineIndex].Length + 1)
 								break;
-							Count += Lines[Re].Length + 1;
-							NewCurrentLine++;
+							Count += Lines[LineIndex].Length + 1;
+							CurrentLine++;
 						}
 					}
 
 					// Places the caret before the line's '\r', not after it, so it stays on the
 					// same line.
-					MyPos = CurrentLine + Lines[NewCurrentLine].Length;
+					MyPos = CurrentLineStart + Lines[CurrentLine].Length;
 					break;
 				}
 				case Keys.PageUp: // Page up key
@@ -755,25 +754,25 @@ namespace Teltevex.KioskLibrary.TouchControls
 					if (MyValue.Length > 0)
 					{
 						// Get the current caret line
-						for (int Re = 0; Re < Lines.Length; Re++)
+						for (int LineIndex = 0; LineIndex < Lines.Length; LineIndex++)
 						{
-							CurrentLine = Count;
-							if (MyPos >= Count && MyPos < Count + Lines[Re].Length + 1)
+							CurrentLineStart = Count;
+							if (MyPos >= Count && MyPos < Count + Lines[LineIndex].Length + 1)
 								break;
-							Count += Lines[Re].Length + 1;
-							NewCurrentLine++;
+							Count += Lines[LineIndex].Length + 1;
+							CurrentLine++;
 						}
 					}
 
 					// Calculate new line
-					int MoveTo = NewCurrentLine - MyLines;
+					int MoveTo = CurrentLine - MyLines;
 					if (MoveTo < 0)
 						MoveTo = 0;
 
-					if (MoveTo != NewCurrentLine)
+					if (MoveTo != CurrentLine)
 					{
 						// What is the column we want to inherit (max number)?
-						NewStringCut1Length = MyPos - CurrentLine; 
+						NewStringCut1Length = MyPos - CurrentLineStart; 
 						NewStringCut2Length = NewStringCut1Length;
 
 						// Make sure its not longer than the target line (Outlook/Excel behaviour)
@@ -781,8 +780,8 @@ namespace Teltevex.KioskLibrary.TouchControls
 							NewStringCut2Length = Lines[MoveTo].Length;
 
 						// Place the cursor
-						MyPos = CurrentLine - (Lines[MoveTo].Length - NewStringCut2Length) - 1;
-						for (int Count2 = MoveTo + 1; Count2 < NewCurrentLine; Count2++)
+						MyPos = CurrentLineStart - (Lines[MoveTo].Length - NewStringCut2Length) - 1;
+						for (int Count2 = MoveTo + 1; Count2 < CurrentLine; Count2++)
 							MyPos -= Lines[Count2].Length + 1;
 					}
 					break;
@@ -795,25 +794,25 @@ namespace Teltevex.KioskLibrary.TouchControls
 					if (MyValue.Length > 0)
 					{
 						// Get the current caret line
-						for (int Re = 0; Re < Lines.Length; Re++)
+						for (int LineIndex = 0; LineIndex < Lines.Length; LineIndex++)
 						{
-							CurrentLine = Count;
-							if (MyPos >= Count && MyPos < Count + Lines[Re].Length + 1)
+							CurrentLineStart = Count;
+							if (MyPos >= Count && MyPos < Count + Lines[LineIndex].Length + 1)
 								break;
-							Count += Lines[Re].Length + 1;
-							NewCurrentLine++;
+							Count += Lines[LineIndex].Length + 1;
+							CurrentLine++;
 						}
 					}
 
 					// Calculate new line
-					int MoveTo = NewCurrentLine + MyLines;
+					int MoveTo = CurrentLine + MyLines;
 					if (MoveTo > Lines.Length - 1)
 						MoveTo = Lines.Length - 1;
 
-					if (MoveTo != NewCurrentLine)
+					if (MoveTo != CurrentLine)
 					{
 						// What is the column we want to inherit (max number)?
-						NewStringCut1Length = MyPos - CurrentLine; 
+						NewStringCut1Length = MyPos - CurrentLineStart; 
 						NewStringCut2Length = NewStringCut1Length;
 
 						// Make sure its not longer than the target line (Outlook/Excel behaviour)
@@ -821,8 +820,8 @@ namespace Teltevex.KioskLibrary.TouchControls
 							NewStringCut2Length = Lines[MoveTo].Length;
 
 						// Place the cursor
-						MyPos = CurrentLine + NewStringCut2Length;
-						for (int Count2 = NewCurrentLine; Count2 < MoveTo; Count2++)
+						MyPos = CurrentLineStart + NewStringCut2Length;
+						for (int Count2 = CurrentLine; Count2 < MoveTo; Count2++)
 							MyPos += Lines[Count2].Length + 1;
 					}
 					break;
