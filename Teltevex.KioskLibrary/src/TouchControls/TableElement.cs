@@ -287,7 +287,7 @@ namespace Teltevex.KioskLibrary.TouchControls
             int RowHeight = 0;
             int PosX = 0;
 
-            int TableWide = 0;
+            int RowWide = 0;
             int RowLeft = 0;
 
             Rectangle Box;
@@ -296,7 +296,7 @@ namespace Teltevex.KioskLibrary.TouchControls
             Color MenuColor2 = Style.MenuColor;
             // Alternate-row shade: alpha is set halfway between MenuOpacity and fully opaque. For
             // example, MenuOpacity 100 gives 100 + 155 / 2 = 177.
-            MenuColor = Color.FromArgb(Style.MenuOpacity + (255 - Style.MenuOpacity) / 2, (int)MenuColor.R, (int)MenuColor.G, (int)MenuColor.B);
+            MenuColor = Color.FromArgb(Style.MenuOpacity + (255 - Style.MenuOpacity) / 2, MenuColor.R, MenuColor.G, MenuColor.B);
 
             // Very light menu colours are darkened and very dark ones lightened, so shaded rows
             // still stand apart from the plain menu fill.
@@ -327,9 +327,9 @@ namespace Teltevex.KioskLibrary.TouchControls
                 else if (i == Elements.Count - 1 && RoundBottomRight) CT = CornerType.BottomRight;
                 else if (i == (Elements.Count - 1) / Columns * Columns && RoundBottomLeft) CT = CornerType.BottomLeft;
 
-                TableWide = (int)Rows[RowIdx];
+                RowWide = (int)Rows[RowIdx];
 
-                RowLeft = Center - TableWide / 2;
+                RowLeft = Center - RowWide / 2;
 
                 El = (IElement)Elements[i];
                 Box = new Rectangle(RowLeft + PosX, PosY, ColWidths[Col], (int)Heights[RowIdx]);
