@@ -344,17 +344,17 @@ namespace Teltevex.KioskLibrary.TouchControls
                 Rectangle ClipArea = new Rectangle(Bounds.Left, Bounds.Top + Style.DefaultBarHeight + (Style.DefaultMargin / 2),(int)( Bounds.Width *0.75), Bounds.Height - Style.DefaultBarHeight - (Style.DefaultMargin / 2));
                 // The tile size comes from the height so that exactly four rows fit. For example,
                 // a clip height of 400 with a margin of 10 gives (400 + 5) / 4 = 101.
-                int BoxWide = ((ClipArea.Height + (Style.DefaultMargin / 2)) / 4);
-                int BoxHigh = BoxWide;
+                int BoxHigh = ((ClipArea.Height + (Style.DefaultMargin / 2)) / 4);
+                int BoxWide = BoxHigh;
 
                 // Continuing the example, a clip width of 600 gives floor(605 / 101) = 5 tiles
                 // across. With four rows, that makes 20 tiles per page.
-                int BoxesAcross = (int)Math.Floor(((ClipArea.Width + (Style.DefaultMargin / 2f)) / (float)BoxHigh));
-                int BoxesDown = (int)Math.Floor(((ClipArea.Height + (Style.DefaultMargin / 2f)) / (float)BoxWide));
+                int BoxesAcross = (int)Math.Floor(((ClipArea.Width + (Style.DefaultMargin / 2f)) / BoxWide));
+                int BoxesDown = (int)Math.Floor(((ClipArea.Height + (Style.DefaultMargin / 2f)) / BoxHigh));
                 int BoxesPerPage = BoxesAcross * BoxesDown;
                 // Round up so a partly filled last page still counts. For example, 23 items at 20
                 // per page gives 2 pages.
-                MyPages = (int) Math.Ceiling((float)Items.Count / (float)BoxesPerPage);
+                MyPages = (int) Math.Ceiling((float)Items.Count / BoxesPerPage);
                 // A narrower list after filtering can leave the current page past the end, so fall
                 // back to the first page.
                 if (MyPage >= MyPages)
@@ -402,11 +402,11 @@ namespace Teltevex.KioskLibrary.TouchControls
                 Art.FillRoundRectangle(Canvas, Style.TitleBrush, TitleArea, 0.2f);
                 if (String.IsNullOrEmpty(Text))
                 {
-                    Art.DrawTextInMiddle(Canvas, SubCategory, (float)TitleArea.Height * 0.65f, Style.TitleTextBrush, TitleArea);
+                    Art.DrawTextInMiddle(Canvas, SubCategory, TitleArea.Height * 0.65f, Style.TitleTextBrush, TitleArea);
                 }
                 else
                 {
-                    Art.DrawTextInMiddle(Canvas, Text, (float)TitleArea.Height * 0.65f, Style.TitleTextBrush, TitleArea);
+                    Art.DrawTextInMiddle(Canvas, Text, TitleArea.Height * 0.65f, Style.TitleTextBrush, TitleArea);
                 }
                 // This width must match the one given to MyHelp in Measure. It leaves room for the
                 // title (a fifth), the filter column (a quarter), the count badge and the margins.
@@ -424,17 +424,17 @@ namespace Teltevex.KioskLibrary.TouchControls
                     Canvas.FillEllipse(Style.GetForeBrush(Inner), Inner);
                     XAdd /= 2;
                     Inner = new Rectangle(Inner.Left + XAdd, Inner.Top + XAdd, Inner.Width - XAdd - XAdd, Inner.Width - XAdd - XAdd);
-                    Art.DrawTextInMiddle(Canvas, MyCount.ToString(), (float)Inner.Height * 0.5f, Style.SymbolBrush, Inner);
+                    Art.DrawTextInMiddle(Canvas, MyCount.ToString(), Inner.Height * 0.5f, Style.SymbolBrush, Inner);
                 }
                 if(MyPages >1)
                 {
-                    Rectangle ClearNamerArea = new Rectangle((Bounds.Right - (Bounds.Width / 4) + MyPrevious.Size.Width - (Style.ShadowWidth / 2)), TopPosY, (Bounds.Width / 4) - MyPrevious.Size.Width - MyNext.Size.Width, Style.DefaultBarHeight);
+                    Rectangle PageLabelArea = new Rectangle((Bounds.Right - (Bounds.Width / 4) + MyPrevious.Size.Width - (Style.ShadowWidth / 2)), TopPosY, (Bounds.Width / 4) - MyPrevious.Size.Width - MyNext.Size.Width, Style.DefaultBarHeight);
                     // The "Page x of y" label is drawn only when its gap between the arrows is
                     // wider than 50 pixels. The arrows are drawn either way.
-                    if (ClearNamerArea.Width > 50)
+                    if (PageLabelArea.Width > 50)
                     {
-                        Art.FillRoundRectangle(Canvas, Style.MenuBrush, ClearNamerArea, 0.2f);
-                        Art.DrawTextInMiddle(Canvas, "Page " + (MyPage + 1) + " of " + MyPages, (float)ClearNamerArea.Height * 0.65f, Style.TextBrush, ClearNamerArea);
+                        Art.FillRoundRectangle(Canvas, Style.MenuBrush, PageLabelArea, 0.2f);
+                        Art.DrawTextInMiddle(Canvas, "Page " + (MyPage + 1) + " of " + MyPages, PageLabelArea.Height * 0.65f, Style.TextBrush, PageLabelArea);
                     }
                     MyNext.Render(Canvas, ClipRectangle, Bounds.Right - (MyNext.Size.Width/2), TopPosY, MySize.Height, IsPrinter);
                     MyPrevious.Render(Canvas, ClipRectangle, (Bounds.Right+(MyNext.Size.Width / 2)) - (Bounds.Width / 4), TopPosY, MySize.Height, IsPrinter);
@@ -444,32 +444,31 @@ namespace Teltevex.KioskLibrary.TouchControls
                     // This geometry must match Arrange and OnMouseDown exactly. Otherwise the
                     // drawn tiles, the page count and the tap targets disagree.
                     Rectangle ClipArea = new Rectangle(X, TopPosY + Style.DefaultBarHeight + (Style.DefaultMargin / 2), (int)(FinalWide * 0.75), MySize.Height - Style.DefaultBarHeight - (Style.DefaultMargin / 2));
-                    int BoxWide = ((ClipArea.Height + (Style.DefaultMargin / 2)) / 4);
-                    int BoxHigh = BoxWide;
+                    int BoxHigh = ((ClipArea.Height + (Style.DefaultMargin / 2)) / 4);
+                    int BoxWide = BoxHigh;
                     int XPos = 0;
                     int YPos = 0;
-                    int BoxesAcross = (int)Math.Floor(((ClipArea.Width + (Style.DefaultMargin / 2f)) / (float)BoxHigh));
-                    int BoxesDown = (int)Math.Floor(((ClipArea.Height + (Style.DefaultMargin / 2f)) / (float)BoxWide));
+                    int BoxesAcross = (int)Math.Floor(((ClipArea.Width + (Style.DefaultMargin / 2f)) / BoxWide));
+                    int BoxesDown = (int)Math.Floor(((ClipArea.Height + (Style.DefaultMargin / 2f)) / BoxHigh));
                     int BoxesPerPage = BoxesAcross * BoxesDown;
-                    int YOffset = 0;
+                    int XOffset = 0;
                     // When there are fewer tiles per page than tiles across, centre the row.
                     // Otherwise widen each tile so the row fills the width. With the numbers
-                    // above, 605 / 5 = 121 wide. Despite its name, YOffset is the horizontal
-                    // lead-in that centres the row.
+                    // above, 605 / 5 = 121 wide.
                     if (BoxesPerPage < BoxesAcross)
                     {
-                        YOffset = ((ClipArea.Width - (BoxHigh * BoxesPerPage)) / 2) + (Style.DefaultMargin / 4);
+                        XOffset = ((ClipArea.Width - (BoxWide * BoxesPerPage)) / 2) + (Style.DefaultMargin / 4);
                     }
                     else
                     {
-                        BoxHigh = (ClipArea.Width + (Style.DefaultMargin / 2)) / BoxesAcross;
-                        YOffset = ((ClipArea.Width - (BoxHigh * BoxesAcross)) / 2) + (Style.DefaultMargin / 4);
+                        BoxWide = (ClipArea.Width + (Style.DefaultMargin / 2)) / BoxesAcross;
+                        XOffset = ((ClipArea.Width - (BoxWide * BoxesAcross)) / 2) + (Style.DefaultMargin / 4);
                     }
                     // Start at the first item of the current page. The four-row break below ends
                     // the page.
                     for (int I = MyPage * BoxesPerPage; I < Items.Count; I++)
                     {
-                        Rectangle ItemRect = new Rectangle(X + YOffset + (XPos * BoxHigh), ClipArea.Top + (YPos * BoxWide), BoxHigh - (Style.DefaultMargin / 2), BoxWide - (Style.DefaultMargin / 2));
+                        Rectangle ItemRect = new Rectangle(X + XOffset + (XPos * BoxWide), ClipArea.Top + (YPos * BoxHigh), BoxWide - (Style.DefaultMargin / 2), BoxHigh - (Style.DefaultMargin / 2));
                         if (Selected == I)
                         {
                             Art.FillRoundRectangle(Canvas, Style.GetForeBrush(ItemRect), ItemRect, 0.2f);
@@ -482,11 +481,11 @@ namespace Teltevex.KioskLibrary.TouchControls
                         // price are skipped because they cannot fit.
                         if (ItemRect.Width > 40 && ItemRect.Height > 40)
                         {
-                            Rectangle Picholder = new Rectangle(ItemRect.Left + 3, ItemRect.Top + 3, ItemRect.Width - 6, (Style.DefaultMargin * 2));
-                            Art.FillRoundRectangle(Canvas, Style.GetLabelBrush(Picholder), Picholder, 0.325f);
+                            Rectangle LabelArea = new Rectangle(ItemRect.Left + 3, ItemRect.Top + 3, ItemRect.Width - 6, (Style.DefaultMargin * 2));
+                            Art.FillRoundRectangle(Canvas, Style.GetLabelBrush(LabelArea), LabelArea, 0.325f);
                             // Underscores in the model name are shown as spaces.
                             string Title = Items[I].Brand + " " + Items[I].Model.Replace('_', ' ');
-                            Art.DrawTextInMiddle(Canvas, Title, Picholder.Height * 0.4f, Style.SymbolBrush, new Rectangle(Picholder.Left + 2, Picholder.Top + 2, Picholder.Width - 4, Picholder.Height - 4));
+                            Art.DrawTextInMiddle(Canvas, Title, LabelArea.Height * 0.4f, Style.SymbolBrush, new Rectangle(LabelArea.Left + 2, LabelArea.Top + 2, LabelArea.Width - 4, LabelArea.Height - 4));
                             Rectangle ImageArea = new Rectangle(ItemRect.Left + 3, ItemRect.Top + 6 + (Style.DefaultMargin * 2), ItemRect.Width - 6, ItemRect.Height - (Style.DefaultMargin * 2) - 9);
                             // Skip the picture and the price badge when less than 20 pixels are
                             // left below the label.
@@ -503,14 +502,14 @@ namespace Teltevex.KioskLibrary.TouchControls
                                 }
                                 // The price badge is a third of a tile wide and a fifth high,
                                 // inset 5 pixels from the tile's bottom-right corner.
-                                Container = new Rectangle(ItemRect.Right - 5 - (BoxWide / 3), ItemRect.Bottom - 5 - (BoxWide / 5), BoxWide / 3, BoxWide / 5);
+                                Container = new Rectangle(ItemRect.Right - 5 - (BoxHigh / 3), ItemRect.Bottom - 5 - (BoxHigh / 5), BoxHigh / 3, BoxHigh / 5);
                                 Art.FillRoundRectangle(Canvas, Brushes.White, Container, 0.4f);
                                 XAdd = (int)(Container.Height * 0.1);
                                 Inner = new Rectangle(Container.Left + XAdd, Container.Top + XAdd, Container.Width - XAdd - XAdd, Container.Height - XAdd - XAdd);
                                 Art.FillRoundRectangle(Canvas, Style.GetForeBrush(Inner), Inner, 0.4f);
                                 XAdd /= 2;
                                 Inner = new Rectangle(Inner.Left + XAdd, Inner.Top + XAdd, Inner.Width - XAdd - XAdd, Inner.Height - XAdd - XAdd);
-                                Art.DrawTextInMiddle(Canvas, "£" + Tools.ToMoney(Items[I].SellingPrice), (float)Inner.Height * 0.5f, Style.SymbolBrush, Inner);
+                                Art.DrawTextInMiddle(Canvas, "£" + Tools.ToMoney(Items[I].SellingPrice), Inner.Height * 0.5f, Style.SymbolBrush, Inner);
                             }
                         }
 
@@ -638,26 +637,26 @@ namespace Teltevex.KioskLibrary.TouchControls
                 // This is the same tile geometry as Render, repeated here for hit-testing. Any
                 // change there must be made here too.
                 Rectangle ClipArea = new Rectangle(Bounds.Left, Bounds.Top + Style.DefaultBarHeight + (Style.DefaultMargin / 2), (int)(Bounds.Width * 0.75), MySize.Height - Style.DefaultBarHeight - (Style.DefaultMargin / 2));
-                int BoxWide = ((ClipArea.Height + (Style.DefaultMargin / 2)) / 4);
-                int BoxHigh = BoxWide;
+                int BoxHigh = ((ClipArea.Height + (Style.DefaultMargin / 2)) / 4);
+                int BoxWide = BoxHigh;
                 int XPos = 0;
                 int YPos = 0;
-                int BoxesAcross = (int)Math.Floor(((ClipArea.Width + (Style.DefaultMargin / 2f)) / (float)BoxHigh));
-                int BoxesDown = (int)Math.Floor(((ClipArea.Height + (Style.DefaultMargin / 2f)) / (float)BoxWide));
+                int BoxesAcross = (int)Math.Floor(((ClipArea.Width + (Style.DefaultMargin / 2f)) / BoxWide));
+                int BoxesDown = (int)Math.Floor(((ClipArea.Height + (Style.DefaultMargin / 2f)) / BoxHigh));
                 int BoxesPerPage = BoxesAcross * BoxesDown;
-                int YOffset = 0;
+                int XOffset = 0;
                 if (BoxesPerPage < BoxesAcross)
                 {
-                    YOffset = ((ClipArea.Width - (BoxHigh * BoxesPerPage)) / 2) + (Style.DefaultMargin / 4);
+                    XOffset = ((ClipArea.Width - (BoxWide * BoxesPerPage)) / 2) + (Style.DefaultMargin / 4);
                 }
                 else
                 {
-                    BoxHigh = (ClipArea.Width + (Style.DefaultMargin / 2)) / BoxesAcross;
-                    YOffset = ((ClipArea.Width - (BoxHigh * BoxesAcross)) / 2) + (Style.DefaultMargin / 4);
+                    BoxWide = (ClipArea.Width + (Style.DefaultMargin / 2)) / BoxesAcross;
+                    XOffset = ((ClipArea.Width - (BoxWide * BoxesAcross)) / 2) + (Style.DefaultMargin / 4);
                 }
                 for (int I = MyPage * BoxesPerPage; I < Items.Count; I++)
                 {
-                    Rectangle ItemRect = new Rectangle(ClipArea.Left + YOffset + (XPos * BoxHigh), ClipArea.Top + (YPos * BoxWide), BoxHigh - (Style.DefaultMargin / 2), BoxWide - (Style.DefaultMargin / 2));
+                    Rectangle ItemRect = new Rectangle(ClipArea.Left + XOffset + (XPos * BoxWide), ClipArea.Top + (YPos * BoxHigh), BoxWide - (Style.DefaultMargin / 2), BoxHigh - (Style.DefaultMargin / 2));
                     if (ItemRect.Contains(X, Y))
                     {
                         // Only remember the tapped tile here. Navigation happens on mouse up, so
