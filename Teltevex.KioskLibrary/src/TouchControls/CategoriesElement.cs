@@ -326,7 +326,7 @@ namespace Teltevex.KioskLibrary.TouchControls
 
                 int TotalCount = XCount * YCount;
 
-                MyPages = (int)Math.Ceiling(((float)Categories.Count / (float)TotalCount));
+                MyPages = (int)Math.Ceiling(((float)Categories.Count / TotalCount));
 
                 // Resets to the first page when the category list shrank below the current page.
                 if (!(MyPage < MyPages))
@@ -382,59 +382,59 @@ namespace Teltevex.KioskLibrary.TouchControls
             {
                 int Left = Center - (FinalWide / 2);
 
-                int i = 0;
+                int Inset = 0;
 
-                Rectangle r = new Rectangle(Left, TopPosY,
+                Rectangle TitleRect = new Rectangle(Left, TopPosY,
                     FinalWide / 5, Style.DefaultBarHeight);
 
-                Art.FillRoundRectangle(Canvas, Style.TitleBrush, r, 0.2f);
+                Art.FillRoundRectangle(Canvas, Style.TitleBrush, TitleRect, 0.2f);
 
-                Art.DrawTextInMiddle(Canvas, Text, (float)r.Height * 0.65f,
-                    Style.TitleTextBrush, r);
+                Art.DrawTextInMiddle(Canvas, Text, TitleRect.Height * 0.65f,
+                    Style.TitleTextBrush, TitleRect);
 
-                Rectangle r2 = new Rectangle(Left + FinalWide / 5 + Style.DefaultMargin, TopPosY,
+                Rectangle HelpRect = new Rectangle(Left + FinalWide / 5 + Style.DefaultMargin, TopPosY,
                     FinalWide - (FinalWide / 5) - (FinalWide / 4) - (Style.DefaultMargin * 2), Style.DefaultBarHeight);
 
-                MyHelp.Render(Canvas, ClipRectangle, r2.Left + (r2.Width / 2), r2.Top, r2.Width, IsPrinter);
+                MyHelp.Render(Canvas, ClipRectangle, HelpRect.Left + (HelpRect.Width / 2), HelpRect.Top, HelpRect.Width, IsPrinter);
 
                 // The total badge is drawn only when the summed item count is above zero.
                 if (MyCount > 0)
                 {
-                    Rectangle r3 = new Rectangle(r.Right + Style.DefaultMargin / 2, TopPosY,
+                    Rectangle CountRect = new Rectangle(TitleRect.Right + Style.DefaultMargin / 2, TopPosY,
                         Style.DefaultBarHeight, Style.DefaultBarHeight);
 
-                    Canvas.FillEllipse(Brushes.White, r3);
+                    Canvas.FillEllipse(Brushes.White, CountRect);
 
                     // The ring is 10% of the diameter and the text sits a further 5% inside. For
                     // example, 40 gives a disc of 32 and a text box of 28.
-                    i = (int)((float)r3.Width * 0.1f);
+                    Inset = (int)(CountRect.Width * 0.1f);
 
-                    Rectangle r4 = new Rectangle(r3.Left + i, r3.Top + i,
-                        r3.Width - i - i, r3.Width - i - i);
+                    Rectangle Ellipse = new Rectangle(CountRect.Left + Inset, CountRect.Top + Inset,
+                        CountRect.Width - Inset - Inset, CountRect.Width - Inset - Inset);
 
-                    Canvas.FillEllipse(Style.GetForeBrush(r4), r4);
+                    Canvas.FillEllipse(Style.GetForeBrush(Ellipse), Ellipse);
 
-                    i = i / 2;
+                    Inset = Inset / 2;
 
-                    r4 = new Rectangle(r4.Left + i, r4.Top + i,
-                        r4.Width - i - i, r4.Width - i - i);
+                    Ellipse = new Rectangle(Ellipse.Left + Inset, Ellipse.Top + Inset,
+                        Ellipse.Width - Inset - Inset, Ellipse.Width - Inset - Inset);
 
-                    Art.DrawTextInMiddle(Canvas, MyCount.ToString(), (float)r4.Height * 0.5f,
-                        Style.SymbolBrush, r4);
+                    Art.DrawTextInMiddle(Canvas, MyCount.ToString(), Ellipse.Height * 0.5f,
+                        Style.SymbolBrush, Ellipse);
                 }
 
                 if (MyPages > 1)
                 {
-                    Rectangle r5 = new Rectangle(Bounds.Right - (Bounds.Width / 4) + MyPrevious.Size.Width - Style.ShadowWidth / 2, TopPosY,
+                    Rectangle PageLabelRect = new Rectangle(Bounds.Right - (Bounds.Width / 4) + MyPrevious.Size.Width - Style.ShadowWidth / 2, TopPosY,
                         Bounds.Width / 4 - MyPrevious.Size.Width - MyNext.Size.Width, Style.DefaultBarHeight);
 
                     // The "Page x of y" label is skipped when narrower than 50 pixels.
-                    if (r5.Width > 50)
+                    if (PageLabelRect.Width > 50)
                     {
-                        Art.FillRoundRectangle(Canvas, Style.MenuBrush, r5, 0.2f);
+                        Art.FillRoundRectangle(Canvas, Style.MenuBrush, PageLabelRect, 0.2f);
 
-                        Art.DrawTextInMiddle(Canvas, "Page " + (MyPage + 1) + " of " + MyPages, (float)r5.Height * 0.65f,
-                            Style.TextBrush, r5);
+                        Art.DrawTextInMiddle(Canvas, "Page " + (MyPage + 1) + " of " + MyPages, PageLabelRect.Height * 0.65f,
+                            Style.TextBrush, PageLabelRect);
                     }
 
                     MyNext.Render(Canvas, ClipRectangle, Bounds.Right - MyNext.Size.Width / 2,
@@ -478,64 +478,64 @@ namespace Teltevex.KioskLibrary.TouchControls
                     // Starts at the first category of the current page and stops after 4 rows.
                     for (int n = MyPage * TotalCount; n < Categories.Count; n++)
                     {
-                        Rectangle r0 = new Rectangle(Left + EdgeLeftRight + cx * XSize,
+                        Rectangle TileRect = new Rectangle(Left + EdgeLeftRight + cx * XSize,
                             MyArea.Top + cy * YSize,
                             XSize - Style.DefaultMargin / 2,
                             YSize - Style.DefaultMargin / 2);
 
                         if (Selected == n)
                         {
-                            Art.FillRoundRectangle(Canvas, Style.GetForeBrush(r0), r0, 0.2f);
+                            Art.FillRoundRectangle(Canvas, Style.GetForeBrush(TileRect), TileRect, 0.2f);
                         }
                         else
                         {
-                            Art.FillRoundRectangle(Canvas, Style.MenuBrush, r0, 0.2f);
+                            Art.FillRoundRectangle(Canvas, Style.MenuBrush, TileRect, 0.2f);
                         }
                         // Name, image and count are drawn only in cells larger than 40 pixels each
                         // way.
-                        if (r0.Width > 40 && r0.Height > 40)
+                        if (TileRect.Width > 40 && TileRect.Height > 40)
                         {
-                            Rectangle r6 = new Rectangle(r0.Left + 3, r0.Top + 3,
-                                r0.Width - 6, Style.DefaultMargin * 2);
+                            Rectangle LabelRect = new Rectangle(TileRect.Left + 3, TileRect.Top + 3,
+                                TileRect.Width - 6, Style.DefaultMargin * 2);
 
-                            Art.FillRoundRectangle(Canvas, Style.GetLabelBrush(r6), r6, 0.325f);
+                            Art.FillRoundRectangle(Canvas, Style.GetLabelBrush(LabelRect), LabelRect, 0.325f);
 
-                            Art.DrawTextInMiddle(Canvas, Categories[n].Name, r6.Height * 0.4f,
-                                Style.SymbolBrush, new Rectangle(r6.Left + 2, r6.Top + 2, r6.Width - 4, r6.Height - 4));
+                            Art.DrawTextInMiddle(Canvas, Categories[n].Name, LabelRect.Height * 0.4f,
+                                Style.SymbolBrush, new Rectangle(LabelRect.Left + 2, LabelRect.Top + 2, LabelRect.Width - 4, LabelRect.Height - 4));
 
-                            Rectangle r7 = new Rectangle(r0.Left + 3, r0.Top + (Style.DefaultMargin * 2) + 6,
-                                r0.Width - 6, r0.Height - (Style.DefaultMargin * 2) - 9);
+                            Rectangle ImageRect = new Rectangle(TileRect.Left + 3, TileRect.Top + (Style.DefaultMargin * 2) + 6,
+                                TileRect.Width - 6, TileRect.Height - (Style.DefaultMargin * 2) - 9);
 
-                            if (r7.Height > 20)
+                            if (ImageRect.Height > 20)
                             {
                                 // Only the file name of ImageName is used, looked up in the
                                 // database image folder. Without an image the white backing is
                                 // skipped but the count is still drawn.
-                                Bitmap b = ImageCache.GetImage(MyProducts.ImageDir + Path.GetFileName(Categories[n].ImageName), Math.Min(r7.Width, r7.Height) - 4);
+                                Bitmap b = ImageCache.GetImage(MyProducts.ImageDir + Path.GetFileName(Categories[n].ImageName), Math.Min(ImageRect.Width, ImageRect.Height) - 4);
                                 if (b != null)
                                 {
-                                    Art.FillRoundRectangle(Canvas, Brushes.White, r7, 0.325f);
-                                    Art.DrawImageInMiddleMax(Canvas, b, r7, 0);
+                                    Art.FillRoundRectangle(Canvas, Brushes.White, ImageRect, 0.325f);
+                                    Art.DrawImageInMiddleMax(Canvas, b, ImageRect, 0);
                                 }
 
-                                Rectangle r3 = new Rectangle(r0.Right - 5 - (YSize / 4), r0.Bottom - 5 - (YSize / 4), YSize / 4, YSize / 4);
+                                Rectangle CountRect = new Rectangle(TileRect.Right - 5 - (YSize / 4), TileRect.Bottom - 5 - (YSize / 4), YSize / 4, YSize / 4);
 
-                                Canvas.FillEllipse(Brushes.White, r3);
+                                Canvas.FillEllipse(Brushes.White, CountRect);
 
-                                i = (int)((float)r3.Width * 0.1f);
+                                Inset = (int)(CountRect.Width * 0.1f);
 
-                                Rectangle r4 = new Rectangle(r3.Left + i, r3.Top + i,
-                                    r3.Width - i - i, r3.Width - i - i);
+                                Rectangle Ellipse = new Rectangle(CountRect.Left + Inset, CountRect.Top + Inset,
+                                    CountRect.Width - Inset - Inset, CountRect.Width - Inset - Inset);
 
-                                Canvas.FillEllipse(Style.GetForeBrush(r4), r4);
+                                Canvas.FillEllipse(Style.GetForeBrush(Ellipse), Ellipse);
 
-                                i = i / 2;
+                                Inset = Inset / 2;
 
-                                r4 = new Rectangle(r4.Left + i, r4.Top + i,
-                                    r4.Width - i - i, r4.Width - i - i);
+                                Ellipse = new Rectangle(Ellipse.Left + Inset, Ellipse.Top + Inset,
+                                    Ellipse.Width - Inset - Inset, Ellipse.Width - Inset - Inset);
 
-                                Art.DrawTextInMiddle(Canvas, Categories[n].Count.ToString(), (float)r4.Height * 0.5f,
-                                    Style.SymbolBrush, r4);
+                                Art.DrawTextInMiddle(Canvas, Categories[n].Count.ToString(), Ellipse.Height * 0.5f,
+                                    Style.SymbolBrush, Ellipse);
                             }
                         }
                         cx++;
@@ -573,15 +573,15 @@ namespace Teltevex.KioskLibrary.TouchControls
         {
             if (MyPages > 1)
             {
-                IMouseElement me2 = MyNext.OnMouseDown(X, Y);
-                if (me2 != null)
+                IMouseElement Mouse = MyNext.OnMouseDown(X, Y);
+                if (Mouse != null)
                 {
-                    return me2;
+                    return Mouse;
                 }
-                me2 = MyPrevious.OnMouseDown(X, Y);
-                if (me2 != null)
+                Mouse = MyPrevious.OnMouseDown(X, Y);
+                if (Mouse != null)
                 {
-                    return me2;
+                    return Mouse;
                 }
             }
 
@@ -592,8 +592,8 @@ namespace Teltevex.KioskLibrary.TouchControls
 
                 int YSize = (MyArea.Height + Style.DefaultMargin / 2) / 4;
                 int XSize = YSize;
-                int X2 = 0;
-                int Y2 = 0;
+                int cx = 0;
+                int cy = 0;
                 int XCount = (int)Math.Floor((Bounds.Width + Style.DefaultMargin / 2f) / XSize);
                 int YCount = (int)Math.Floor((MyArea.Height + Style.DefaultMargin / 2f) / YSize);
 
@@ -613,12 +613,12 @@ namespace Teltevex.KioskLibrary.TouchControls
 
                 for (int i = MyPage * TotalCount; i < Categories.Count; i++)
                 {
-                    Rectangle r0 = new Rectangle(MyArea.Left + EdgeLeftRight + X2 * XSize,
-                        MyArea.Top + Y2 * YSize,
+                    Rectangle TileRect = new Rectangle(MyArea.Left + EdgeLeftRight + cx * XSize,
+                        MyArea.Top + cy * YSize,
                         XSize - Style.DefaultMargin / 2,
                         YSize - Style.DefaultMargin / 2);
 
-                    if (r0.Contains(X, Y))
+                    if (TileRect.Contains(X, Y))
                     {
                         Selected = i;
                         Sounds.Play(SoundEvents.BUTTONDOWN);
@@ -626,12 +626,12 @@ namespace Teltevex.KioskLibrary.TouchControls
                         return this;
                     }
 
-                    X2++;
-                    if (X2 == XCount)
+                    cx++;
+                    if (cx == XCount)
                     {
-                        X2 = 0;
-                        Y2++;
-                        if (Y2 == 4)
+                        cx = 0;
+                        cy++;
+                        if (cy == 4)
                         {
                             break;
                         }
