@@ -231,9 +231,9 @@ namespace Teltevex.KioskLibrary.TouchControls {
 
 				// Columns that fit across, counting half a margin of slack; 800 wide with 101
 				// pixel tiles gives 7 columns, so 28 tiles a page.
-				int ii = (int)Math.Floor((InRect.Width + (Style.DefaultMargin / 2f)) / Wide);
-				int jj = (int)Math.Floor((InRect.Height + (Style.DefaultMargin / 2f)) / High);
-				int Buttons = ii * jj;
+				int Columns = (int)Math.Floor((InRect.Width + (Style.DefaultMargin / 2f)) / Wide);
+				int Rows = (int)Math.Floor((InRect.Height + (Style.DefaultMargin / 2f)) / High);
+				int Buttons = Columns * Rows;
 
 				// With 30 subcategories and 28 tiles a page this gives 2 pages.
 				MyPages = (int)Math.Ceiling(Categories.Count / (float)Buttons);
@@ -275,14 +275,14 @@ namespace Teltevex.KioskLibrary.TouchControls {
 			Arrange();
 			if (MyProducts != null) {
 				int ActLeft = Center - (FinalWide / 2);
-				int Icon = 0;
+				int Inset = 0;
 
-				Rectangle IconRect = new Rectangle(ActLeft, TopPosY, FinalWide / 5, Style.DefaultBarHeight);
-				Art.FillRoundRectangle(Canvas, Style.TitleBrush, IconRect, 0.2f);
+				Rectangle TitleRect = new Rectangle(ActLeft, TopPosY, FinalWide / 5, Style.DefaultBarHeight);
+				Art.FillRoundRectangle(Canvas, Style.TitleBrush, TitleRect, 0.2f);
 				if (string.IsNullOrEmpty(Text)) {
-					Art.DrawTextInMiddle(Canvas, Category, IconRect.Height * 0.65f, Style.TitleTextBrush, IconRect);
+					Art.DrawTextInMiddle(Canvas, Category, TitleRect.Height * 0.65f, Style.TitleTextBrush, TitleRect);
 				} else {
-					Art.DrawTextInMiddle(Canvas, Text, IconRect.Height * 0.65f, Style.TitleTextBrush, IconRect);
+					Art.DrawTextInMiddle(Canvas, Text, TitleRect.Height * 0.65f, Style.TitleTextBrush, TitleRect);
 				}
 
 				Rectangle HelpRect = new Rectangle(ActLeft + (FinalWide / 5) + Style.DefaultMargin + Style.DefaultBarHeight, TopPosY, FinalWide - (FinalWide / 5) - (FinalWide / 4) - (Style.DefaultMargin * 3) - Style.DefaultBarHeight, Style.DefaultBarHeight);
@@ -292,15 +292,15 @@ namespace Teltevex.KioskLibrary.TouchControls {
 				Rectangle CountRect;
 				// The header badge is hidden when there are no products at all.
 				if (MyCount > 0) {
-					CountRect = new Rectangle(IconRect.Right + Style.DefaultMargin / 2, TopPosY, Style.DefaultBarHeight, Style.DefaultBarHeight);
+					CountRect = new Rectangle(TitleRect.Right + Style.DefaultMargin / 2, TopPosY, Style.DefaultBarHeight, Style.DefaultBarHeight);
 					Canvas.FillEllipse(Brushes.White, CountRect);
 					// The badge is a white ring of a tenth of its width around a coloured disc,
 					// with the text inset by a further half of that ring.
-					Icon = (int)(CountRect.Width * 0.1);
-					Rectangle ellipse = new Rectangle(CountRect.Left + Icon, CountRect.Top + Icon, CountRect.Width - Icon - Icon, CountRect.Width - Icon - Icon);
+					Inset = (int)(CountRect.Width * 0.1);
+					Rectangle ellipse = new Rectangle(CountRect.Left + Inset, CountRect.Top + Inset, CountRect.Width - Inset - Inset, CountRect.Width - Inset - Inset);
 					Canvas.FillEllipse(Style.GetForeBrush(ellipse), ellipse);
-					Icon = Icon / 2;
-					ellipse = new Rectangle(ellipse.Left + Icon, ellipse.Top + Icon, ellipse.Width - Icon - Icon, ellipse.Width - Icon - Icon);
+					Inset = Inset / 2;
+					ellipse = new Rectangle(ellipse.Left + Inset, ellipse.Top + Inset, ellipse.Width - Inset - Inset, ellipse.Width - Inset - Inset);
 					Art.DrawTextInMiddle(Canvas, MyCount.ToString(), ellipse.Height * 0.5f, Style.SymbolBrush, ellipse);
 				}
 
@@ -322,24 +322,24 @@ namespace Teltevex.KioskLibrary.TouchControls {
 					Rectangle InRect = new Rectangle(ActLeft, TopPosY + Style.DefaultBarHeight + Style.DefaultMargin / 2, FinalWide, MySize.Height - Style.DefaultBarHeight - Style.DefaultMargin / 2);
 					int High = (InRect.Height + Style.DefaultMargin / 2) / 4;
 					int Wide = High;
-					int ii = 0;
-					int jj = 0;
-					int kk = (int)Math.Floor((FinalWide + (Style.DefaultMargin / 2f)) / Wide);
-					int ll = (int)Math.Floor((InRect.Height + (Style.DefaultMargin / 2f)) / High);
-					int Buttons = kk * ll;
+					int Column = 0;
+					int Row = 0;
+					int Columns = (int)Math.Floor((FinalWide + (Style.DefaultMargin / 2f)) / Wide);
+					int Rows = (int)Math.Floor((InRect.Height + (Style.DefaultMargin / 2f)) / High);
+					int Buttons = Columns * Rows;
 					int Left = 0;
 					// Stretches the column width so the columns fill the full width evenly, then
 					// centres whatever rounding leaves over.
-					if (Buttons < kk) {
+					if (Buttons < Columns) {
 						Left = ((FinalWide - Wide * Buttons) / 2) + (Style.DefaultMargin / 4);
 					} else {
-						Wide = (FinalWide + (Style.DefaultMargin / 2)) / kk;
-						Left = ((FinalWide - Wide * kk) / 2) + (Style.DefaultMargin / 4);
+						Wide = (FinalWide + (Style.DefaultMargin / 2)) / Columns;
+						Left = ((FinalWide - Wide * Columns) / 2) + (Style.DefaultMargin / 4);
 					}
 					// Starts at the first tile of the current page; the loop stops after four rows
 					// or at the end of the list.
 					for (int i = MyPage * Buttons; i < Categories.Count; i++) {
-						Rectangle Box = new Rectangle(ActLeft + Left + (ii * Wide), InRect.Top + (jj * High), Wide - (Style.DefaultMargin / 2), High - (Style.DefaultMargin / 2));
+						Rectangle Box = new Rectangle(ActLeft + Left + (Column * Wide), InRect.Top + (Row * High), Wide - (Style.DefaultMargin / 2), High - (Style.DefaultMargin / 2));
 						if (Selected == i) {
 							Art.FillRoundRectangle(Canvas, Style.GetForeBrush(Box), Box, 0.2f);
 						} else {
@@ -367,17 +367,17 @@ namespace Teltevex.KioskLibrary.TouchControls {
 								//show the total number of products
 								CountRect = new Rectangle(Box.Right - 5 - (Wide / 4), Box.Bottom - 5 - (Wide / 4), Wide / 4, Wide / 4);
 								Canvas.FillEllipse(Brushes.White, CountRect);
-								Icon = (int)(CountRect.Width * 0.1);
-								Rectangle ellipse = new Rectangle(CountRect.Left + Icon, CountRect.Top + Icon, CountRect.Width - Icon - Icon, CountRect.Width - Icon - Icon);
+								Inset = (int)(CountRect.Width * 0.1);
+								Rectangle ellipse = new Rectangle(CountRect.Left + Inset, CountRect.Top + Inset, CountRect.Width - Inset - Inset, CountRect.Width - Inset - Inset);
 								Canvas.FillEllipse(Style.GetForeBrush(ellipse), ellipse);
-								Icon = Icon / 2;
-								ellipse = new Rectangle(ellipse.Left + Icon, ellipse.Top + Icon, ellipse.Width - Icon - Icon, ellipse.Width - Icon - Icon);
+								Inset = Inset / 2;
+								ellipse = new Rectangle(ellipse.Left + Inset, ellipse.Top + Inset, ellipse.Width - Inset - Inset, ellipse.Width - Inset - Inset);
 								Art.DrawTextInMiddle(Canvas, Categories[i].Count.ToString(), ellipse.Height * 0.5f, Style.SymbolBrush, ellipse);
 							}
 						}
-						if (++ii == kk) {
-							ii = 0;
-							if (++jj == 4) break;
+						if (++Column == Columns) {
+							Column = 0;
+							if (++Row == 4) break;
 						}
 					}
 				}
@@ -415,29 +415,29 @@ namespace Teltevex.KioskLibrary.TouchControls {
 				Rectangle InRect = new Rectangle(Bounds.Left, Bounds.Top + Style.DefaultBarHeight + Style.DefaultMargin / 2, Bounds.Width, MySize.Height - Style.DefaultBarHeight - Style.DefaultMargin / 2);
 				int High = (InRect.Height + Style.DefaultMargin / 2) / 4;
 				int Wide = High;
-				int ii = 0;
-				int jj = 0;
-				int kk = (int)Math.Floor((Bounds.Width + (Style.DefaultMargin / 2f)) / Wide);
-				int ll = (int)Math.Floor((InRect.Height + (Style.DefaultMargin / 2f)) / High);
-				int Buttons = kk * ll;
+				int Column = 0;
+				int Row = 0;
+				int Columns = (int)Math.Floor((Bounds.Width + (Style.DefaultMargin / 2f)) / Wide);
+				int Rows = (int)Math.Floor((InRect.Height + (Style.DefaultMargin / 2f)) / High);
+				int Buttons = Columns * Rows;
 				int Left = 0;
-				if (Buttons < kk) {
+				if (Buttons < Columns) {
 					Left = ((Bounds.Width - Wide * Buttons) / 2) + (Style.DefaultMargin / 4);
 				} else {
-					Wide = (Bounds.Width + (Style.DefaultMargin / 2)) / kk;
-					Left = ((Bounds.Width - Wide * kk) / 2) + (Style.DefaultMargin / 4);
+					Wide = (Bounds.Width + (Style.DefaultMargin / 2)) / Columns;
+					Left = ((Bounds.Width - Wide * Columns) / 2) + (Style.DefaultMargin / 4);
 				}
 				for (int i = MyPage * Buttons; i < Categories.Count; i++) {
-					Rectangle Box = new Rectangle(InRect.Left + Left + (ii * Wide), InRect.Top + (jj * High), Wide - (Style.DefaultMargin / 2), High - (Style.DefaultMargin / 2));
+					Rectangle Box = new Rectangle(InRect.Left + Left + (Column * Wide), InRect.Top + (Row * High), Wide - (Style.DefaultMargin / 2), High - (Style.DefaultMargin / 2));
 					if (Box.Contains(X, Y)) {
 						// The tile index is remembered on press and acted on in OnMouseUp.
 						Selected = i;
 						Sounds.Play(SoundEvents.Click);
 						return this;
 					}
-					if (++ii == kk) {
-						ii = 0;
-						if (++jj == 4) break;
+					if (++Column == Columns) {
+						Column = 0;
+						if (++Row == 4) break;
 					}
 				}
 			}
@@ -452,7 +452,7 @@ namespace Teltevex.KioskLibrary.TouchControls {
 		public void OnMouseUp(int X, int Y) {
 			if (Selected > -1) {
 				// Selected is cleared before navigating so a repeated mouse up does nothing.
-				int Recycle = Selected;
+				int Index = Selected;
 				Selected = -1;
 
 				string TailSearch = null;
@@ -461,13 +461,13 @@ namespace Teltevex.KioskLibrary.TouchControls {
 				}
 
 				//check if we have one product in this category.
-				List<Product> Products = MyProducts.GetProducts(Category, Categories[Recycle].Name);
+				List<Product> Products = MyProducts.GetProducts(Category, Categories[Index].Name);
 				// More than one product opens the list for the subcategory; exactly one opens that
 				// product directly; none does nothing. Either target is skipped when its URL is
 				// not set.
 				if (Products.Count > 1) {
 					if (!string.IsNullOrEmpty(ProductListUrl)) {
-						OwnerPage.Navigate(ProductListUrl + "?Category=" + Tools.UrlEncode(Category) + "&SubCategory=" + Tools.UrlEncode(Categories[Recycle].Name) + TailSearch);
+						OwnerPage.Navigate(ProductListUrl + "?Category=" + Tools.UrlEncode(Category) + "&SubCategory=" + Tools.UrlEncode(Categories[Index].Name) + TailSearch);
 					}
 				} else if (Products.Count == 1) {
 					if (!string.IsNullOrEmpty(ProductUrl)) {
