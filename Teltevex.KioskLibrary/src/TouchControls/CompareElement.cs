@@ -196,14 +196,14 @@ namespace Teltevex.KioskLibrary.TouchControls
 							Table.AddElement( new TextElement( NewPage, Pro.Model.Replace('_', ' '), AlignTypes.Left ) );
 						}
 
-						foreach( System.Collections.Generic.KeyValuePair<string, string> Next in Pro.Values )
+						foreach( System.Collections.Generic.KeyValuePair<string, string> Pair in Pro.Values )
 						{
-							Title = new TextElement( NewPage, Next.Key, AlignTypes.Left );
+							Title = new TextElement( NewPage, Pair.Key, AlignTypes.Left );
 							Title.DarkCell = true;
 							Title.CellWidth = "58%";
 							Table.AddElement( Title );
 
-							Table.AddElement( new TextElement( NewPage, Next.Value, AlignTypes.Left ) );
+							Table.AddElement( new TextElement( NewPage, Pair.Value, AlignTypes.Left ) );
 						}
 					}
 				}
@@ -415,34 +415,32 @@ namespace Teltevex.KioskLibrary.TouchControls
 					MyView[i].Measure( Canvas, LittleWide / 2, High, IsPrinter );
 				}
 
-				Size LittleTumb = new Size();
+				Size TableSize = new Size();
 
-				// Despite the name, this holds the tallest table height and then the total column
-				// height.
-				double SmallWide = 0;
+				double ColumnHigh = 0;
 
 				for ( int i = 0; i < 4; i++ )
 				{
 					if ( MyTables[i] != null )
 					{
-						LittleTumb = MyTables[i].Measure( Canvas, LittleWide - Teltevex.Client.TouchGUI.Style.DefaultMargin, High, IsPrinter );
+						TableSize = MyTables[i].Measure( Canvas, LittleWide - Teltevex.Client.TouchGUI.Style.DefaultMargin, High, IsPrinter );
 
-						if ( LittleTumb.Height > SmallWide )
+						if ( TableSize.Height > ColumnHigh )
 						{
-							SmallWide = LittleTumb.Height;
+							ColumnHigh = TableSize.Height;
 						}
 					}
 				}
 
-				if ( SmallWide > 0 )
+				if ( ColumnHigh > 0 )
 				{
 					// Total height is the tallest table plus the square image (one column wide),
 					// the button row and margins; the element never gets shorter than High.
-					SmallWide += ( LittleWide + MyButtons[0].Size.Height + Teltevex.Client.TouchGUI.Style.DefaultMargin * 3.5 );
+					ColumnHigh += ( LittleWide + MyButtons[0].Size.Height + Teltevex.Client.TouchGUI.Style.DefaultMargin * 3.5 );
 
-					if ( SmallWide > MySize.Height )
+					if ( ColumnHigh > MySize.Height )
 					{
-						MySize.Height = (int)SmallWide;
+						MySize.Height = (int)ColumnHigh;
 					}
 				}
 
