@@ -350,7 +350,7 @@ namespace Teltevex.KioskLibrary.TouchControls
                 string s2 = MyValue.Substring(MyPos);
                 SizeF size1 = Canvas.MeasureString(s1, textFont, 10000, Art.SFormat);
                 SizeF size2 = Canvas.MeasureString(s2, textFont, 10000, Art.SFormat);
-                float MyHeight = (float)Math.Max(size1.Height, size2.Height);
+                float MyHeight = Math.Max(size1.Height, size2.Height);
 
                 // The cursor sits 2 pixels right of the measured left half. For example, with a 5
                 // pixel margin, a box whose left edge is at 100 and a left half 80 wide, the
@@ -413,7 +413,7 @@ namespace Teltevex.KioskLibrary.TouchControls
             // keep their heights.
             if (TotalWidth > Wide - (Style.DefaultMargin * 4))
             {
-                float scaleratio = (float)(Wide - (Style.DefaultMargin*4)) / (float)TotalWidth;
+                float scaleratio = (float)(Wide - (Style.DefaultMargin*4)) / TotalWidth;
                 ButtonSize = new Size((int)(ButtonSize.Width * scaleratio), (int)(ButtonSize.Height * scaleratio));
                 TextBoxSize = new Size((int)(TextBoxSize.Width * scaleratio), TextBoxSize.Height);
                 LabelSize = new Size((int)(LabelSize.Width * scaleratio), LabelSize.Height);
