@@ -18,7 +18,7 @@ namespace Teltevex.KioskLibrary.TouchControls
 		/// One bitmap is shared by every instance; it is loaded from an embedded resource on first
 		/// construction.
 		/// </summary>
-		private static Bitmap MyVideo = null;
+		private static Bitmap MyVideoImage = null;
 		private Size MySize;
 		private Rectangle MyBounds;
 		private string MyText = null;
@@ -36,9 +36,9 @@ namespace Teltevex.KioskLibrary.TouchControls
 		{
 			OwnerPage = NewPage;
 
-			if (MyVideo == null)
+			if (MyVideoImage == null)
 			{
-				MyVideo = new Bitmap(typeof(VideoElement), "BigVideo.png");
+				MyVideoImage = new Bitmap(typeof(VideoElement), "BigVideo.png");
 			}
 
 			// "url" takes precedence over "src".
@@ -123,7 +123,7 @@ namespace Teltevex.KioskLibrary.TouchControls
 		{
 			get
 			{
-				return MyVideo;
+				return MyVideoImage;
 			}
 		}
 
@@ -234,7 +234,7 @@ namespace Teltevex.KioskLibrary.TouchControls
 			Symbol = GUI.Art.GetSymbols(GUI.Symbols.PlayMedia, new RectangleF(Dimensions.Right - Dimensions.Height, Dimensions.Top, Dimensions.Height, Dimensions.Height));
 			Canvas.FillPath(Brushes.Black, Symbol);
 			Symbol.Dispose();
-			GUI.Art.DrawImageInMiddle(Canvas, MyVideo, new Rectangle(Dimensions.Left + 2, Dimensions.Top + 4, Dimensions.Height - 4, Dimensions.Height - 8), 0);
+			GUI.Art.DrawImageInMiddle(Canvas, MyVideoImage, new Rectangle(Dimensions.Left + 2, Dimensions.Top + 4, Dimensions.Height - 4, Dimensions.Height - 8), 0);
 			// Text sits between the icon square on the left and the symbol on the right, at half
 			// the inner height.
 			GUI.Art.DrawTextInMiddleLeft(Canvas, MyText, Dimensions.Height * 0.5f, Brushes.Black, new Rectangle(Dimensions.Left + Dimensions.Height, Dimensions.Top, Dimensions.Width - Dimensions.Height - Dimensions.Height, Dimensions.Height));
