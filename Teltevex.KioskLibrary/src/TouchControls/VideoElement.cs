@@ -204,7 +204,7 @@ namespace Teltevex.KioskLibrary.TouchControls
 		{
 			int StartX = Center - FinalWide / 2 + Offset(FinalWide);
 			int OffsetWide = 0;
-			GraphicsPath Symbol = null;
+			GraphicsPath Symbol;
 
 			// Unpressed, a shadow is drawn; pressed, the body shifts 2 pixels inward instead, so
 			// the button looks sunken.
@@ -223,14 +223,12 @@ namespace Teltevex.KioskLibrary.TouchControls
 			GUI.Art.FillRoundRectangle(Canvas, Brushes.Black, new Rectangle(StartX + OffsetWide, PosY + OffsetWide, Size.Width - 1 - OffsetWide - OffsetWide - GUIStyle.ShadowWidth, Size.Height - 1 - OffsetWide - OffsetWide - GUIStyle.ShadowWidth), 0.2f);
 
 			// RENDER INSIDE
-			Symbol = new GraphicsPath();
 			int SpaceFactor = 6;
 			// Inner inset is 12% of the bar height, e.g. bar height 50 gives 6.
 			int SpaceHeight = GUIStyle.DefaultBarHeight * 2 * SpaceFactor / 100;
 			Rectangle Dimensions = new Rectangle(StartX + OffsetWide + SpaceHeight, PosY + OffsetWide + SpaceHeight, Size.Width - 1 - OffsetWide - OffsetWide - GUIStyle.ShadowWidth - SpaceHeight - SpaceHeight, Size.Height - 1 - OffsetWide - OffsetWide - GUIStyle.ShadowWidth - SpaceHeight - SpaceHeight);
 			GUI.Art.FillRoundRectangle(Canvas, Brushes.White, Dimensions, 0.2f);
 			// The play symbol is a square at the right end whose side equals the inner height.
-			Symbol.Dispose();
 			Symbol = GUI.Art.GetSymbols(GUI.Symbols.PlayMedia, new RectangleF(Dimensions.Right - Dimensions.Height, Dimensions.Top, Dimensions.Height, Dimensions.Height));
 			Canvas.FillPath(Brushes.Black, Symbol);
 			Symbol.Dispose();
