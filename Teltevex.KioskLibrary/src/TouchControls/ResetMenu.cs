@@ -18,38 +18,38 @@ namespace Teltevex.KioskLibrary.TouchControls
     class ResetMenu : IElement, IMouseElement
     {
         private bool MyVisible = true;
-        private VEmpty cb;
+        private VEmpty MyOnSelect;
         public event VEmpty OnSelect
         {
-            // Lock-free subscribe. The loop retries until no other thread changed cb between the
+            // Lock-free subscribe. The loop retries until no other thread changed MyOnSelect between the
             // read and the swap, so a handler added at the same time is never lost.
             add
             {
-                VEmpty a;
-                VEmpty b;
-                a = cb;
+                VEmpty Current;
+                VEmpty Original;
+                Current = MyOnSelect;
                 do
                 {
-                    b = a;
-                    VEmpty c = (VEmpty)Delegate.Combine(b, value);
-                    a = Interlocked.CompareExchange(ref cb, c, b);
+                    Original = Current;
+                    VEmpty Updated = (VEmpty)Delegate.Combine(Original, value);
+                    Current = Interlocked.CompareExchange(ref MyOnSelect, Updated, Original);
                 }
-                while (a != b);
+                while (Current != Original);
             }
             // Same compare-and-swap retry as add, so concurrent unsubscribes keep every other
             // handler.
             remove
             {
-                VEmpty a;
-                VEmpty b;
-                a = cb;
+                VEmpty Current;
+                VEmpty Original;
+                Current = MyOnSelect;
                 do
                 {
-                    b = a;
-                    VEmpty c = (VEmpty)Delegate.Remove(b, value);
-                    a = Interlocked.CompareExchange(ref cb, c, b);
+                    Original = Current;
+                    VEmpty Updated = (VEmpty)Delegate.Remove(Original, value);
+                    Current = Interlocked.CompareExchange(ref MyOnSelect, Updated, Original);
                 }
-                while (a != b);
+                while (Current != Original);
             }
         }
 
@@ -146,10 +146,10 @@ namespace Teltevex.KioskLibrary.TouchControls
             if (Pressed)
             {
                 Pressed = false;
-                // cb is null while nobody is subscribed.
-                if (cb != null)
+                // MyOnSelect is null while nobody is subscribed.
+                if (MyOnSelect != null)
                 {
-                    cb();
+                    MyOnSelect();
                 }
             }
         }
