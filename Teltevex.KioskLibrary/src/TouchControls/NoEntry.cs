@@ -33,7 +33,7 @@ namespace Teltevex.KioskLibrary.TouchControls
 			Close();
 		}
 		System.Threading.Timer timer = null;
-		private static NoEntry NE = new NoEntry();
+		private static NoEntry MyInstance = new NoEntry();
 		private Bitmap StopImage = null;
 
 		public NoEntry()
@@ -47,7 +47,6 @@ namespace Teltevex.KioskLibrary.TouchControls
 			StartPosition = FormStartPosition.Manual;
 			ShowInTaskbar = false;
 			TopMost = true;
-			Rectangle r = Display.GetPrimaryDisplay().Bounds;
 			Cursor = Cursors.Hand;
 			Opacity = 0.8;
 
@@ -94,11 +93,11 @@ namespace Teltevex.KioskLibrary.TouchControls
 		}
 		public static void ShowPreLoaded(string NewText, System.Windows.Forms.Form NewOwner)
 		{
-			NE.Show(NewOwner, NewText);
+			MyInstance.Show(NewOwner, NewText);
 		}
 		public static void ShowPreLoaded(string NewText)
 		{
-			NE.Show(System.Windows.Forms.Form.ActiveForm, NewText);
+			MyInstance.Show(System.Windows.Forms.Form.ActiveForm, NewText);
 		}
 		/// <summary>
 		/// Runs on a thread pool thread, so Hide is invoked on the form's thread.
