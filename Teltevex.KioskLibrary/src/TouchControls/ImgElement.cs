@@ -17,7 +17,7 @@ namespace Teltevex.KioskLibrary.TouchControls
         private string MyText = null;
         private string MyImageWidth = null;
         private string MyCellWidth = null;
-        private Bitmap B = null;
+        private Bitmap MyImage = null;
         private int Middle = 0;
         /// <summary>
         /// Zoom is set in Measure, from 1 again on every call.
@@ -36,7 +36,7 @@ namespace Teltevex.KioskLibrary.TouchControls
 
         public ImgElement(PageViewer NewPage, Bitmap NewImage, string NewText, AlignTypes NewAlign)
         {
-            B = NewImage;
+            MyImage = NewImage;
             MyText = NewText;
             MyAlign = NewAlign;
         }
@@ -50,11 +50,11 @@ namespace Teltevex.KioskLibrary.TouchControls
 
             try
             {
-                // If loading the image fails, the error is swallowed and B stays null, so the
+                // If loading the image fails, the error is swallowed and MyImage stays null, so the
                 // text-only branch is drawn.
                 Uri MyFile = NewPage.GetUrl(MyPath);
                 if (MyFile != null)
-                { B = ImageCache.GetImageFromUrl(MyFile.ToString(), false, false); }
+                { MyImage = ImageCache.GetImageFromUrl(MyFile.ToString(), false, false); }
             }
             catch { ; }
 
@@ -158,16 +158,16 @@ namespace Teltevex.KioskLibrary.TouchControls
         {
             int PosX = Center - (FinalWide / 2) + Offset(FinalWide);
 
-            if (B != null)
+            if (MyImage != null)
             {
-                Canvas.DrawImage(B, PosX, PosY, (int)(Zoom * B.Width), (int)(Zoom * B.Height));
+                Canvas.DrawImage(MyImage, PosX, PosY, (int)(Zoom * MyImage.Width), (int)(Zoom * MyImage.Height));
 
                 if (!String.IsNullOrEmpty(MyText))
                 {
                     Font WantedFont = TextArt.GetFont(this.FontSize);
                     // The text is placed beside a box the size of the scaled image plus a quarter
                     // margin. It is shifted down by Middle to follow the vertical alignment.
-                    TextArt.DrawAroundBox(MyText, WantedFont, this.TextBrush, Canvas, new Point(PosX, PosY + Middle), new Size((int)(B.Width * Zoom) + (Style.DefaultMargin / 4), (int)(B.Height * Zoom) + (Style.DefaultMargin / 4)), Size.Width, this.AllowBreaks);
+                    TextArt.DrawAroundBox(MyText, WantedFont, this.TextBrush, Canvas, new Point(PosX, PosY + Middle), new Size((int)(MyImage.Width * Zoom) + (Style.DefaultMargin / 4), (int)(MyImage.Height * Zoom) + (Style.DefaultMargin / 4)), Size.Width, this.AllowBreaks);
                 }
             }
             else
@@ -202,28 +202,28 @@ namespace Teltevex.KioskLibrary.TouchControls
                 }
             }
 
-            if (B != null)
+            if (MyImage != null)
             {
                 // The image is only scaled down, never enlarged. For example, a 560-wide image
                 // with a 280 limit gets Zoom 0.5.
                 Zoom = 1f;
-                if (B.Width > MaxColWidth)
+                if (MyImage.Width > MaxColWidth)
                 {
-                    Zoom = (float)MaxColWidth / (float)B.Width;
+                    Zoom = (float)MaxColWidth / MyImage.Width;
                 }
-                MySize = new Size((int)(B.Width * Zoom), (int)(B.Height * Zoom));
+                MySize = new Size((int)(MyImage.Width * Zoom), (int)(MyImage.Height * Zoom));
 
                 if (!String.IsNullOrEmpty(MyText))
                 {
                     Font WantedFont = TextArt.GetFont(this.FontSize);
 
-                    Size TextSize = TextArt.MeasureAroundBox(MyText, WantedFont, Canvas, new Size((int)(B.Width * Zoom) + (Style.DefaultMargin / 4), (int)(B.Height * Zoom) + (Style.DefaultMargin / 4)), Wide, this.AllowBreaks);
+                    Size TextSize = TextArt.MeasureAroundBox(MyText, WantedFont, Canvas, new Size((int)(MyImage.Width * Zoom) + (Style.DefaultMargin / 4), (int)(MyImage.Height * Zoom) + (Style.DefaultMargin / 4)), Wide, this.AllowBreaks);
                     // Middle is set only when the text is shorter than the image; otherwise it is 0.
                     Middle = 0;
-                    if (TextSize.Height < B.Height * Zoom)
+                    if (TextSize.Height < MyImage.Height * Zoom)
                     {
-                        if (this.VAlign == VAlignTypes.Middle) { Middle = (int)((B.Height * Zoom) - TextSize.Height) / 2; }
-                        else if (this.VAlign == VAlignTypes.Bottom) { Middle = (int)((B.Height * Zoom) - TextSize.Height); }
+                        if (this.VAlign == VAlignTypes.Middle) { Middle = (int)((MyImage.Height * Zoom) - TextSize.Height) / 2; }
+                        else if (this.VAlign == VAlignTypes.Bottom) { Middle = (int)((MyImage.Height * Zoom) - TextSize.Height); }
                     }
                     // When there is text, the element's width becomes the text layout width, since
                     // that layout already includes the image box.
@@ -236,9 +236,7 @@ namespace Teltevex.KioskLibrary.TouchControls
                 MySize = new Size(0, 0);
                 if (!String.IsNullOrEmpty(MyText))
                 {
-                    Font WantedFont = TextArt.GetFont(this.FontSize);
-                    Size TextSize = TextArt.Measure(MyText, WantedFont, Canvas, Wide);
-                    MySize = TextSize;
+                    MySize = TextArt.Measure(MyText, TextArt.GetFont(this.FontSize), Canvas, Wide);
                 }
             }
             return MySize;
