@@ -15,7 +15,7 @@ namespace Teltevex.KioskLibrary.TouchControls
 	{
 		private Size MySize;
 		private string MyText = null;
-		private Bitmap B = null;
+		private Bitmap MyLogo = null;
 		private float Zoom = 1.0f;
 		private int Middle = 0;
 		private AlignTypes MyAlign = AlignTypes.Center;
@@ -30,14 +30,14 @@ namespace Teltevex.KioskLibrary.TouchControls
 		{
 			if(string.IsNullOrEmpty(TouchGUI.Style.Logo))
 			{
-				B = AppSettings.LogoBlack;
+				MyLogo = AppSettings.LogoBlack;
 			}
 			else
 			{
-				B = GUI.ImageCache.GetImage(TouchGUI.Style.Logo);
-				if(B == null)
+				MyLogo = GUI.ImageCache.GetImage(TouchGUI.Style.Logo);
+				if(MyLogo == null)
 				{
-					B = AppSettings.LogoBlack;
+					MyLogo = AppSettings.LogoBlack;
 				}
 			}
 
@@ -210,17 +210,17 @@ namespace Teltevex.KioskLibrary.TouchControls
 
 			Font F;
 			
-			if(B != null)
+			if(MyLogo != null)
 			{
 				// Zoom and Middle are set in Measure, so Measure must run before Render.
-				Canvas.DrawImage(B, Start, PosY, (int)(Zoom * B.Width), (int)(Zoom * B.Height));
+				Canvas.DrawImage(MyLogo, Start, PosY, (int)(Zoom * MyLogo.Width), (int)(Zoom * MyLogo.Height));
 				if(!string.IsNullOrEmpty(MyText))
 				{
 					F = TextArt.GetFont(FontSize);
 					// Text flows around a box the size of the scaled image plus a quarter of the
 					// default margin, starting Middle pixels down so it lines up vertically with
 					// the image.
-					TextArt.DrawAroundBox(MyText, F, TextBrush, Canvas, new Point(Start, PosY + Middle), new Size((int)(B.Width * Zoom) + TouchGUI.Style.DefaultMargin / 4, (int)(B.Height * Zoom) + TouchGUI.Style.DefaultMargin / 4), Size.Width, AllowBreaks);
+					TextArt.DrawAroundBox(MyText, F, TextBrush, Canvas, new Point(Start, PosY + Middle), new Size((int)(MyLogo.Width * Zoom) + TouchGUI.Style.DefaultMargin / 4, (int)(MyLogo.Height * Zoom) + TouchGUI.Style.DefaultMargin / 4), Size.Width, AllowBreaks);
 				}
 			}
 			else
@@ -246,35 +246,35 @@ namespace Teltevex.KioskLibrary.TouchControls
 
 			Font F;
 			Size TS;
-			if(B != null)
+			if(MyLogo != null)
 			{
 				Zoom = 1.0f;
-				if(B.Width > MaxWide)
+				if(MyLogo.Width > MaxWide)
 				{
 					// Zoom only ever shrinks the image, never enlarges it. It starts from 1 on
 					// every call, so a later, wider Measure grows the image back.
-					Zoom = (float)MaxWide / (float)B.Width;
+					Zoom = (float)MaxWide / MyLogo.Width;
 				}
 
-				MySize = new Size((int)(B.Width * Zoom), (int)(B.Height * Zoom));
+				MySize = new Size((int)(MyLogo.Width * Zoom), (int)(MyLogo.Height * Zoom));
 				
 				if(!string.IsNullOrEmpty(MyText))
 				{
 					F = TextArt.GetFont(FontSize);
-					TS = TextArt.MeasureAroundBox(MyText, F, Canvas, new Size((int)(B.Width * Zoom) + TouchGUI.Style.DefaultMargin / 4, (int)(B.Height * Zoom) + TouchGUI.Style.DefaultMargin / 4), Wide, AllowBreaks);
+					TS = TextArt.MeasureAroundBox(MyText, F, Canvas, new Size((int)(MyLogo.Width * Zoom) + TouchGUI.Style.DefaultMargin / 4, (int)(MyLogo.Height * Zoom) + TouchGUI.Style.DefaultMargin / 4), Wide, AllowBreaks);
 					// Text shorter than the image is placed in the middle or at the bottom of it,
 					// depending on valign. Top, or text as tall as the image or taller, leaves the
 					// offset at 0.
 					Middle = 0;
-					if(TS.Height < B.Height * Zoom)
+					if(TS.Height < MyLogo.Height * Zoom)
 					{
 						if(VAlign == VAlignTypes.Middle)
 						{
-							Middle = ((int)(B.Height * Zoom) - TS.Height) / 2;
+							Middle = ((int)(MyLogo.Height * Zoom) - TS.Height) / 2;
 						}
 						else if(VAlign == VAlignTypes.Bottom)
 						{
-							Middle = (int)(B.Height * Zoom) - TS.Height;
+							Middle = (int)(MyLogo.Height * Zoom) - TS.Height;
 						}
 					}
 
