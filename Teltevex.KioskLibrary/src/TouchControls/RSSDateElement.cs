@@ -99,41 +99,41 @@ namespace Teltevex.KioskLibrary.TouchControls
             // largest unit is tested first. For example, 1 day 5 hours gives DateDayAgo. "> 1"
             // selects the plural text, so exactly 1 falls to the singular. A future date makes
             // every part negative and ends at DateNow.
-            TimeSpan Now = DateTime.Now - DT;
-            if(Now.Days > 1000)
+            TimeSpan Age = DateTime.Now - DT;
+            if(Age.Days > 1000)
             {
                 // Anything older than 1000 days shows no text at all.
                 return "";	
             }
-            if (Now.Days > 1)
+            if (Age.Days > 1)
             {
-                return Client.Language.Get("DateDaysAgo",Now.Days);
+                return Client.Language.Get("DateDaysAgo",Age.Days);
             }
-            if (Now.Days > 0)
+            if (Age.Days > 0)
             {
                 return Client.Language.Get("DateDayAgo");
             }
-            if (Now.Hours > 1)
+            if (Age.Hours > 1)
             {
-                return Client.Language.Get("DateHoursAgo",Now.Hours);
+                return Client.Language.Get("DateHoursAgo",Age.Hours);
             }
-            if (Now.Hours > 0)
+            if (Age.Hours > 0)
             {
                 return Client.Language.Get("DateHourAgo");
             }
-            if (Now.Minutes > 1)
+            if (Age.Minutes > 1)
             {
-                return Client.Language.Get("DateMinutesAgo",Now.Minutes);
+                return Client.Language.Get("DateMinutesAgo",Age.Minutes);
             }
-            if (Now.Minutes > 0)
+            if (Age.Minutes > 0)
             {
                 return Client.Language.Get("DateMinuteAgo");
             }
-            if (Now.Seconds > 1)
+            if (Age.Seconds > 1)
             {
-                return Client.Language.Get("DateSecondsAgo",Now.Seconds);
+                return Client.Language.Get("DateSecondsAgo",Age.Seconds);
             }
-            if (Now.Seconds > 0)
+            if (Age.Seconds > 0)
             {
                 return Client.Language.Get("DateSecondAgo");
             }
