@@ -75,7 +75,7 @@ namespace Teltevex.KioskLibrary.TouchControls
             bool InClose = false;
             int Pos = 0;
             int ImgPos = 0;
-            System.Text.StringBuilder TagName = new System.Text.StringBuilder();
+            System.Text.StringBuilder Result = new System.Text.StringBuilder();
             string CurTag = null;
             for (int Index = 0; Index < Value.Length; Index++)
             {
@@ -92,13 +92,13 @@ namespace Teltevex.KioskLibrary.TouchControls
                     // A tag with no space in it, such as <br> or <br/>, is named only here.
                     if (CurTag != null && (CurTag.ToLower() == "br" || CurTag.ToLower() == "br/") && Value[Index - CurTag.Length - 1] == '<')
                     {
-                        TagName.Append(" \n ");
+                        Result.Append(" \n ");
                     }
                     // Each closed tag leaves at most one space, so words on either side of a tag
                     // do not run together.
-                    if (TagName.Length > 0 && TagName[TagName.Length - 1] != ' ')
+                    if (Result.Length > 0 && Result[Result.Length - 1] != ' ')
                     {
-                        TagName.Append(' ');
+                        Result.Append(' ');
                     }
                 }
                 else if (C == '"' && InTag)
@@ -119,7 +119,7 @@ namespace Teltevex.KioskLibrary.TouchControls
                                 switch (CurTag.ToLower())
                                 {
                                     case "br":
-                                        TagName.Append(" \n ");
+                                        Result.Append(" \n ");
                                         break;
                                     case "img":
                                         if (MyImage == null)
@@ -165,14 +165,14 @@ namespace Teltevex.KioskLibrary.TouchControls
                     if (!InValue && !InTag)
                     {
                         // Newlines in text become spaces and carriage returns are dropped.
-                        if (C == '\n') { TagName.Append(' '); }
-                        else if (C != '\r' && C != '\n') { TagName.Append(C); }
+                        if (C == '\n') { Result.Append(' '); }
+                        else if (C != '\r' && C != '\n') { Result.Append(C); }
                     }
                 }
             }
             // Decodes a second time so entities that were escaped twice in the feed come out as
             // characters.
-            Value = DecodeXml(TagName.ToString());
+            Value = DecodeXml(Result.ToString());
             // Stories without an img use the shared picture, so Image is set whenever a
             // description was present.
             if (MyImage == null) { MyImage = NewsImage; }
@@ -187,7 +187,7 @@ namespace Teltevex.KioskLibrary.TouchControls
         private string DecodeXml(string Value)
         {
             char C;
-            System.Text.StringBuilder TagName = new System.Text.StringBuilder();
+            System.Text.StringBuilder Result = new System.Text.StringBuilder();
             bool InEntity = false;
             string EntName = null;
             for (int Index = 0; Index < Value.Length; Index++)
@@ -205,25 +205,25 @@ namespace Teltevex.KioskLibrary.TouchControls
                     switch (EntName.ToLower())
                     {
                         case "&quot;":
-                            TagName.Append("\"");
+                            Result.Append("\"");
                             break;
                         case "&apos;":
-                            TagName.Append("'");
+                            Result.Append("'");
                             break;
                         case "&lt;":
-                            TagName.Append("<");
+                            Result.Append("<");
                             break;
                         case "&gt;":
-                            TagName.Append(">");
+                            Result.Append(">");
                             break;
                         case "&amp;":
-                            TagName.Append("&");
+                            Result.Append("&");
                             break;
                         case "&bull;":
-                            TagName.Append("·");
+                            Result.Append("·");
                             break;
                         case "&nbsp;":
-                            TagName.Append(" ");
+                            Result.Append(" ");
                             break;
                         default:
                             if (EntName.Length > 3 && EntName[1] == '#')
@@ -233,11 +233,11 @@ namespace Teltevex.KioskLibrary.TouchControls
                                 {
                                     int.TryParse(EntName.Substring(3, EntName.Length - 4), System.Globalization.NumberStyles.AllowHexSpecifier, null, out IntPart);
                                 }
-                                TagName.Append(((char)IntPart).ToString());
+                                Result.Append(((char)IntPart).ToString());
                             }
                             else
                             {
-                                TagName.Append(EntName);
+                                Result.Append(EntName);
                             }
                             break;
 
@@ -249,11 +249,11 @@ namespace Teltevex.KioskLibrary.TouchControls
                 }
                 else if (!InEntity)
                 {
-                    TagName.Append(C);
+                    Result.Append(C);
                 }
             }
-            if (InEntity) { TagName.Append(EntName); }
-            return TagName.ToString();
+            if (InEntity) { Result.Append(EntName); }
+            return Result.ToString();
         }
 
     }
