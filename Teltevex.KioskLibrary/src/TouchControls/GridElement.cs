@@ -126,17 +126,17 @@ namespace Teltevex.KioskLibrary.TouchControls
 			MyBounds = new Rectangle(Center - (MySize.Width / 2), PosY, MySize.Width, MySize.Height);
 
 			IElement E = null;
-			int X = 0;
-			int Y = 0;
+			int Col = 0;
+			int Row = 0;
 			int OffsetX = 0;
 			int MaxHeight = 0;
-			int MaxScrap = 0;
+			int RowLeft = 0;
 			
 			for(int i = 0 ; i < Elements.Count ; i++)
 			{
 				// Each row is centred on its own measured width, so a short last row sits in the
 				// middle instead of at the left edge.
-				MaxScrap = Center - ((int)Rows[Y] / 2);
+				RowLeft = Center - ((int)Rows[Row] / 2);
 
 				E = (IElement)Elements[i];
 
@@ -145,22 +145,22 @@ namespace Teltevex.KioskLibrary.TouchControls
 				// after them land in the right place.
 				if(PosY < ClipRectangle.Bottom && PosY + E.Size.Height > ClipRectangle.Top)
 				{
-					E.Render(Canvas, ClipRectangle, MaxScrap + OffsetX + (ColWidths[X] / 2), PosY, ColWidths[X], IsPrinter);
+					E.Render(Canvas, ClipRectangle, RowLeft + OffsetX + (ColWidths[Col] / 2), PosY, ColWidths[Col], IsPrinter);
 				}
 
-				OffsetX += ColWidths[X];
+				OffsetX += ColWidths[Col];
 				
 				if(E.Size.Height  > MaxHeight)
 				{
 					MaxHeight = E.Size.Height;
 				}
 
-				X++;
+				Col++;
 
-				if(X >= Columns)
+				if(Col >= Columns)
 				{
-					X = 0;
-					Y++;
+					Col = 0;
+					Row++;
 					// A row is as tall as its tallest child, so the next row starts below that
 					// child.
 					PosY += MaxHeight;
@@ -269,7 +269,7 @@ namespace Teltevex.KioskLibrary.TouchControls
 			// if the given pixel widths are bigger than allowable
 			if(Accum > Wide)
 			{
-				float scale = (float)Wide / (float)Accum;
+				float scale = (float)Wide / Accum;
 
 				for(int i = 0 ; i < HasWidths.Length ; i++)
 				{
@@ -291,19 +291,19 @@ namespace Teltevex.KioskLibrary.TouchControls
 				}
 			}
 
-			int ExtraCols = 0;
+			int ExtraColWidth = 0;
 			// if there are still unfilled cols
 			if(Givens < Columns)
 			{
 				// figure out the left over width in px / # of columns
-				ExtraCols = (int)Math.Round((float)(Wide - Accum) / (float)(Columns - Givens));
+				ExtraColWidth = (int)Math.Round((float)(Wide - Accum) / (Columns - Givens));
 
 				// fill the left over columns with this
 				for(int i = 0 ; i < HasWidths.Length ; i++)
 				{
 					if(!HasWidths[i])
 					{
-						ColWidths[i] = ExtraCols;
+						ColWidths[i] = ExtraColWidth;
 						HasWidths[i] = true;
 					}
 				}
