@@ -294,7 +294,7 @@ namespace Teltevex.KioskLibrary.TouchControls
         }
 
         /// <summary>
-        /// Draws the header band of height R = 5 margins, followed by the story elements. A load
+        /// Draws the header band of height HeaderHeight = 5 margins, followed by the story elements. A load
         /// error draws only the warning icon.
         /// </summary>
         public void Render(Graphics Canvas, Rectangle ClipRectangle, int Center, int PosY, int FinalWide, bool IsPrinter)
@@ -307,36 +307,36 @@ namespace Teltevex.KioskLibrary.TouchControls
             {
                 IElement Element;
 
-                int R = Style.DefaultMargin * 5;
+                int HeaderHeight = Style.DefaultMargin * 5;
 
-                if (PosY + R > ClipRectangle.Top)
+                if (PosY + HeaderHeight > ClipRectangle.Top)
                 {
                     //Rss Icon
-                    float Corr = 1;
-                    if (MyRSS.Width > R)
+                    float Scale = 1;
+                    if (MyRSS.Width > HeaderHeight)
                     {
-                        Corr = ((float)R) / ((float)(MyRSS.Width));
+                        Scale = (float)HeaderHeight / MyRSS.Width;
                     }
                     int X = Center - FinalWide / 2 + Offset(FinalWide);
-                    Canvas.DrawImage(MyRSS, X, PosY, (int)(MyRSS.Width * Corr), (int)(MyRSS.Height * Corr));
+                    Canvas.DrawImage(MyRSS, X, PosY, (int)(MyRSS.Width * Scale), (int)(MyRSS.Height * Scale));
 
                     // From Source
-                    FontSizes F = TextArt.GetSmallerFont(TextArt.GetSmallerFont(FontSize));
-                    Font P = TextArt.GetFont(F);
+                    FontSizes SourceFontSize = TextArt.GetSmallerFont(TextArt.GetSmallerFont(FontSize));
+                    Font SourceFont = TextArt.GetFont(SourceFontSize);
                     string Text = Language.Get("RSSFrom", Domain);
-                    SizeF S = Canvas.MeasureString(Text, P, FinalWide, Art.SFormat);
+                    SizeF S = Canvas.MeasureString(Text, SourceFont, FinalWide, Art.SFormat);
                     // The source text is right-aligned to the measured width, starting from the
                     // icon's left edge, and vertically centred in the header band.
-                    Canvas.DrawString(Text, P, Style.TextBrush, X + Size.Width - (int)S.Width, PosY + (int)((R - S.Height) / 2), Art.SFormat);
+                    Canvas.DrawString(Text, SourceFont, Style.TextBrush, X + Size.Width - (int)S.Width, PosY + (int)((HeaderHeight - S.Height) / 2), Art.SFormat);
 
                     if (MyTitleElement != null)
                     {
-                        if (MyTitleElement.Size.Height < R)
+                        if (MyTitleElement.Size.Height < HeaderHeight)
                         {
                             // The title is centred vertically in the band when it fits, and
                             // otherwise top-aligned. A taller title pushes the stories down by the
                             // extra height.
-                            MyTitleElement.Render(Canvas, ClipRectangle, Center, PosY + (R - MyTitleElement.Size.Height) / 2, FinalWide / 2, IsPrinter);
+                            MyTitleElement.Render(Canvas, ClipRectangle, Center, PosY + (HeaderHeight - MyTitleElement.Size.Height) / 2, FinalWide / 2, IsPrinter);
                         }
                         else
                         {
@@ -344,11 +344,11 @@ namespace Teltevex.KioskLibrary.TouchControls
                         }
                     }
                 }
-                if (MyTitleElement != null && MyTitleElement.Size.Height > R)
+                if (MyTitleElement != null && MyTitleElement.Size.Height > HeaderHeight)
                 {
-                    PosY += MyTitleElement.Size.Height - R;
+                    PosY += MyTitleElement.Size.Height - HeaderHeight;
                 }
-                PosY += R;
+                PosY += HeaderHeight;
 
                 for (int i = 0; i < Elements.Count; i++)
                 {
