@@ -123,15 +123,15 @@ namespace Teltevex.KioskLibrary.TouchControls
         public void Render(Graphics Canvas, Rectangle ClipRectangle, Int32 Center, Int32 PosY, Int32 FinalWide, Boolean IsPrinter)
         {
             Int32 Left = Center - FinalWide / 2 + Offset(FinalWide);
-            RectangleF PartSize;
+            RectangleF Area;
 
             if (Size.Width > 0)
             {
-                PartSize = new RectangleF(Left, PosY, (Int32)(Zoom * MySize.Width), (Int32)(Zoom * MySize.Height));
+                Area = new RectangleF(Left, PosY, (Int32)(Zoom * MySize.Width), (Int32)(Zoom * MySize.Height));
 
-                if (ClipRectangle.IntersectsWith(new Rectangle((Int32)PartSize.Left, (Int32)PartSize.Top, (Int32)PartSize.Width, (Int32)PartSize.Height)))
+                if (ClipRectangle.IntersectsWith(new Rectangle((Int32)Area.Left, (Int32)Area.Top, (Int32)Area.Width, (Int32)Area.Height)))
                 {
-                    Paint(Canvas, Type, Code, PartSize);
+                    Paint(Canvas, Type, Code, Area);
                 }
             }
         }
@@ -174,11 +174,11 @@ namespace Teltevex.KioskLibrary.TouchControls
 
             Bounds = new RectangleF(Bounds.Left + 5, Bounds.Top + 5, Bounds.Width - 10, Bounds.Height - 10);
 
-            Font FF = new Font("Arial", Bounds.Width / 18f);
+            Font DigitFont = new Font("Arial", Bounds.Width / 18f);
 
             // One row per digit, holding the L, G and R module patterns in that order; a '1' is a
             // dark module.
-            String[][] Code2Characters = new String[10][]
+            String[][] DigitPatterns = new String[10][]
             {
                 new String[] { "0001101", "0100111", "1110010" },
                 new String[] { "0011001", "0110011", "1100110" },
@@ -194,7 +194,7 @@ namespace Teltevex.KioskLibrary.TouchControls
 
             // For EAN-13 the first digit is not drawn as bars; it picks the L/G parity of the six
             // left-hand digits.
-            String[] Code1Characters = new String[]
+            String[] ParityPatterns = new String[]
             {
                 "LLLLLL",
                 "LLGLGG",
@@ -210,12 +210,12 @@ namespace Teltevex.KioskLibrary.TouchControls
 
             // Indexed before the coding is checked, so any code whose first character is not a
             // digit throws, even for EAN-8.
-            String Code1 = Code1Characters[Convert.ToInt32(Code[0].ToString())];
-            Int32 Code2;
+            String Parity = ParityPatterns[Convert.ToInt32(Code[0].ToString())];
+            Int32 PatternSet;
 
-            Single main = 1.0f;
-            Single Offset = Bounds.Left;
-            SizeF Parts;
+            Single ModuleWidth = 1.0f;
+            Single BarX = Bounds.Left;
+            SizeF DigitSize;
 
             switch (Coding.ToLower())
             {
@@ -224,39 +224,39 @@ namespace Teltevex.KioskLibrary.TouchControls
 
                     if (Code.Length == 13)
                     {
-                        Parts = Canvas.MeasureString(Code[0].ToString(), FF);
+                        DigitSize = Canvas.MeasureString(Code[0].ToString(), DigitFont);
 
                         // Moves the bars right to leave room for the leading digit, which is
                         // printed to their left.
-                        Bounds = new RectangleF(Bounds.Left + Parts.Width, Bounds.Top, Bounds.Width - Parts.Width, Bounds.Height);
+                        Bounds = new RectangleF(Bounds.Left + DigitSize.Width, Bounds.Top, Bounds.Width - DigitSize.Width, Bounds.Height);
 
-                        Offset = Bounds.Left;
+                        BarX = Bounds.Left;
 
                         // 3 guard + 42 left + 5 centre + 42 right + 3 guard = 95 modules.
-                        main = Bounds.Width / 95f;
+                        ModuleWidth = Bounds.Width / 95f;
 
-                        Offset += main * PaintBar(-1, "101", ref Canvas, new RectangleF(Offset, Bounds.Top, main, Bounds.Height), FF);
-                        for (Int32 w1 = 1; w1 < 7; w1++)
+                        BarX += ModuleWidth * PaintBar(-1, "101", ref Canvas, new RectangleF(BarX, Bounds.Top, ModuleWidth, Bounds.Height), DigitFont);
+                        for (Int32 Index = 1; Index < 7; Index++)
                         {
-                            if (Code1[w1 - 1] == 'L')
-                                Code2 = 0;
+                            if (Parity[Index - 1] == 'L')
+                                PatternSet = 0;
                             else
-                                Code2 = 1;
+                                PatternSet = 1;
 
                             // Data bars are cut to 80% of the height so the digits fit under them,
                             // while the guard bars run the full height.
-                            Offset += main * PaintBar(Convert.ToInt32(Code[w1].ToString()), Code2Characters[Convert.ToInt32(Code[w1].ToString())][Code2], ref Canvas, new RectangleF(Offset, Bounds.Top, main, (Int32)(Bounds.Height * 0.8)), FF);
+                            BarX += ModuleWidth * PaintBar(Convert.ToInt32(Code[Index].ToString()), DigitPatterns[Convert.ToInt32(Code[Index].ToString())][PatternSet], ref Canvas, new RectangleF(BarX, Bounds.Top, ModuleWidth, (Int32)(Bounds.Height * 0.8)), DigitFont);
                         }
 
-                        Offset += main * PaintBar(-1, "01010", ref Canvas, new RectangleF(Offset, Bounds.Top, main, Bounds.Height), FF);
+                        BarX += ModuleWidth * PaintBar(-1, "01010", ref Canvas, new RectangleF(BarX, Bounds.Top, ModuleWidth, Bounds.Height), DigitFont);
 
-                        for (Int32 w1 = 7; w1 < 13; w1++)
+                        for (Int32 Index = 7; Index < 13; Index++)
                         {
-                            Offset += main * PaintBar(Convert.ToInt32(Code[w1].ToString()), Code2Characters[Convert.ToInt32(Code[w1].ToString())][2], ref Canvas, new RectangleF(Offset, Bounds.Top, main, (Int32)(Bounds.Height * 0.8)), FF);
+                            BarX += ModuleWidth * PaintBar(Convert.ToInt32(Code[Index].ToString()), DigitPatterns[Convert.ToInt32(Code[Index].ToString())][2], ref Canvas, new RectangleF(BarX, Bounds.Top, ModuleWidth, (Int32)(Bounds.Height * 0.8)), DigitFont);
                         }
-                        Offset += main * PaintBar(-1, "101", ref Canvas, new RectangleF(Offset, Bounds.Top, main, Bounds.Height), FF);
+                        BarX += ModuleWidth * PaintBar(-1, "101", ref Canvas, new RectangleF(BarX, Bounds.Top, ModuleWidth, Bounds.Height), DigitFont);
 
-                        Canvas.DrawString(Code[0].ToString(), FF, Brushes.Black, new PointF(Bounds.Left - Parts.Width, Bounds.Top + Bounds.Height * 0.95f - Parts.Height));
+                        Canvas.DrawString(Code[0].ToString(), DigitFont, Brushes.Black, new PointF(Bounds.Left - DigitSize.Width, Bounds.Top + Bounds.Height * 0.95f - DigitSize.Height));
                     }
                     break;
                 case "ean-8":
@@ -265,23 +265,23 @@ namespace Teltevex.KioskLibrary.TouchControls
                     if (Code.Length == 8)
                     {
                         // 3 + 28 + 5 + 28 + 3 = 67 modules; all left digits use the L set.
-                        main = Bounds.Width / 67f;
+                        ModuleWidth = Bounds.Width / 67f;
 
-                        Offset += main * PaintBar(-1, "101", ref Canvas, new RectangleF(Offset, Bounds.Top, main, Bounds.Height), FF);
+                        BarX += ModuleWidth * PaintBar(-1, "101", ref Canvas, new RectangleF(BarX, Bounds.Top, ModuleWidth, Bounds.Height), DigitFont);
 
-                        for (Int32 w1 = 0; w1 < 4; w1++)
+                        for (Int32 Index = 0; Index < 4; Index++)
                         {
-                            Offset += main * PaintBar(Convert.ToInt32(Code[w1].ToString()), Code2Characters[Convert.ToInt32(Code[w1].ToString())][0], ref Canvas, new RectangleF(Offset, Bounds.Top, main, (Int32)(Bounds.Height * 0.8)), FF);
+                            BarX += ModuleWidth * PaintBar(Convert.ToInt32(Code[Index].ToString()), DigitPatterns[Convert.ToInt32(Code[Index].ToString())][0], ref Canvas, new RectangleF(BarX, Bounds.Top, ModuleWidth, (Int32)(Bounds.Height * 0.8)), DigitFont);
                         }
 
-                        Offset += main * PaintBar(-1, "01010", ref Canvas, new RectangleF(Offset, Bounds.Top, main, Bounds.Height), FF);
+                        BarX += ModuleWidth * PaintBar(-1, "01010", ref Canvas, new RectangleF(BarX, Bounds.Top, ModuleWidth, Bounds.Height), DigitFont);
 
-                        for (Int32 w1 = 4; w1 < 8; w1++)
+                        for (Int32 Index = 4; Index < 8; Index++)
                         {
-                            Offset += main * PaintBar(Convert.ToInt32(Code[w1].ToString()), Code2Characters[Convert.ToInt32(Code[w1].ToString())][2], ref Canvas, new RectangleF(Offset, Bounds.Top, main, (Int32)(Bounds.Height * 0.8)), FF);
+                            BarX += ModuleWidth * PaintBar(Convert.ToInt32(Code[Index].ToString()), DigitPatterns[Convert.ToInt32(Code[Index].ToString())][2], ref Canvas, new RectangleF(BarX, Bounds.Top, ModuleWidth, (Int32)(Bounds.Height * 0.8)), DigitFont);
                         }
 
-                        Offset += main * PaintBar(-1, "101", ref Canvas, new RectangleF(Offset, Bounds.Top, main, Bounds.Height), FF);
+                        BarX += ModuleWidth * PaintBar(-1, "101", ref Canvas, new RectangleF(BarX, Bounds.Top, ModuleWidth, Bounds.Height), DigitFont);
                     }
                     break;
                 default:
@@ -289,30 +289,30 @@ namespace Teltevex.KioskLibrary.TouchControls
                     // unknown coding name throws.
                     throw new Exception("Barcode coding not supported.");
             }
-            FF.Dispose();
+            DigitFont.Dispose();
         }
 
         /// <summary>
         /// Returns the number of modules drawn so the caller can advance by that many module
         /// widths. A Number of -1 draws a guard pattern with no digit.
         /// </summary>
-        private static Single PaintBar(Int32 Number, String Code, ref Graphics Canvas, RectangleF Single, Font FF)
+        private static Single PaintBar(Int32 Number, String Code, ref Graphics Canvas, RectangleF NewModule, Font NewDigitFont)
         {
-            for (Int32 q1 = 0; q1 < Code.Length; q1++)
+            for (Int32 Index = 0; Index < Code.Length; Index++)
             {
-                if (Code[q1] == '1')
+                if (Code[Index] == '1')
                 {
-                    Canvas.FillRectangle(Brushes.Black, Single);
+                    Canvas.FillRectangle(Brushes.Black, NewModule);
                 }
-                Single.X += Single.Width;
+                NewModule.X += NewModule.Width;
             }
 
             if (Number >= 0)
             {
-                SizeF Parts = Canvas.MeasureString(Number.ToString(), FF);
-                // Single has moved past the 7 modules at this point, so stepping back 3.5 modules
+                SizeF DigitSize = Canvas.MeasureString(Number.ToString(), NewDigitFont);
+                // NewModule has moved past the 7 modules at this point, so stepping back 3.5 modules
                 // centres the digit under its bars.
-                Canvas.DrawString(Number.ToString(), FF, Brushes.Black, new PointF(Single.Left - Single.Width * 3.5f - Parts.Width * 0.5f, Single.Bottom + 2));
+                Canvas.DrawString(Number.ToString(), NewDigitFont, Brushes.Black, new PointF(NewModule.Left - NewModule.Width * 3.5f - DigitSize.Width * 0.5f, NewModule.Bottom + 2));
             }
 
             return Code.Length;
