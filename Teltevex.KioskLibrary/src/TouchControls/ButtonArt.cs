@@ -19,23 +19,23 @@ namespace Teltevex.KioskLibrary.TouchControls
 			// button is 4 pixels.
 			int BorderWidth = (Bounds.Width * BorderWidthPercent) / 100;
 			
-			int YOffset = 1;
+			int Shift = 1;
 			if(!Press)
 			{
-			  	Canvas.FillEllipse(Art.ShadowBrush, Bounds.Left + YOffset + Style.ShadowWidth, Bounds.Top + YOffset + Style.ShadowWidth, Bounds.Width - 1 - YOffset - YOffset - Style.ShadowWidth, Bounds.Height - 1 - YOffset - YOffset - Style.ShadowWidth);
+			  	Canvas.FillEllipse(Art.ShadowBrush, Bounds.Left + Shift + Style.ShadowWidth, Bounds.Top + Shift + Style.ShadowWidth, Bounds.Width - 1 - Shift - Shift - Style.ShadowWidth, Bounds.Height - 1 - Shift - Shift - Style.ShadowWidth);
 			}
 			else
 			{
 				// While pressed there is no shadow, and the face moves 3 pixels down and right
 				// instead of 1, so it looks pushed in.
-				YOffset = 3;
+				Shift = 3;
 			}
 
 			if(BorderWidth > 0)
 			{
-				Canvas.FillEllipse(Style.ButtonBorderBrush, Bounds.Left + YOffset, Bounds.Top + YOffset, Bounds.Width - 1 - YOffset - YOffset - Style.ShadowWidth, Bounds.Height - 1 - YOffset - YOffset - Style.ShadowWidth);
+				Canvas.FillEllipse(Style.ButtonBorderBrush, Bounds.Left + Shift, Bounds.Top + Shift, Bounds.Width - 1 - Shift - Shift - Style.ShadowWidth, Bounds.Height - 1 - Shift - Shift - Style.ShadowWidth);
 			}
-			Rectangle r = new Rectangle(Bounds.Left + YOffset + BorderWidth, Bounds.Top + YOffset + BorderWidth, Bounds.Width - 1 - YOffset - YOffset - Style.ShadowWidth - BorderWidth - BorderWidth, Bounds.Height - 1 - YOffset - YOffset - Style.ShadowWidth - BorderWidth - BorderWidth);
+			Rectangle r = new Rectangle(Bounds.Left + Shift + BorderWidth, Bounds.Top + Shift + BorderWidth, Bounds.Width - 1 - Shift - Shift - Style.ShadowWidth - BorderWidth - BorderWidth, Bounds.Height - 1 - Shift - Shift - Style.ShadowWidth - BorderWidth - BorderWidth);
 			if(Style.ButtonStyle == ButtonStyles.Analog)
 			{
 				// The face is filled 1 pixel larger on each side than r so the arcs drawn on r
