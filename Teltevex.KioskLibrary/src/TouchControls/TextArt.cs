@@ -28,9 +28,9 @@ namespace Teltevex.KioskLibrary.TouchControls
             string[] Words = null;
             int x = BoxSize.Width;
             int y = 0;
-            int XBuffer = Width - BoxSize.Width;
+            int WrapWidth = Width - BoxSize.Width;
             int TextHeight = 0;
-            int MW = 0;
+            int MaxWidth = 0;
             bool FirstOnLine = true;
             if (AllowBreaks)
                 Words = Text.Split(' ', '\r', '\t');
@@ -48,10 +48,10 @@ namespace Teltevex.KioskLibrary.TouchControls
                     y += TextHeight;
                     if (y > BoxSize.Height)
                     {
-                        if (XBuffer != Width)
+                        if (WrapWidth != Width)
                         {
-                            XBuffer = Width;
-                            DrawingSize = Canvas.MeasureString(Words[i], F, XBuffer, Art.SFormat);
+                            WrapWidth = Width;
+                            DrawingSize = Canvas.MeasureString(Words[i], F, WrapWidth, Art.SFormat);
                         }
                         x = 0;
                     }
@@ -68,13 +68,13 @@ namespace Teltevex.KioskLibrary.TouchControls
                     Words[i] = Words[i].Trim();
                     if (Words[i].Length > 0)
                     {
-                        DrawingSize = Canvas.MeasureString(Words[i], F, XBuffer, Art.SFormat);
+                        DrawingSize = Canvas.MeasureString(Words[i], F, WrapWidth, Art.SFormat);
 
                         // Wrap only when the word overflows and either the line already holds a
                         // word or the line is still narrowed by the box. A first word on a
                         // full-width line is never wrapped, so an over-long word stays on its own
                         // line and overflows instead of looping.
-                        if (x + DrawingSize.Width > Width && (!FirstOnLine || XBuffer < Width))
+                        if (x + DrawingSize.Width > Width && (!FirstOnLine || WrapWidth < Width))
                         {
                             y += TextHeight;
                             // Once the running height passes the box height, later lines start at
@@ -82,13 +82,13 @@ namespace Teltevex.KioskLibrary.TouchControls
                             // restarts just right of the box.
                             if (y > BoxSize.Height)
                             {
-                                if (XBuffer != Width)
+                                if (WrapWidth != Width)
                                 {
                                     // The width limit widens to the full width only once, and the
                                     // word is measured again against the new limit so its size
                                     // matches the line it lands on.
-                                    XBuffer = Width;
-                                    DrawingSize = Canvas.MeasureString(Words[i], F, XBuffer, Art.SFormat);
+                                    WrapWidth = Width;
+                                    DrawingSize = Canvas.MeasureString(Words[i], F, WrapWidth, Art.SFormat);
                                 }
                                 x = 0;
                             }
@@ -101,7 +101,7 @@ namespace Teltevex.KioskLibrary.TouchControls
 
                         // Each word advances x by its width plus a gap of a fifth of the font
                         // height, rounded up. For example, a 40.3 px word in a 20 px font adds
-                        // ceil(40.3 + 4) = 45. MW therefore includes the trailing gap after the
+                        // ceil(40.3 + 4) = 45. MaxWidth therefore includes the trailing gap after the
                         // widest line's last word.
                         x += (int)System.Math.Ceiling(DrawingSize.Width + F.Height * 0.2f);
 
@@ -112,16 +112,16 @@ namespace Teltevex.KioskLibrary.TouchControls
 
                         FirstOnLine = false;
                             
-                        if (x > MW)
-                            MW = x;
+                        if (x > MaxWidth)
+                            MaxWidth = x;
                     }
                 }
             }
 
             // This adds the height of the last line. Empty text returns a height of 0, and in the
-            // box variants MW is 0 as well.
+            // box variants MaxWidth is 0 as well.
             y += TextHeight;
-            return new Size(MW, y);
+            return new Size(MaxWidth, y);
         }
 
         /// <summary>
@@ -136,7 +136,7 @@ namespace Teltevex.KioskLibrary.TouchControls
 
             int y = 0;
 
-            int XBuffer = Width - BoxSize.Width;
+            int WrapWidth = Width - BoxSize.Width;
 
             int TextHeight = 0;
 
@@ -156,10 +156,10 @@ namespace Teltevex.KioskLibrary.TouchControls
                     y += TextHeight;
                     if (y > BoxSize.Height)
                     {
-                        if (XBuffer != Width)
+                        if (WrapWidth != Width)
                         {
-                            XBuffer = Width;
-                            DrawingSize = Canvas.MeasureString(Words[i], F, XBuffer, Art.SFormat);
+                            WrapWidth = Width;
+                            DrawingSize = Canvas.MeasureString(Words[i], F, WrapWidth, Art.SFormat);
                         }
                         x = 0;
                     }
@@ -174,17 +174,17 @@ namespace Teltevex.KioskLibrary.TouchControls
                     Words[i] = Words[i].Trim();
                     if (Words[i].Length > 0)
                     {
-                        DrawingSize = Canvas.MeasureString(Words[i], F, XBuffer, Art.SFormat);
+                        DrawingSize = Canvas.MeasureString(Words[i], F, WrapWidth, Art.SFormat);
 
-                        if (x + DrawingSize.Width > Width && (!FirstOnLine || XBuffer < Width))
+                        if (x + DrawingSize.Width > Width && (!FirstOnLine || WrapWidth < Width))
                         {
                             y += TextHeight;
                             if (y > BoxSize.Height)
                             {
-                                if(XBuffer != Width)
+                                if(WrapWidth != Width)
                                 {
-                                    XBuffer = Width;
-                                    DrawingSize = Canvas.MeasureString(Words[i], F, XBuffer, Art.SFormat);
+                                    WrapWidth = Width;
+                                    DrawingSize = Canvas.MeasureString(Words[i], F, WrapWidth, Art.SFormat);
                                 }
                                 x = 0;
                             }
@@ -225,7 +225,7 @@ namespace Teltevex.KioskLibrary.TouchControls
             int x = 0;
             int y = 0;
             int TextHeight = 0;
-            int MW = 0;
+            int MaxWidth = 0;
             bool FirstOnLine = true;
             if (AllowBreaks)
                 Words = Text.Split(' ', '\r', '\t');
@@ -262,14 +262,14 @@ namespace Teltevex.KioskLibrary.TouchControls
 
                         FirstOnLine = false;
 
-                        if (x > MW)
-                            MW = x;
+                        if (x > MaxWidth)
+                            MaxWidth = x;
                     }
                 }
             }
 
             y += TextHeight;
-            return new Size(MW, y);
+            return new Size(MaxWidth, y);
         }
 
         public static void Draw(string Text, Font F, Brush B, Graphics Canvas, Point Location, int Width, bool AllowBreaks)
