@@ -92,8 +92,7 @@ namespace Teltevex.KioskLibrary.TouchControls
                     // A relative folder resolves against the content folder, while an absolute
                     // path replaces it. A bad value only logs an error and leaves the folder null,
                     // which the Save case then reports as missing.
-                    Uri full = new Uri(new Uri(AppSettings.ContentFolder), Folder);
-                    string folder = full.LocalPath;
+                    string folder = new Uri(new Uri(AppSettings.ContentFolder), Folder).LocalPath;
                     // File names below are formed by plain concatenation, so the folder must end
                     // in a backslash.
                     if (!folder.EndsWith("\\"))
@@ -125,9 +124,7 @@ namespace Teltevex.KioskLibrary.TouchControls
                         {
                             // ASCII encoding turns any character outside 7-bit ASCII into '?' in
                             // the attached file.
-                            ASCIIEncoding encoding = new ASCIIEncoding();
-                            byte[] byteArray = encoding.GetBytes(Values);
-                            System.IO.MemoryStream M = new System.IO.MemoryStream(byteArray);
+                            System.IO.MemoryStream M = new System.IO.MemoryStream(new ASCIIEncoding().GetBytes(Values));
 
                             MailMessage email = new MailMessage();
                             email.From =  new MailAddress(MyEMailFrom);
@@ -221,7 +218,7 @@ namespace Teltevex.KioskLibrary.TouchControls
                             Tools.Timeout = 30000;
                             // The XML is URL-encoded and sent as one form field named "Values".
                             // The response text is not used; only an exception counts as failure.
-                            string T = Tools.DownloadText(MyPostUrl, "POST", "Values=" + Tools.UrlEncode(Values), false);
+                            Tools.DownloadText(MyPostUrl, "POST", "Values=" + Tools.UrlEncode(Values), false);
                             MyIsSuccess = true;
                         }
                         catch (Exception E)
