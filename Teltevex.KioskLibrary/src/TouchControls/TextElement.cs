@@ -149,8 +149,7 @@ namespace Teltevex.KioskLibrary.TouchControls
 			}
 			else
 			{
-				Font F = TextArt.GetFont( FontSize );
-                TextArt.Draw( MyText, F, TextBrush, Canvas, new Point( Left, PosY ), Size.Width, false );
+                TextArt.Draw( MyText, TextArt.GetFont( FontSize ), TextBrush, Canvas, new Point( Left, PosY ), Size.Width, false );
 			}
 		}
 
