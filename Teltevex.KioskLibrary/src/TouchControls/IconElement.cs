@@ -193,7 +193,7 @@ namespace Teltevex.KioskLibrary.TouchControls
 			// font heights. With a font height of 20, Hi is 50 and the cap is 37, so a
 			// 64-pixel-wide icon gets s = 37.5/64, about 0.59.
 			if (MyIcon.Width > (int)(Hi*.75))
-				s = (((float)Hi)*.75F)/((float)MyIcon.Width);
+				s = Hi*.75F/MyIcon.Width;
 			// Starts from the left edge of the FinalWide band centred on Center, then adds the
 			// alignment offset.
 			int X = Center-FinalWide/2+Offset(FinalWide);
@@ -204,7 +204,7 @@ namespace Teltevex.KioskLibrary.TouchControls
 				// margin, which leaves a gap to the right of the icon. It must match the box used
 				// in Measure, or the drawn text would not fit the measured size.
 				TextArt.DrawAroundBox(MyText, F, TextBrush, Canvas, new Point(X, PosY+Middle),
-					new Size((int)((float)MyIcon.Width*1.2*s)+Style.DefaultMargin/4, (int)((float)MyIcon.Height*s)+Style.DefaultMargin/4), Size.Width, false);
+					new Size((int)(MyIcon.Width*1.2*s)+Style.DefaultMargin/4, (int)(MyIcon.Height*s)+Style.DefaultMargin/4), Size.Width, false);
 			}
 		}
 		public Size Measure(Graphics Canvas, int Wide, int High, bool IsPrinter)
@@ -213,12 +213,12 @@ namespace Teltevex.KioskLibrary.TouchControls
 			int Hi = (int)(F.Height*2.5);
 			float s = 1;
 			if (MyIcon.Width > (int)(Hi*.75))
-				s = (((float)Hi)*.75F)/((float)MyIcon.Width);
+				s = Hi*.75F/MyIcon.Width;
 			Size MyExtents = new Size();
 			if (!string.IsNullOrEmpty(MyText))
 			{
 				MyExtents = TextArt.MeasureAroundBox(MyText, F, Canvas,
-					new Size((int)((float)MyIcon.Width*1.2*s)+Style.DefaultMargin/4, (int)((float)MyIcon.Height*s)+Style.DefaultMargin/4), Wide, false);
+					new Size((int)(MyIcon.Width*1.2*s)+Style.DefaultMargin/4, (int)(MyIcon.Height*s)+Style.DefaultMargin/4), Wide, false);
 				// When the text is shorter than the scaled icon, Middle shifts the text down by
 				// half the difference so it sits centred beside the icon; Render reads Middle, so
 				// Measure has to run first.
@@ -226,10 +226,10 @@ namespace Teltevex.KioskLibrary.TouchControls
 				if (MyExtents.Height < MyIcon.Height*s)
 					Middle = (int)(MyIcon.Height*s-MyExtents.Height)/2;
 				// The height is whichever is taller, the text or the scaled icon.
-				MySize = new Size(MyExtents.Width, (int)Math.Max((float)MyExtents.Height, (float)MyIcon.Height*s));
+				MySize = new Size(MyExtents.Width, (int)Math.Max(MyExtents.Height, MyIcon.Height*s));
 			}
 			else
-				MySize = new Size((int)((float)MyIcon.Width*s), (int)((float)MyIcon.Height*s));
+				MySize = new Size((int)(MyIcon.Width*s), (int)(MyIcon.Height*s));
 			return MySize;
 		}
 
