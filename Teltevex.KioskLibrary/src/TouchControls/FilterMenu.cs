@@ -236,7 +236,7 @@ namespace Teltevex.KioskLibrary.TouchControls
                                     // Divides as double so negative values floor downward. For
                                     // example, -7 with gap 5 gives -10, where integer division
                                     // would give -5.
-                                    Start = (int)(GapSize * Math.Floor((double)(int)Item[0].Value / (double)GapSize));
+                                    Start = (int)(GapSize * Math.Floor((double)(int)Item[0].Value / GapSize));
                                 }
                                 Art.DrawTextInMiddleLeft(Canvas, Symbol + Start.ToString() + " - " + Symbol + (Start + GapSize).ToString(), ItemBox.Height * 0.75f, Col, InnerBox);
                                 RenderNumber(Canvas, CountBox, Total);
