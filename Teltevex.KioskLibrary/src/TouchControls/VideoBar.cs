@@ -98,7 +98,6 @@ namespace Teltevex.KioskLibrary.TouchControls
         public override void Render(Graphics Canvas)
         {
             int Step = (int)(Style.DefaultMargin * 1.5);
-            int Size = Height - Step;
             Art.FillRoundRectangle(Canvas, Style.MenuBrush, new Rectangle(0, 0, Width, Height), 0.2f);
 
             int hoopMargin = Style.DefaultMargin / 4;
@@ -112,9 +111,9 @@ namespace Teltevex.KioskLibrary.TouchControls
             Art.FillRoundRectangle(Canvas, Style.TitleBrush, timeRectangle, 0.2f);
             Art.DrawTextInMiddle(Canvas, Time, timeRectangle.Height * 0.5f, Style.TitleTextBrush, timeRectangle);
 
-            // The caption box starts two heights from the left. (2*Height - Height) is simply one
-            // Height, so its width is Width minus the time box, seven steps and one Height.
-            Rectangle textRectangle = new Rectangle(Height + Height, Step, Width - timeRectangle.Width - (Step * 7) - ((2 * Height) - (Height)), Height - Step - Step);
+            // The caption box starts two heights from the left. Its width is Width minus the
+            // time box, seven steps and one Height.
+            Rectangle textRectangle = new Rectangle(Height + Height, Step, Width - timeRectangle.Width - (Step * 7) - Height, Height - Step - Step);
             Art.FillRoundRectangle(Canvas, Style.MenuBrush, textRectangle, 0.2f);
             Art.DrawImageInMiddle(Canvas, VideoElement.VideoImage, new Rectangle(textRectangle.Left + 2, textRectangle.Top + 3, textRectangle.Height - 4, textRectangle.Height - 6), 0);
             // The caption text starts one box-height to the right, which leaves room for the
