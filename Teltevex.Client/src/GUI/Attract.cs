@@ -194,7 +194,7 @@ namespace Teltevex.Client.GUI
 			{
 				using (Brush Face = Style.GetForeBrush(Option.Bounds))
 				{
-					Art.FillRoundRectangle(G, Face, Option.Bounds, 0.2f);
+					Art.FillRoundRectangle(G, Face, Option.Bounds, Style.DefaultRoundingAmount);
 				}
 				Rectangle R = Rectangle.Inflate(Option.Bounds, -Style.DefaultMargin, -Style.DefaultMargin);
 				R.Height /= 4;

@@ -67,10 +67,10 @@ namespace Teltevex.Client.GUI
 			{
 				return;
 			}
-			Art.FillRoundRectangle(e.Graphics, Art.ShadowBrush, new Rectangle(Box.Left + Style.ShadowWidth, Box.Top + Style.ShadowWidth, Box.Width, Box.Height), 0.2f);
+			Art.FillRoundRectangle(e.Graphics, Art.ShadowBrush, new Rectangle(Box.Left + Style.ShadowWidth, Box.Top + Style.ShadowWidth, Box.Width, Box.Height), Style.DefaultRoundingAmount);
 			using (Brush Face = Style.GetForeBrush(Box))
 			{
-				Art.FillRoundRectangle(e.Graphics, MyDown ? Style.HighlightBrush : Face, Box, 0.2f);
+				Art.FillRoundRectangle(e.Graphics, MyDown ? Style.HighlightBrush : Face, Box, Style.DefaultRoundingAmount);
 			}
 			Rectangle TextBox = Box;
 			if (MySymbol != Symbols.None)

@@ -387,7 +387,7 @@ namespace Teltevex.KioskLibrary.TouchControls
                 Rectangle TitleRect = new Rectangle(Left, TopPosY,
                     FinalWide / 5, Style.DefaultBarHeight);
 
-                Art.FillRoundRectangle(Canvas, Style.TitleBrush, TitleRect, 0.2f);
+                Art.FillRoundRectangle(Canvas, Style.TitleBrush, TitleRect, Style.DefaultRoundingAmount);
 
                 Art.DrawTextInMiddle(Canvas, Text, TitleRect.Height * 0.65f,
                     Style.TitleTextBrush, TitleRect);
@@ -431,7 +431,7 @@ namespace Teltevex.KioskLibrary.TouchControls
                     // The "Page x of y" label is skipped when narrower than 50 pixels.
                     if (PageLabelRect.Width > 50)
                     {
-                        Art.FillRoundRectangle(Canvas, Style.MenuBrush, PageLabelRect, 0.2f);
+                        Art.FillRoundRectangle(Canvas, Style.MenuBrush, PageLabelRect, Style.DefaultRoundingAmount);
 
                         Art.DrawTextInMiddle(Canvas, "Page " + (MyPage + 1) + " of " + MyPages, PageLabelRect.Height * 0.65f,
                             Style.TextBrush, PageLabelRect);
@@ -485,11 +485,11 @@ namespace Teltevex.KioskLibrary.TouchControls
 
                         if (Selected == n)
                         {
-                            Art.FillRoundRectangle(Canvas, Style.GetForeBrush(TileRect), TileRect, 0.2f);
+                            Art.FillRoundRectangle(Canvas, Style.GetForeBrush(TileRect), TileRect, Style.DefaultRoundingAmount);
                         }
                         else
                         {
-                            Art.FillRoundRectangle(Canvas, Style.MenuBrush, TileRect, 0.2f);
+                            Art.FillRoundRectangle(Canvas, Style.MenuBrush, TileRect, Style.DefaultRoundingAmount);
                         }
                         // Name, image and count are drawn only in cells larger than 40 pixels each
                         // way.

@@ -512,15 +512,15 @@ namespace Teltevex.KioskLibrary.TouchControls
 
 							if ( MySelected == i )
 							{
-								Art.FillRoundRectangle( Canvas, Teltevex.Client.TouchGUI.Style.GetForeBrush( Border ), Border, 0.2f );
+								Art.FillRoundRectangle( Canvas, Teltevex.Client.TouchGUI.Style.GetForeBrush( Border ), Border, Teltevex.Client.TouchGUI.Style.DefaultRoundingAmount );
 							}
 							else
 							{
-								Art.FillRoundRectangle( Canvas, Teltevex.Client.TouchGUI.Style.MenuBrush, Border, 0.2f );
+								Art.FillRoundRectangle( Canvas, Teltevex.Client.TouchGUI.Style.MenuBrush, Border, Teltevex.Client.TouchGUI.Style.DefaultRoundingAmount );
 							}
 
 							Top = new Rectangle( Border.Left + Teltevex.Client.TouchGUI.Style.DefaultMargin/2, Border.Top + Teltevex.Client.TouchGUI.Style.DefaultMargin/2, Border.Width - Teltevex.Client.TouchGUI.Style.DefaultMargin, Teltevex.Client.TouchGUI.Style.DefaultMargin * 2 );
-							Art.FillRoundRectangle( Canvas, Teltevex.Client.TouchGUI.Style.GetLabelBrush( Top ), Top, 0.2f );
+							Art.FillRoundRectangle( Canvas, Teltevex.Client.TouchGUI.Style.GetLabelBrush( Top ), Top, Teltevex.Client.TouchGUI.Style.DefaultRoundingAmount );
 							// A non-empty Text replaces the brand-and-model heading on every
 							// column.
 							if ( string.IsNullOrEmpty( Text ) && Pro != null )
@@ -538,12 +538,12 @@ namespace Teltevex.KioskLibrary.TouchControls
 
 							if ( Img != null )
 							{
-								Art.FillRoundRectangle( Canvas, Brushes.White, Image, 0.2f );
+								Art.FillRoundRectangle( Canvas, Brushes.White, Image, Teltevex.Client.TouchGUI.Style.DefaultRoundingAmount );
 								Art.DrawImageInMiddleMax( Canvas, Img, Image, 10 );
 							}
 							else
 							{
-								Art.FillRoundRectangle( Canvas, Teltevex.Client.TouchGUI.Style.MenuBrush, Image, 0.2f );
+								Art.FillRoundRectangle( Canvas, Teltevex.Client.TouchGUI.Style.MenuBrush, Image, Teltevex.Client.TouchGUI.Style.DefaultRoundingAmount );
 							}
 
 							// The price tag sits in the image's bottom-right corner, 5 pixels in,
@@ -569,7 +569,7 @@ namespace Teltevex.KioskLibrary.TouchControls
 						}
 						else
 						{
-							Art.FillRoundRectangle( Canvas, Teltevex.Client.TouchGUI.Style.MenuBrush, Border, 0.2f );
+							Art.FillRoundRectangle( Canvas, Teltevex.Client.TouchGUI.Style.MenuBrush, Border, Teltevex.Client.TouchGUI.Style.DefaultRoundingAmount );
 
 							MyHelp[i].TextBrush = Teltevex.Client.TouchGUI.Style.TextBrush;
 

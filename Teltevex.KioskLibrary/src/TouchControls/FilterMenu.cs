@@ -103,7 +103,7 @@ namespace Teltevex.KioskLibrary.TouchControls
             // Mouse handlers hit-test against these bounds, so they are empty until the first
             // Render.
             MyBounds = new Rectangle(Center - FinalWide / 2, PosY, FinalWide, GetHeight());
-            Art.FillRoundRectangle(Canvas, Style.MenuBrush, MyBounds,0.2f);
+            Art.FillRoundRectangle(Canvas, Style.MenuBrush, MyBounds,Style.DefaultRoundingAmount);
             if (Collapsed)
             {
                 // Plus button: a square inset 9 px inside the right end of the bar.

@@ -293,7 +293,7 @@ namespace Teltevex.KioskLibrary.TouchControls
 			int Left = (Center - FinalWide / 2) + Offset(FinalWide);
 
 			// Draw the back
-			Art.FillRoundRectangle(Canvas, Style.MenuBrush, new Rectangle(Left, PosY, MySize.Width, MySize.Height), 0.2F);
+			Art.FillRoundRectangle(Canvas, Style.MenuBrush, new Rectangle(Left, PosY, MySize.Width, MySize.Height), Style.DefaultRoundingAmount);
 
 			// Calculate the parts rectangles
 			Rectangle LabelArea = new Rectangle(
@@ -319,10 +319,10 @@ namespace Teltevex.KioskLibrary.TouchControls
 			Art.DrawTextInMiddle(Canvas, MyText, Height, Style.TextBrush, LabelArea);
 
 			// Draw the textbox
-			Art.FillRoundRectangle(Canvas, Brushes.White, TextBoxArea, 0.2F);
+			Art.FillRoundRectangle(Canvas, Brushes.White, TextBoxArea, Style.DefaultRoundingAmount);
 
 			// Draw the textbox border
-			Art.DrawRoundRectangle(Canvas, Art.ShadowPen, TextBoxArea, 0.2F);
+			Art.DrawRoundRectangle(Canvas, Art.ShadowPen, TextBoxArea, Style.DefaultRoundingAmount);
 			
 			// Draw the OK button
 			if (!String.IsNullOrEmpty(MyUrl))

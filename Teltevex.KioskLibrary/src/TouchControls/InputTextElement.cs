@@ -305,7 +305,7 @@ namespace Teltevex.KioskLibrary.TouchControls
         {
             float FontHeight = TextArt.GetFontHeight(FontSize);
             int X = Center - FinalWide / 2 + Offset(FinalWide);
-            Art.FillRoundRectangle(Canvas, Style.MenuBrush, new Rectangle(X, PosY, MySize.Width, MySize.Height), 0.2f);
+            Art.FillRoundRectangle(Canvas, Style.MenuBrush, new Rectangle(X, PosY, MySize.Width, MySize.Height), Style.DefaultRoundingAmount);
             Rectangle rcLabel = new Rectangle(X + Style.DefaultMargin, PosY + (MySize.Height - LabelSize.Height) / 2,
                 LabelSize.Width, LabelSize.Height);
             Rectangle rcText = new Rectangle(rcLabel.Right + Style.DefaultMargin, PosY + (MySize.Height - TextBoxSize.Height) / 2,
@@ -325,8 +325,8 @@ namespace Teltevex.KioskLibrary.TouchControls
 
             Rectangle rcButton = new Rectangle(rcText.Right + Style.DefaultMargin, PosY + (MySize.Height - ButtonSize.Height) / 2,
                 ButtonSize.Width, ButtonSize.Height);
-            Art.FillRoundRectangle(Canvas, Brushes.White, rcText, 0.2f);
-            Art.DrawRoundRectangle(Canvas, Art.ShadowPen, rcText, 0.2f);
+            Art.FillRoundRectangle(Canvas, Brushes.White, rcText, Style.DefaultRoundingAmount);
+            Art.DrawRoundRectangle(Canvas, Art.ShadowPen, rcText, Style.DefaultRoundingAmount);
            
             if (!String.IsNullOrEmpty(MyUrl))
             {

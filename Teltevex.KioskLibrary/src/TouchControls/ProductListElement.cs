@@ -399,7 +399,7 @@ namespace Teltevex.KioskLibrary.TouchControls
                 int X = Center - (FinalWide / 2);
                 int XAdd = 0;
                 Rectangle TitleArea = new Rectangle(X, TopPosY, FinalWide / 5, Style.DefaultBarHeight);
-                Art.FillRoundRectangle(Canvas, Style.TitleBrush, TitleArea, 0.2f);
+                Art.FillRoundRectangle(Canvas, Style.TitleBrush, TitleArea, Style.DefaultRoundingAmount);
                 if (String.IsNullOrEmpty(Text))
                 {
                     Art.DrawTextInMiddle(Canvas, SubCategory, TitleArea.Height * 0.65f, Style.TitleTextBrush, TitleArea);
@@ -433,7 +433,7 @@ namespace Teltevex.KioskLibrary.TouchControls
                     // wider than 50 pixels. The arrows are drawn either way.
                     if (PageLabelArea.Width > 50)
                     {
-                        Art.FillRoundRectangle(Canvas, Style.MenuBrush, PageLabelArea, 0.2f);
+                        Art.FillRoundRectangle(Canvas, Style.MenuBrush, PageLabelArea, Style.DefaultRoundingAmount);
                         Art.DrawTextInMiddle(Canvas, "Page " + (MyPage + 1) + " of " + MyPages, PageLabelArea.Height * 0.65f, Style.TextBrush, PageLabelArea);
                     }
                     MyNext.Render(Canvas, ClipRectangle, Bounds.Right - (MyNext.Size.Width/2), TopPosY, MySize.Height, IsPrinter);
@@ -471,11 +471,11 @@ namespace Teltevex.KioskLibrary.TouchControls
                         Rectangle ItemRect = new Rectangle(X + XOffset + (XPos * BoxWide), ClipArea.Top + (YPos * BoxHigh), BoxWide - (Style.DefaultMargin / 2), BoxHigh - (Style.DefaultMargin / 2));
                         if (Selected == I)
                         {
-                            Art.FillRoundRectangle(Canvas, Style.GetForeBrush(ItemRect), ItemRect, 0.2f);
+                            Art.FillRoundRectangle(Canvas, Style.GetForeBrush(ItemRect), ItemRect, Style.DefaultRoundingAmount);
                         }
                         else
                         {
-                            Art.FillRoundRectangle(Canvas, Style.MenuBrush, ItemRect, 0.2f);
+                            Art.FillRoundRectangle(Canvas, Style.MenuBrush, ItemRect, Style.DefaultRoundingAmount);
                         }
                         // Tiles of 40 pixels or less get only their background. Label, picture and
                         // price are skipped because they cannot fit.

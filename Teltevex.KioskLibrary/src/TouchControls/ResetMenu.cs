@@ -92,7 +92,7 @@ namespace Teltevex.KioskLibrary.TouchControls
                 FinalWide, GetHeight());
 
             Art.FillRoundRectangle(Canvas, Style.MenuBrush,
-                MyBounds, 0.2f);
+                MyBounds, Style.DefaultRoundingAmount);
 
             if (Pressed)
             {

@@ -278,7 +278,7 @@ namespace Teltevex.KioskLibrary.TouchControls {
 				int Inset = 0;
 
 				Rectangle TitleRect = new Rectangle(ActLeft, TopPosY, FinalWide / 5, Style.DefaultBarHeight);
-				Art.FillRoundRectangle(Canvas, Style.TitleBrush, TitleRect, 0.2f);
+				Art.FillRoundRectangle(Canvas, Style.TitleBrush, TitleRect, Style.DefaultRoundingAmount);
 				if (string.IsNullOrEmpty(Text)) {
 					Art.DrawTextInMiddle(Canvas, Category, TitleRect.Height * 0.65f, Style.TitleTextBrush, TitleRect);
 				} else {
@@ -309,7 +309,7 @@ namespace Teltevex.KioskLibrary.TouchControls {
 					// The page label is dropped when the space between the two arrows is 50 pixels
 					// or less, but the arrows still draw.
 					if (PageCount.Width > 50) {
-						Art.FillRoundRectangle(Canvas, Style.MenuBrush, PageCount, 0.2f);
+						Art.FillRoundRectangle(Canvas, Style.MenuBrush, PageCount, Style.DefaultRoundingAmount);
 						Art.DrawTextInMiddle(Canvas, "Page " + (MyPage + 1) + " of " + MyPages, PageCount.Height * 0.65f, Style.TextBrush, PageCount);
 					}
 					MyNext.Render(Canvas, ClipRectangle, Bounds.Right - (MyNext.Size.Width / 2), TopPosY, MySize.Height, IsPrinter);
@@ -341,9 +341,9 @@ namespace Teltevex.KioskLibrary.TouchControls {
 					for (int i = MyPage * Buttons; i < Categories.Count; i++) {
 						Rectangle Box = new Rectangle(ActLeft + Left + (Column * Wide), InRect.Top + (Row * High), Wide - (Style.DefaultMargin / 2), High - (Style.DefaultMargin / 2));
 						if (Selected == i) {
-							Art.FillRoundRectangle(Canvas, Style.GetForeBrush(Box), Box, 0.2f);
+							Art.FillRoundRectangle(Canvas, Style.GetForeBrush(Box), Box, Style.DefaultRoundingAmount);
 						} else {
-							Art.FillRoundRectangle(Canvas, Style.MenuBrush, Box, 0.2f);
+							Art.FillRoundRectangle(Canvas, Style.MenuBrush, Box, Style.DefaultRoundingAmount);
 						}
 						// Tiles of 40 pixels or less get only their background, with no name,
 						// picture or count.

@@ -95,7 +95,7 @@ namespace Teltevex.KioskLibrary.TouchControls
 
 			if ( !IsPrinter )
 			{
-				Art.FillRoundRectangle( Canvas, Style.TitleBrush, new Rectangle( Center - FinalWide / 2, PosY, FinalWide, MySize.Height - Style.DefaultMargin / 2 ), 0.2f );
+				Art.FillRoundRectangle( Canvas, Style.TitleBrush, new Rectangle( Center - FinalWide / 2, PosY, FinalWide, MySize.Height - Style.DefaultMargin / 2 ), Style.DefaultRoundingAmount );
 				TheText = MyTextBrush;
 			}
 

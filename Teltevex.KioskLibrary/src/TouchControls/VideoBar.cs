@@ -98,7 +98,7 @@ namespace Teltevex.KioskLibrary.TouchControls
         public override void Render(Graphics Canvas)
         {
             int Step = (int)(Style.DefaultMargin * 1.5);
-            Art.FillRoundRectangle(Canvas, Style.MenuBrush, new Rectangle(0, 0, Width, Height), 0.2f);
+            Art.FillRoundRectangle(Canvas, Style.MenuBrush, new Rectangle(0, 0, Width, Height), Style.DefaultRoundingAmount);
 
             int hoopMargin = Style.DefaultMargin / 4;
             // This draws a highlight ring a quarter margin larger than the play button, trimmed by
@@ -108,13 +108,13 @@ namespace Teltevex.KioskLibrary.TouchControls
             // The time box is two heights wide at the right edge, with a step of inset above and
             // below.
             Rectangle timeRectangle = new Rectangle(Width - Height - Height, Step, Height + Height - Step, Height - Step - Step);
-            Art.FillRoundRectangle(Canvas, Style.TitleBrush, timeRectangle, 0.2f);
+            Art.FillRoundRectangle(Canvas, Style.TitleBrush, timeRectangle, Style.DefaultRoundingAmount);
             Art.DrawTextInMiddle(Canvas, Time, timeRectangle.Height * 0.5f, Style.TitleTextBrush, timeRectangle);
 
             // The caption box starts two heights from the left. Its width is Width minus the
             // time box, seven steps and one Height.
             Rectangle textRectangle = new Rectangle(Height + Height, Step, Width - timeRectangle.Width - (Step * 7) - Height, Height - Step - Step);
-            Art.FillRoundRectangle(Canvas, Style.MenuBrush, textRectangle, 0.2f);
+            Art.FillRoundRectangle(Canvas, Style.MenuBrush, textRectangle, Style.DefaultRoundingAmount);
             Art.DrawImageInMiddle(Canvas, VideoElement.VideoImage, new Rectangle(textRectangle.Left + 2, textRectangle.Top + 3, textRectangle.Height - 4, textRectangle.Height - 6), 0);
             // The caption text starts one box-height to the right, which leaves room for the
             // square video icon.

@@ -211,7 +211,7 @@ namespace Teltevex.KioskLibrary.TouchControls
 			if (!Press)
 			{
 				// RENDER SHADOW
-				GUI.Art.FillRoundRectangle(Canvas, GUI.Art.ShadowBrush, new Rectangle(StartX + GUIStyle.ShadowWidth, PosY + GUIStyle.ShadowWidth, Size.Width - 1 - GUIStyle.ShadowWidth, Size.Height - 1 - GUIStyle.ShadowWidth), 0.2f);
+				GUI.Art.FillRoundRectangle(Canvas, GUI.Art.ShadowBrush, new Rectangle(StartX + GUIStyle.ShadowWidth, PosY + GUIStyle.ShadowWidth, Size.Width - 1 - GUIStyle.ShadowWidth, Size.Height - 1 - GUIStyle.ShadowWidth), GUIStyle.DefaultRoundingAmount);
 			}
 			else
 			{
@@ -220,14 +220,14 @@ namespace Teltevex.KioskLibrary.TouchControls
 
 
 			// RENDER OUTSIDE
-			GUI.Art.FillRoundRectangle(Canvas, Brushes.Black, new Rectangle(StartX + OffsetWide, PosY + OffsetWide, Size.Width - 1 - OffsetWide - OffsetWide - GUIStyle.ShadowWidth, Size.Height - 1 - OffsetWide - OffsetWide - GUIStyle.ShadowWidth), 0.2f);
+			GUI.Art.FillRoundRectangle(Canvas, Brushes.Black, new Rectangle(StartX + OffsetWide, PosY + OffsetWide, Size.Width - 1 - OffsetWide - OffsetWide - GUIStyle.ShadowWidth, Size.Height - 1 - OffsetWide - OffsetWide - GUIStyle.ShadowWidth), GUIStyle.DefaultRoundingAmount);
 
 			// RENDER INSIDE
 			int SpaceFactor = 6;
 			// Inner inset is 12% of the bar height, e.g. bar height 50 gives 6.
 			int SpaceHeight = GUIStyle.DefaultBarHeight * 2 * SpaceFactor / 100;
 			Rectangle Dimensions = new Rectangle(StartX + OffsetWide + SpaceHeight, PosY + OffsetWide + SpaceHeight, Size.Width - 1 - OffsetWide - OffsetWide - GUIStyle.ShadowWidth - SpaceHeight - SpaceHeight, Size.Height - 1 - OffsetWide - OffsetWide - GUIStyle.ShadowWidth - SpaceHeight - SpaceHeight);
-			GUI.Art.FillRoundRectangle(Canvas, Brushes.White, Dimensions, 0.2f);
+			GUI.Art.FillRoundRectangle(Canvas, Brushes.White, Dimensions, GUIStyle.DefaultRoundingAmount);
 			// The play symbol is a square at the right end whose side equals the inner height.
 			Symbol = GUI.Art.GetSymbols(GUI.Symbols.PlayMedia, new RectangleF(Dimensions.Right - Dimensions.Height, Dimensions.Top, Dimensions.Height, Dimensions.Height));
 			Canvas.FillPath(Brushes.Black, Symbol);
@@ -523,7 +523,7 @@ namespace Teltevex.KioskLibrary.TouchControls
 
 				if (IsPrinter)
 				{
-					GUI.Art.DrawRoundRectangle(Canvas, Pens.Black, Dimensions, 0.2f);
+					GUI.Art.DrawRoundRectangle(Canvas, Pens.Black, Dimensions, GUIStyle.DefaultRoundingAmount);
 				}
 				else
 				{
@@ -533,12 +533,12 @@ namespace Teltevex.KioskLibrary.TouchControls
 					{
 						using (Pen Light = new Pen(Color.FromArgb(225, 225, 225)))
 						{
-							GUI.Art.DrawRoundRectangle(Canvas, Light, Dimensions, 0.2f);
+							GUI.Art.DrawRoundRectangle(Canvas, Light, Dimensions, GUIStyle.DefaultRoundingAmount);
 						}
 					}
 					else
 					{
-						GUI.Art.FillRoundRectangle(Canvas, Brushes.White, Dimensions, 0.2f);
+						GUI.Art.FillRoundRectangle(Canvas, Brushes.White, Dimensions, GUIStyle.DefaultRoundingAmount);
 					}
 				}
 
@@ -556,12 +556,12 @@ namespace Teltevex.KioskLibrary.TouchControls
 				{
 					using (SolidBrush LabelBrush = new SolidBrush(GUIStyle.LabelColor))
 					{
-						GUI.Art.FillRoundRectangle(Canvas, LabelBrush, Dimensions, 0.2f);
+						GUI.Art.FillRoundRectangle(Canvas, LabelBrush, Dimensions, GUIStyle.DefaultRoundingAmount);
 					}
 				}
 				else
 				{
-					GUI.Art.FillRoundRectangle(Canvas, GUIStyle.GetLabelBrush(Dimensions), Dimensions, 0.2f);
+					GUI.Art.FillRoundRectangle(Canvas, GUIStyle.GetLabelBrush(Dimensions), Dimensions, GUIStyle.DefaultRoundingAmount);
 				}
 
 				OurFont = NoWrap ? NWNameFont : TextFont;

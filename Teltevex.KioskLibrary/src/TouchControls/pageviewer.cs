@@ -1276,9 +1276,9 @@ namespace Teltevex.KioskLibrary.TouchControls {
 			switch (MyPageType) {
 				case PageTypes.Normal:
 					if (Style.FillPage) {
-						Art.FillRoundRectangle(e.Graphics, Style.MenuBrush, new Rectangle(0, 0, Width - 1, Height - 1), 0.2f);
+						Art.FillRoundRectangle(e.Graphics, Style.MenuBrush, new Rectangle(0, 0, Width - 1, Height - 1), Style.DefaultRoundingAmount);
 					} else {
-						Art.FillRoundRectangle(e.Graphics, Style.MenuBrush, new Rectangle(StartRect.Left, StartRect.Top, StartRect.Width - 1, StartRect.Height - 1), 0.2f);
+						Art.FillRoundRectangle(e.Graphics, Style.MenuBrush, new Rectangle(StartRect.Left, StartRect.Top, StartRect.Width - 1, StartRect.Height - 1), Style.DefaultRoundingAmount);
 					}
 					int Top = (int)Math.Round(RenderTop) + this.InnerBounds.Top + Style.DefaultMargin;
 					IElement Element = null;
@@ -1297,8 +1297,8 @@ namespace Teltevex.KioskLibrary.TouchControls {
 					if (PageImage != null) {
 						Art.DrawImageDisabled(e.Graphics, PageImage, new Rectangle(0, 0, Width, Height), 0.5f);
 					}
-					Art.FillRoundRectangle(e.Graphics, Art.ShadowBrush, new Rectangle((Width - (Style.DefaultBarHeight * 2)) / 2 + Style.ShadowWidth, (Height - (Style.DefaultBarHeight * 2)) / 2 + Style.ShadowWidth, Style.DefaultBarHeight * 2, Style.DefaultBarHeight * 2), 0.2f);
-					Art.FillRoundRectangle(e.Graphics, Style.AlertBrush, new Rectangle((Width - (Style.DefaultBarHeight * 2)) / 2, (Height - (Style.DefaultBarHeight * 2)) / 2, Style.DefaultBarHeight * 2, Style.DefaultBarHeight * 2), 0.2f);
+					Art.FillRoundRectangle(e.Graphics, Art.ShadowBrush, new Rectangle((Width - (Style.DefaultBarHeight * 2)) / 2 + Style.ShadowWidth, (Height - (Style.DefaultBarHeight * 2)) / 2 + Style.ShadowWidth, Style.DefaultBarHeight * 2, Style.DefaultBarHeight * 2), Style.DefaultRoundingAmount);
+					Art.FillRoundRectangle(e.Graphics, Style.AlertBrush, new Rectangle((Width - (Style.DefaultBarHeight * 2)) / 2, (Height - (Style.DefaultBarHeight * 2)) / 2, Style.DefaultBarHeight * 2, Style.DefaultBarHeight * 2), Style.DefaultRoundingAmount);
 
 					GraphicsPath gp = Art.GetSymbols(Symbols.Loading, new RectangleF((Width - (Style.DefaultBarHeight * 1.5f)) / 2, (Height - (Style.DefaultBarHeight * 1.5f)) / 2, Style.DefaultBarHeight * 1.5f, Style.DefaultBarHeight * 1.5f));
 					e.Graphics.FillPath(Style.AlertTextBrush, gp);
@@ -1308,8 +1308,8 @@ namespace Teltevex.KioskLibrary.TouchControls {
 					if (PageImage != null) {
 						Art.DrawImageDisabled(e.Graphics, PageImage, new Rectangle(0, 0, Width, Height), 0.5f);
 					}
-					Art.FillRoundRectangle(e.Graphics, Art.ShadowBrush, new Rectangle((Width - (Style.DefaultBarHeight * 10)) / 2 + Style.ShadowWidth, (Height - (Style.DefaultBarHeight * 3)) / 2 + Style.ShadowWidth, Style.DefaultBarHeight * 10, Style.DefaultBarHeight * 3), 0.2f);
-					Art.FillRoundRectangle(e.Graphics, Style.AlertBrush, new Rectangle((Width - (Style.DefaultBarHeight * 10)) / 2, (Height - (Style.DefaultBarHeight * 3)) / 2, Style.DefaultBarHeight * 10, Style.DefaultBarHeight * 3), 0.2f);
+					Art.FillRoundRectangle(e.Graphics, Art.ShadowBrush, new Rectangle((Width - (Style.DefaultBarHeight * 10)) / 2 + Style.ShadowWidth, (Height - (Style.DefaultBarHeight * 3)) / 2 + Style.ShadowWidth, Style.DefaultBarHeight * 10, Style.DefaultBarHeight * 3), Style.DefaultRoundingAmount);
+					Art.FillRoundRectangle(e.Graphics, Style.AlertBrush, new Rectangle((Width - (Style.DefaultBarHeight * 10)) / 2, (Height - (Style.DefaultBarHeight * 3)) / 2, Style.DefaultBarHeight * 10, Style.DefaultBarHeight * 3), Style.DefaultRoundingAmount);
 
 					Rectangle Bounds = new Rectangle((Width - (Style.DefaultBarHeight * 10)) / 2 + Style.DefaultMargin, (Height - (Style.DefaultBarHeight * 3)) / 2 + Style.DefaultMargin, Style.DefaultBarHeight * 10 - Style.DefaultMargin * 2, Style.DefaultBarHeight * 3 - Style.DefaultMargin * 2);
 					if (LastPrinterError == null) {
@@ -1330,8 +1330,8 @@ namespace Teltevex.KioskLibrary.TouchControls {
 					if (PageImage != null) {
 						Art.DrawImageDisabled(e.Graphics, PageImage, new Rectangle(0, 0, Width, Height), 0.5f);
 					}
-					Art.FillRoundRectangle(e.Graphics, Art.ShadowBrush, new Rectangle((Width - (Style.DefaultBarHeight * 10)) / 2 + Style.ShadowWidth, (Height - (Style.DefaultBarHeight * 3)) / 2 + Style.ShadowWidth, Style.DefaultBarHeight * 10, Style.DefaultBarHeight * 3), 0.2f);
-					Art.FillRoundRectangle(e.Graphics, Style.AlertBrush, new Rectangle((Width - (Style.DefaultBarHeight * 10)) / 2, (Height - (Style.DefaultBarHeight * 3)) / 2, Style.DefaultBarHeight * 10, Style.DefaultBarHeight * 3), 0.2f);
+					Art.FillRoundRectangle(e.Graphics, Art.ShadowBrush, new Rectangle((Width - (Style.DefaultBarHeight * 10)) / 2 + Style.ShadowWidth, (Height - (Style.DefaultBarHeight * 3)) / 2 + Style.ShadowWidth, Style.DefaultBarHeight * 10, Style.DefaultBarHeight * 3), Style.DefaultRoundingAmount);
+					Art.FillRoundRectangle(e.Graphics, Style.AlertBrush, new Rectangle((Width - (Style.DefaultBarHeight * 10)) / 2, (Height - (Style.DefaultBarHeight * 3)) / 2, Style.DefaultBarHeight * 10, Style.DefaultBarHeight * 3), Style.DefaultRoundingAmount);
 
 					Bounds = new Rectangle((Width - (Style.DefaultBarHeight * 10)) / 2 + Style.DefaultMargin, (Height - (Style.DefaultBarHeight * 3)) / 2 + Style.DefaultMargin, Style.DefaultBarHeight * 10 - Style.DefaultMargin * 2, Style.DefaultBarHeight * 3 - Style.DefaultMargin * 2);
 					if (AlertIcon != null) {
@@ -1344,7 +1344,7 @@ namespace Teltevex.KioskLibrary.TouchControls {
 				case PageTypes.Video:
 					if (StartRect.Width > corner && StartRect.Height > corner) {
 						r = new Rectangle(StartRect.Left, StartRect.Top, StartRect.Width, StartRect.Height - Style.DefaultBarHeight * 2 - Style.DefaultMargin);
-						Art.FillRoundRectangle(e.Graphics, Brushes.Black, r, 0.2f);
+						Art.FillRoundRectangle(e.Graphics, Brushes.Black, r, Style.DefaultRoundingAmount);
 						base.RenderControls(e);
 					}
 
